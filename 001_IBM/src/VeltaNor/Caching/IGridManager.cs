@@ -1,0 +1,27 @@
+namespace IBM.VeltaNor.Caching
+{
+    /// <summary>
+    /// Client entry point: builds catalog domain info, opens a connection per catalog domain, and
+    /// hands out grids bound to that connection.
+    /// </summary>
+    public interface IGridManager
+    {
+        #region Properties
+
+        ICatalogDomainManager CatalogDomainManager { get; }
+
+        #endregion Properties
+
+        #region Methods
+
+        IClientConnectionContext Connect(ICatalogDomainInfo catalogDomainInfo);
+        
+        IClientConnectionContext Connect(ICatalogDomainInfo catalogDomainInfo, string configFileName);
+        
+        bool Disconnect(IClientConnectionContext context);
+        
+        IGrid GetGrid(IClientConnectionContext context, string gridName);
+        
+        #endregion Methods
+    }
+}

@@ -1,0 +1,12 @@
+namespace IBM.VeltaNor.Caching.Security
+{
+    /// <summary>
+    /// Credentials are compared through Equals and GetHashCode.
+    /// </summary>
+    public interface ICredential
+    {
+        bool Equals(ICredential credential);
+
+        int GetHashCode();
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+using IBM.Ws.Caching.Security;
+
+namespace IBM.Ws.Caching.Xio
+{
+	/// <summary>
+	/// Looks up catalog domain info either by its id or as the default domain.
+	/// </summary>
+	internal interface CatalogDomainManager
+	{
+		CatalogDomainInfo getDefaultDomainInfo();
+		CatalogDomainInfo getDomainInfo(string domainId);
+		IList<CatalogDomainInfo> getDomainInfos();
+	}
+	
+}

@@ -1,0 +1,14 @@
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+namespace IBM.Ws.Caching.Xio
+{
+    /// <summary>
+    /// A cache entry that also carries the grid metadata epoch it was read under.
+    /// </summary>
+    internal interface ClientCacheEntry : CacheEntry
+    {
+        long getGridMDEpoch();
+        void setGridMDEpoch(long epoch);
+    }
+}

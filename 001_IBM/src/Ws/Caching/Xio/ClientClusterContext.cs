@@ -1,0 +1,20 @@
+using System;
+
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+using IBM.Ws.Caching.Properties;
+
+namespace IBM.Ws.Caching.Xio
+{
+    /// <summary>
+    /// Connection context for a cluster; client properties are looked up per grid name.
+    /// </summary>
+    internal interface ClientClusterContext : IBM.VeltaNor.Caching.IClientConnectionContext
+    {
+        String getClusterName();
+
+        ClientProperties getClientProperties(string objectGridName);
+	}
+	
+}

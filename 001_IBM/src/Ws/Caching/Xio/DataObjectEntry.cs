@@ -1,0 +1,14 @@
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+namespace IBM.Ws.Caching.Xio
+{
+	/// <summary>
+	/// Returns the wrapped object as type T, chosen by the caller.
+	/// </summary>
+	internal interface DataObjectEntry
+	{
+		T getObject<T>();
+	}
+	
+}

@@ -1,0 +1,15 @@
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+using IBM.Ws.Caching.Configuration;
+
+namespace IBM.Ws.Caching.Xio
+{
+    /// <summary>
+    /// Exposes metadata about how the configuration was created.
+    /// </summary>
+    internal interface ICompatibleConfig
+    {
+        ConfigMetadata getConfigMetadata();
+    }
+}

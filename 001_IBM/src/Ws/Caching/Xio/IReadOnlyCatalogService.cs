@@ -1,0 +1,25 @@
+using System;
+
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+namespace IBM.Ws.Caching.Xio
+{
+	/// <summary>
+	/// Read-only catalog queries for deployments and routes, plus the catalog version.
+	/// </summary>
+	internal interface IReadOnlyCatalogService
+	{
+		ObjectGridDeployment getOgDeploymentForClient(String ogName,
+				ClientInfo clientInfo);
+
+		IObjectGridRouteInfo getObjectGridRouteInfo(String objectGridName);
+
+        /// <summary>
+        /// The epoch is the one the caller already holds, for comparison with the catalog's.
+        /// </summary>
+        IObjectGridRouteInfo checkEpochForObjectGridRouteInfo(long epoch, String objectGridName);
+
+        String getVersion();
+    }
+}

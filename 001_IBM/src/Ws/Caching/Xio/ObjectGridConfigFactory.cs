@@ -1,0 +1,26 @@
+using IBM.Ws.Caching.Logging;
+using System;
+
+namespace IBM.Ws.Caching.Xio
+{
+    internal sealed class ObjectGridConfigFactory
+    {
+        private static readonly ClientLogger logger = ClientLogger.GetClientLogger("Client.Xio.Config", "ObjectGridConfigFactory");
+
+        public ObjectGridConfigFactory()
+        {
+        }
+
+        public static IObjectGridConfiguration createObjectGridConfiguration(String objectGridConfigName)
+        {
+            IObjectGridConfiguration config = new ObjectGridConfigurationImpl(objectGridConfigName);
+            return config;
+        }
+
+        public static IBackingMapConfigurationBase createBackingMapConfiguration(String backingMapConfigName)
+        {
+            // Always passes false for the second argument of the internal factory.
+            return InternalConfigFactory.createBackingMapConfiguration(backingMapConfigName, false);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+using Google.ProtocolBuffers;
+using com.ibm.ws.xs.xio.protobuf;
+
+namespace IBM.Ws.Caching.Xio
+{
+	/// <summary>
+	/// The deployed layout of one grid as its map sets, keyed by name.
+	/// </summary>
+	internal interface ObjectGridDeployment
+	{
+		ObjectGridConfiguration getObjectGridConfiguration();
+
+		string getObjectGridName();
+
+		void addMapSet(IMapSet mapSet);
+
+		IMapSet getMapSet(string mapSetName);
+
+		ICollection<IMapSet> getMapSets();
+
+		IMapSet removeMapSet(string mapSetName);
+	}
+}
