@@ -14,10 +14,16 @@ namespace IBM.VeltaNor.Caching
 
         #region Methods
 
+        /// <summary>
+        /// The overload with configFilename also names a client configuration file.
+        /// </summary>
         IClientConnectionContext Connect(ICatalogDomainInfo catalogDomainInfo);
         
         IClientConnectionContext Connect(ICatalogDomainInfo catalogDomainInfo, string configFileName);
         
+        /// <summary>
+        /// Takes the context returned by Connect.
+        /// </summary>
         bool Disconnect(IClientConnectionContext context);
         
         IGrid GetGrid(IClientConnectionContext context, string gridName);

@@ -251,11 +251,11 @@ namespace IBM.Ws.Caching.Logging
                         this._IsErrorEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Error);
                         this._IsWarnEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Warn);
                         this._IsInfoEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Info);
-                        this._IsFFDCEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.FFDC);
+                        this._IsFFDCEnabled |= logRule.IsLoggingEnabledForLevel(ClientLogLevel.FFDC);
                         this._IsDebugEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Debug);
                         this._IsTraceEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Trace);
-                        this._IsEntryEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Entry);
-                        this._IsExitEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Exit);
+                        this._IsEntryEnabled |= logRule.IsLoggingEnabledForLevel(ClientLogLevel.Entry);
+                        this._IsExitEnabled |= logRule.IsLoggingEnabledForLevel(ClientLogLevel.Exit);
                     }
                 }
             }
@@ -3052,7 +3052,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }    
-                ((Logger)this._ClientLoggerImpl).Entry(formatProvider, value);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Entry(formatProvider, value);
             }
         }
 
@@ -3076,7 +3076,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }
-                ((Logger)this._ClientLoggerImpl).Entry(formatProvider, message, args);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Entry(formatProvider, message, args);
             }
         }
 
@@ -3125,7 +3125,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }
-                ((Logger)this._ClientLoggerImpl).Exit(formatProvider, value);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Exit(formatProvider, value);
             }
         }
 
@@ -3149,7 +3149,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }
-                ((Logger)this._ClientLoggerImpl).Exit(formatProvider, message, args);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Exit(formatProvider, message, args);
             }
         }
 

@@ -21,7 +21,7 @@ namespace IBM.Ws.Caching.Logging
     /// adds localized message-key overloads, lazily built trace, debug, entry and exit messages,
     /// and first-failure records. It also owns the one-time NLog configuration for the process.
     /// </summary>
-    internal class ClientLoggerImpl : NLog.Logger
+    internal class ClientLoggerImpl : ClientLoggerBase
     {
         /// <summary>
         /// Guards the one-time configuration in ProcessConfig so that two threads asking for their
@@ -341,7 +341,7 @@ namespace IBM.Ws.Caching.Logging
         /// Level used for every first-failure record. The built-in configuration routes this level
         /// on its own to SystemFirstFailure.log through the level="FFDC" rule.
         /// </summary>
-        private static readonly NLog.LogLevel Force = NLog.LogLevel.FFDC;
+        private static readonly NLog.LogLevel Force = ClientLogLevel.FFDC;
         /// <summary>
         /// Property key and value stamped on each first-failure event, so layouts or filters can
         /// tell these records apart from other events at the same level.

@@ -5,14 +5,13 @@ using System.Security.Authentication;
 
 using System.Reflection;
 
-using IBM.VeltaNor.ObjectGrid.Security;
+using IBM.Ws.Caching.Security;
 
 using System.Reflection.Emit;
 
 
 using System.Text;
 using System.Threading;
-using IBM.WS.ObjectGrid.Security;
 		//for reading client properties file
 using System.IO;
 using IBM.Ws.Caching.Logging;

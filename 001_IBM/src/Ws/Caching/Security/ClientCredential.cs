@@ -5,10 +5,7 @@ using System.Reflection;
 using System.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.ServiceModel.Channels;
-using IBM.Ws.Caching.EntryLoaders;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Exceptions;
 using IBM.Ws.Caching.Properties;
 using IBM.VeltaNor.Caching.Security;
 

@@ -2,7 +2,6 @@ using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Client;
 using IBM.Ws.Caching.Properties;
 using System.IO;
 
