@@ -20,7 +20,7 @@ namespace IBM.Ws.Caching.LogFilePruner
             this._props = props;
 
             // The the top-level logging directory and create the fullname of the log pruning lock file
-            _topLogDir = LOGGER.LogDir.Substring(0, LOGGER.LogDir.LastIndexOf("\\"));
+            _topLogDir = LOGGER.LogDir.Substring(0, LOGGER.LogDir.LastIndexOfAny(new char[] { '\\', '/' }));
             // The lock file sits one level above this process's log directory, so every process
             // that shares that parent sees the same lock.
             _pruneLockFullLockFilename = _topLogDir + Path.DirectorySeparatorChar + PRUNE_LOCK_FILENAME;

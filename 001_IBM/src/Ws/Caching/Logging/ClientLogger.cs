@@ -281,40 +281,28 @@ namespace IBM.Ws.Caching.Logging
                     // Each case maps one level ordinal to its flag.
                     switch (level.Ordinal)
                     {
-                        case 90: // Fatal=90
+                        case 5: // Fatal=5
                             isEnabled = this._IsFatalEnabled;
                             break;
 
-                        case 80: // Error=80
+                        case 4: // Error=4
                             isEnabled = this._IsErrorEnabled;
                             break;
 
-                        case 70: // Warn=70
+                        case 3: // Warn=3
                             isEnabled = this._IsWarnEnabled;
                             break;
 
-                        case 60: // Info=60
+                        case 2: // Info=2, also FFDC
                             isEnabled = this._IsInfoEnabled;
                             break;
 
-                        case 50: // FFDC=50
-                            isEnabled = this._IsFFDCEnabled;
-                            break;
-
-                        case 40: // Debug=40
+                        case 1: // Debug=1
                             isEnabled = this._IsDebugEnabled;
                             break;
 
-                        case 30: // Trace=30
+                        case 0: // Trace=0, also Entry and Exit
                             isEnabled = this._IsTraceEnabled;
-                            break;
-
-                        case 20: // Entry=20
-                            isEnabled = this._IsEntryEnabled;
-                            break;
-
-                        case 10: // Exit=10
-                            isEnabled = this._IsExitEnabled;
                             break;
 
                         default:

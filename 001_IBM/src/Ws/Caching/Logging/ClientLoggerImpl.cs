@@ -256,10 +256,14 @@ namespace IBM.Ws.Caching.Logging
 
     <!-- Specification for System Output file logging.  All loggers write Info, Warn, Error and Fatal entries to the System Output log.
          This logging should never be disabled. -->
-    <logger name=""*"" minlevel=""Info""  writeTo=""BRALATOOutLogFile"" />
+    <logger name=""*"" minlevel=""Info""  writeTo=""BRALATOOutLogFile"">
+      <filters><whenEqual layout=""${event-properties:FF}"" compareTo=""FF"" action=""Ignore"" /></filters>
+    </logger>
 
     <!-- Specification for System First Failure logging. -->
-    <logger name=""*"" level=""FFDC"" writeTo=""WXSFFLogFile"" />
+    <logger name=""*"" minlevel=""Info"" writeTo=""WXSFFLogFile"">
+      <filters><whenNotEqual layout=""${event-properties:FF}"" compareTo=""FF"" action=""Ignore"" /></filters>
+    </logger>
 
     <!-- Specification for System Trace file(s) logging.  All loggers write Exit, Entry, Trace, Debug, FFDC, Info, Warn, Error and Fatal entries to the System Trace log.
          To disable all logging to the System Trace files(s), set the minlevel to ""Off"" -->
@@ -338,8 +342,8 @@ namespace IBM.Ws.Caching.Logging
         }
 
         /// <summary>
-        /// Level used for every first-failure record. The built-in configuration routes this level
-        /// on its own to SystemFirstFailure.log through the level="FFDC" rule.
+        /// Level used for every first-failure record. The built-in configuration routes these records
+        /// to SystemFirstFailure.log by their FF property.
         /// </summary>
         private static readonly NLog.LogLevel Force = ClientLogLevel.FFDC;
         /// <summary>
@@ -548,9 +552,8 @@ namespace IBM.Ws.Caching.Logging
 
                             // Drops the file name and keeps its directory. For example
                             // "C:\app\logs\w3wp_1234_1\SystemErr.log" gives
-                            // "C:\app\logs\w3wp_1234_1". The rendered name must contain a
-                            // backslash for this to work.
-                            string dirOnly = fullFileName.Substring(0, fullFileName.LastIndexOf("\\"));
+                            // "C:\app\logs\w3wp_1234_1". A '/' separates as well.
+                            string dirOnly = fullFileName.Substring(0, fullFileName.LastIndexOfAny(new char[] { '\\', '/' }));
                             
                             _logDirFromFileTarget = dirOnly;
                             

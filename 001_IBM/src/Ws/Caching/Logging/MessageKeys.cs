@@ -226,7 +226,7 @@ namespace IBM.Ws.Caching.Logging
             }
         }
 
-        public static string getMsg(string key, Object[] args)
+        public static string getMsg(string key, params Object[] args)
         {
             string msg = GetMsgFromKey(key);
 
