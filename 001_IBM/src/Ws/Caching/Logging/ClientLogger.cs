@@ -251,11 +251,11 @@ namespace IBM.Ws.Caching.Logging
                         this._IsErrorEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Error);
                         this._IsWarnEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Warn);
                         this._IsInfoEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Info);
-                        this._IsFFDCEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.FFDC);
+                        this._IsFFDCEnabled |= logRule.IsLoggingEnabledForLevel(ClientLogLevel.FFDC);
                         this._IsDebugEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Debug);
                         this._IsTraceEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Trace);
-                        this._IsEntryEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Entry);
-                        this._IsExitEnabled |= logRule.IsLoggingEnabledForLevel(LogLevel.Exit);
+                        this._IsEntryEnabled |= logRule.IsLoggingEnabledForLevel(ClientLogLevel.Entry);
+                        this._IsExitEnabled |= logRule.IsLoggingEnabledForLevel(ClientLogLevel.Exit);
                     }
                 }
             }
@@ -281,40 +281,28 @@ namespace IBM.Ws.Caching.Logging
                     // Each case maps one level ordinal to its flag.
                     switch (level.Ordinal)
                     {
-                        case 90: // Fatal=90
+                        case 5: // Fatal=5
                             isEnabled = this._IsFatalEnabled;
                             break;
 
-                        case 80: // Error=80
+                        case 4: // Error=4
                             isEnabled = this._IsErrorEnabled;
                             break;
 
-                        case 70: // Warn=70
+                        case 3: // Warn=3
                             isEnabled = this._IsWarnEnabled;
                             break;
 
-                        case 60: // Info=60
+                        case 2: // Info=2, also FFDC
                             isEnabled = this._IsInfoEnabled;
                             break;
 
-                        case 50: // FFDC=50
-                            isEnabled = this._IsFFDCEnabled;
-                            break;
-
-                        case 40: // Debug=40
+                        case 1: // Debug=1
                             isEnabled = this._IsDebugEnabled;
                             break;
 
-                        case 30: // Trace=30
+                        case 0: // Trace=0, also Entry and Exit
                             isEnabled = this._IsTraceEnabled;
-                            break;
-
-                        case 20: // Entry=20
-                            isEnabled = this._IsEntryEnabled;
-                            break;
-
-                        case 10: // Exit=10
-                            isEnabled = this._IsExitEnabled;
                             break;
 
                         default:
@@ -3052,7 +3040,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }    
-                ((Logger)this._ClientLoggerImpl).Entry(formatProvider, value);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Entry(formatProvider, value);
             }
         }
 
@@ -3076,7 +3064,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }
-                ((Logger)this._ClientLoggerImpl).Entry(formatProvider, message, args);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Entry(formatProvider, message, args);
             }
         }
 
@@ -3125,7 +3113,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }
-                ((Logger)this._ClientLoggerImpl).Exit(formatProvider, value);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Exit(formatProvider, value);
             }
         }
 
@@ -3149,7 +3137,7 @@ namespace IBM.Ws.Caching.Logging
                 {
                     this.GetClientLoggerImpl();
                 }
-                ((Logger)this._ClientLoggerImpl).Exit(formatProvider, message, args);
+                ((ClientLoggerBase)this._ClientLoggerImpl).Exit(formatProvider, message, args);
             }
         }
 
