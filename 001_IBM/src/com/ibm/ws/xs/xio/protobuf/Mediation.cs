@@ -89,7 +89,7 @@ namespace com.ibm.ws.xs.xio.protobuf {
           "GQoXR2V0TGlua2VkRG9tYWluc1JlcXVlc3QiKAoYR2V0TGlua2VkRG9tYWluc1Jl" +
           "c3BvbnNlEgwKBGRhdGEYASABKAwiIgogR2V0TGlua2VkRG9tYWluc1dpdGhHcmlk" +
           "c1JlcXVlc3QiMQohR2V0TGlua2VkRG9tYWluc1dpdGhHcmlkc1Jlc3BvbnNlEgwK" +
-          "BGRhdGEYASABKAwiIwoTR2V0QBralatoTGlua2VkRG9tYWlucxIMCgRkYXRhGAEgASgM" +
+          "BGRhdGEYASABKAwiIwoTR2V0QWxsTGlua2VkRG9tYWlucxIMCgRkYXRhGAEgASgM" +
           "IqICChBKQ2FjaGVNYXBNTVJEYXRhEhMKC2RvbWFpbl9uYW1lGAEgASgJEkYKEGNy" +
           "ZWF0ZU1hcFJlcXVlc3QYAiABKAsyLC5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1" +
           "Zi5DcmVhdGVNYXBSZXF1ZXN0EkgKDXJlc3BvbnNlX2NvZGUYAyABKA4yMS5jb20u" +

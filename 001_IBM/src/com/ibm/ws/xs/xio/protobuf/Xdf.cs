@@ -63,7 +63,7 @@ namespace com.ibm.ws.xs.xio.protobuf {
           "cm90bxIfChdhc3NlbWJseV9xdWFsaWZpZWRfbmFtZRgHIAEoCRIeChZlcXVp" +
           "dmFsZW50X2NsYXNzX25hbWVzGAggAygJEhwKFG51bV9hcnJheV9kaW1lbnNp" +
           "b25zGAkgASgFEiMKG2FycmF5X2VsZW1lbnRfZGVzY3JpcHRvcl9pZBgKIAEo" +
-          "BRIVCg1udBralatoYWJsZV90eXBlGAsgASgFEiYKHmFycmF5X2VsZW1lbnRfZG9t" +
+          "BRIVCg1udWxsYWJsZV90eXBlGAsgASgFEiYKHmFycmF5X2VsZW1lbnRfZG9t" +
           "YWluX2hhc2hfY29kZRgMIAEoBRJNChRzZXJpYWxpemF0aW9uX2Zvcm1hdBgN" +
           "IAEoDjIvLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLlNlcmlhbGl6YXRp" +
           "b25Gb3JtYXQSGgoSZGVmaW5lZF9pbnRlcmZhY2VzGA4gAygJEhMKC2Fubm90" +

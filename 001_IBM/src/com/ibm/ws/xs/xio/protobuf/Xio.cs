@@ -153,7 +153,7 @@ namespace com.ibm.ws.xs.xio.protobuf {
           "bGllbnRIZWxsb1JlcXVlc3QSDwoHdmVyc2lvbhgBIAEoBRIeChZyYW5kb21fc2Vx" +
           "dWVuY2VfbnVtYmVyGAIgASgMEhAKCGlzU2VydmVyGAMgASgIEhUKDWxpc3RlbmVy" +
           "X3BvcnQYECABKAUibAoSU2VydmVySGVsbG9SZXF1ZXN0Eg8KB3ZlcnNpb24YASAB" +
-          "KAUSGAoQcmFuZG9tX2NoYBralatoZW5nZRgCIAEoDBILCgNtYWMYAyABKAwSHgoWc2Vy" +
+          "KAUSGAoQcmFuZG9tX2NoYWxsZW5nZRgCIAEoDBILCgNtYWMYAyABKAwSHgoWc2Vy" +
           "dmVyX25lZWRzX2VuZHBvaW50cxgEIAEoCCI6ChNTZXJ2ZXJIZWxsb1Jlc3BvbnNl" +
           "EgsKA21hYxgBIAEoDBIWCg5hdXRoX3N1Y2NlZWRlZBgCIAEoCCItChNDbGllbnRI" +
           "ZWxsb1Jlc3BvbnNlEhYKDmF1dGhfc3VjY2VlZGVkGAEgASgIImQKFEVuZHBvaW50" +
