@@ -11,7 +11,7 @@ namespace Google.ProtocolBuffers.FieldAccess
     {
         private readonly string[] propertyNames;
         private readonly Type messageType;
-        private Type[] types;
+        private volatile Type[] types;
         private object[] defaults;
 
         internal FieldAccessorTable(MessageDescriptor descriptor, string[] propertyNames, Type messageType)
@@ -29,7 +29,7 @@ namespace Google.ProtocolBuffers.FieldAccess
         /// <summary>The field's default value (the element's for a repeated field).</summary>
         internal object DefaultOf(int i) { Init(); return defaults[i]; }
 
-        /// <summary>Resolved on first use, once every holder's static constructor has run.</summary>
+        /// <summary>Resolved on first use, once every holder's static constructor has run; types is written last.</summary>
         private void Init()
         {
             if (types != null) return;
