@@ -2,6 +2,7 @@ using IBM.Ws.Caching;
 using System.Collections.Generic;
 using IBM.Ws.Caching.Utils;
 using IBM.Ws.Caching.Client;
+using IBM.Ws.Caching.Xio;
 using System;
 using System.Text;
 

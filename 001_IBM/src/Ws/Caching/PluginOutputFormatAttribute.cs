@@ -1,4 +1,5 @@
 using System;
+using OutputFormat = IBM.Ws.Caching.Xio.OutputFormat;
 
 namespace IBM.Ws.Caching
 {

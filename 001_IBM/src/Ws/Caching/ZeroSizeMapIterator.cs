@@ -1,4 +1,5 @@
 using System;
+using IBM.Ws.Caching.Xio;
 
 namespace IBM.Ws.Caching
 {

@@ -6,21 +6,13 @@ using Google.ProtocolBuffers;
 using IBM.VeltaNor.Caching;
 
 using IBM.Ws.Caching;
-using IBM.Ws.Caching.Fault;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Transport;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Caching.Routing;
-using IBM.Ws.Caching.Datagrid;
 
 using com.ibm.veltanor.objectgrid;
-using com.ibm.veltanor.objectgrid.plugins;
-using com.ibm.veltanor.objectgrid.plugins.builtins;
-using com.ibm.veltanor.objectgrid.transaction;
-using com.ibm.veltanor.objectgrid.config;
 using com.ibm.veltanor.objectgrid.security;
 
-using XSByteBuffer = IBM.Ws.Caching.Xio.XioByteBuffer;
 
 namespace IBM.Ws.Caching.Xio
 {
@@ -28,7 +20,6 @@ namespace IBM.Ws.Caching.Xio
     using SysConfig = System.Configuration;
     using SysDraw = System.Drawing;
     using SysColl = System.Collections;
-    using SysWinForm = System.Windows.Forms;
     using SysData = System.Data;
     using SysLink = System.Web.UI.WebControls;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using NLog;
-using IBM.Veltanor.Caching;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Utils;
 

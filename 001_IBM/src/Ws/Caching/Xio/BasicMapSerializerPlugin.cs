@@ -1,4 +1,3 @@
-using IBM.Ws.Caching.Utils.Security;
 namespace IBM.Ws.Caching.Xio
 {
     using System;
@@ -9,14 +8,10 @@ namespace IBM.Ws.Caching.Xio
 
     using IBM.Ws.Caching.Utils;
     using IBM.VeltaNor.Caching;
-    using IBM.Ws.DuckInterfaces;
 
-    using IBM.VeltaNor.Caching.Internal;
-    using IBM.Ws.Serialization.Internal;
     using NLog;
     using IBM.Ws.Caching.Serializer;
     using IBM.Ws.Caching.Logging;
-    using IBM.Ws.Caching.Diagnostics;
     using IBM.Ws.Caching.Xio.Plugins.Io;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ServiceModel;
 using IBM.Ws.Caching.Logging;
-using com.ibm.ws.objectgrid.config;
 
 namespace IBM.Ws.Caching.Xio
 {

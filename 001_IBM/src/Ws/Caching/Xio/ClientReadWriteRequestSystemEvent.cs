@@ -3,7 +3,6 @@ namespace IBM.Ws.Caching.Xio
     using System;
     using System.Collections.Generic;
     using IBM.Ws.Caching.Logging;
-    using IBM.Ws.Caching.Config;
     using IBM.Ws.Caching.Security;
 
     using IBM.Ws.Caching.Utils;

@@ -7,8 +7,6 @@ using System.Threading;
 using IBM.Ws.Caching.Logging;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
-using IBM.VeltaNor.Caching.Placement;
-using IBM.Ws.Caching.Communication;
 using IBM.Ws.Caching.Xio;
 
 

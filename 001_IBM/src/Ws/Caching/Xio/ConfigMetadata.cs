@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Google.ProtocolBuffers;
-using com.ibm.ws.xs.xio.protobuf;
 
 using IBM.Ws.Caching.Serializer;
 

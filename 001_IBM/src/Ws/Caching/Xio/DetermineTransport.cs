@@ -22,7 +22,6 @@ namespace IBM.Ws.Caching.Xio
     using SysConfig = System.Configuration;
     using SysDraw = System.Drawing;
     using SysColl = System.Collections;
-    using SysWinForm = System.Windows.Forms;
     using SysData = System.Data;
     using SysLink = System.Web.UI.WebControls;
 

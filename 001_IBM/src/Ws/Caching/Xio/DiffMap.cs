@@ -5,9 +5,7 @@ using System.Threading;
 using System.Collections.Generic;
 using IBM.Ws.Caching.Logging;
 using IBM.VeltaNor.Caching;
-using IBM.VeltaNor.Caching.Admin;
 using IBM.VeltaNor.Caching.Map;
-using IBM.VeltaNor.Caching.Index;
 using System.Text;
 
 namespace IBM.Ws.Caching.Xio

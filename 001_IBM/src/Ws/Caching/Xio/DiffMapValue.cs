@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using com.ibm.veltanor.objectgrid.plugins;
 using IBM.VeltaNor.Caching;
 
 

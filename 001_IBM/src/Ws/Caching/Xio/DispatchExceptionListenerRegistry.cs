@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using com.ibm.ws.xs.xio.protobuf;
 using IBM.Ws.Caching.Utils;
 using IBM.Ws.Caching.Logging;
-using IBM.ObjectGrid.Internals;
 
 namespace IBM.Ws.Caching.Xio
 {

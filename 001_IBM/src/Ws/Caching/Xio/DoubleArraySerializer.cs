@@ -2,13 +2,12 @@ using System;
 using System.Text;
 
 using IBM.Ws.Caching;
-using IBM.Ws.Caching.Xio.XDF;
 using IBM.Ws.Caching.Xio;
 using IBM.Ws.Caching.Utils;
 
 
 namespace IBM.Ws.Caching.Xio {
-    internal class DoubleArraySerializer : IBM.Ws.Caching.Xio.XDF.XDFFieldSerializer
+    internal class DoubleArraySerializer : XDFFieldSerializer
     {
         public override void serializeObject(int fieldId, Object input, OutputContext context) {
             if (fieldId > 0) {

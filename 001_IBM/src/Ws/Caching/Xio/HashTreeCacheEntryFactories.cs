@@ -1,6 +1,5 @@
 using System;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Config;
 using IBM.Ws.Caching.Serializer;
 
 namespace IBM.Ws.Caching.Xio

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Google.ProtocolBuffers;
-using com.ibm.ws.xs.xio.protobuf;
 
-using IBM.Ws.Caching.Configuration;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -1,7 +1,4 @@
-using Google.ProtocolBuffers;
-using com.ibm.ws.xs.xio.protobuf;
 
-using IBM.Ws.Caching.Configuration;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -2,6 +2,7 @@ using Google.ProtocolBuffers;
 using com.ibm.ws.xs.xio.protobuf;
 
 using IBM.Ws.Caching.Serializer;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -2,13 +2,7 @@ using System;
 using System.Security;
 using Microsoft.Win32;
 using com.ibm.veltanor.objectgrid;
-using com.ibm.veltanor.objectgrid.config;
-using com.ibm.veltanor.objectgrid.plugins;
-using com.ibm.veltanor.objectgrid.plugins.builtins;
-using com.ibm.veltanor.objectgrid.em;
 using com.ibm.veltanor.objectgrid.security;
-using com.ibm.veltanor.objectgrid.security.config;
-using com.ibm.veltanor.objectgrid.deployment;
 using IBM.Ws.Caching.Logging;
 
 namespace IBM.Ws.Caching.Xio

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using Google.ProtocolBuffers;
 
 using IBM.Ws.Caching;
-using IBM.Ws.Caching.Datagrid;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Xio.XDF;
 
 using com.ibm.veltanor.objectgrid;
 

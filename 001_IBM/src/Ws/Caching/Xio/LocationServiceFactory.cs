@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.DDC;
 using IBM.Ws.Caching.Xio;
 using System.Linq;
 using IBM.Ws.Caching.Properties;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Transport.Xio;
 using IBM.VeltaNor.Caching;
 using IBM.Ws.Caching.Security;
 
 namespace IBM.Ws.Caching.Xio
 {
-  using ILocationService = IBM.Ws.Caching.Xio.ILocationService;
   /// <summary>
   /// This factory class is used to create and to manage location services
   /// instances. 

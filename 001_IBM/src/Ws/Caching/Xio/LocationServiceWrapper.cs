@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using IBM.VeltaNor.Caching.Objectgrid;
 using IBM.VeltaNor.Caching;
 using System.Threading;
 using IBM.Ws.Caching.Logging;

@@ -1,6 +1,5 @@
 using System;
 
-using IBM.Ws.Caching.Exceptions;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
 using IBM.Ws.Caching.Xio;

@@ -1,8 +1,3 @@
-using IBM.Ws.DuckInterfaces;
-using IBM.Ws.Caching.Communication;
-using IBM.Ws.Caching.Communication.Routing;
-using IBM.Ws.Caching.Admin;
-using IBM.Ws.Caching.Utils.Lang;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -1,5 +1,8 @@
 namespace IBM.Ws.Caching.Xio
 {
+    /// <summary>
+    /// Iterator over map changes; remove acts on the element that next returned most recently.
+    /// </summary>
     internal interface IMapIterator
     {
 

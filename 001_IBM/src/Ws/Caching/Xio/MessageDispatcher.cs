@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using IBM.VeltaNor.Caching.Cluster;
 using IBM.VeltaNor.Caching;
-using IBM.Veltanor.Caching.Cluster.Exceptions;
-using IBM.VeltaNor.Caching.SWAM.Internal;
 using IBM.Ws.Caching.Transport;
 
 using com.ibm.ws.xs.xio.protobuf;

@@ -1,6 +1,5 @@
 using System;
 
-using IBM.VeltaNor.Caching.Communication;
 
 
 namespace IBM.Ws.Caching.Xio

@@ -1,6 +1,5 @@
 using System;
 
-using IBM.VeltaNor.Caching.Communication;
 using System.Security.Permissions;
 
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using IBM.VeltaNor.Caching.Map.Splitting;
 using IBM.Ws.Caching.Serializer;
 using IBM.Ws.Caching.Logging;
 

@@ -1,5 +1,4 @@
 using IBM.VeltaNor.Caching;
-using IBM.VeltaNor.Caching.Utils;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Transport;
@@ -632,7 +631,7 @@ namespace IBM.Ws.Caching.Xio
             }
             int copyMode = ebmc.getCopyMode();
             // The integer copy mode is converted to a CopyMode and applied on every call.
-            bm.setCopyMode(CopyMode.CreateCopyModeFromBackingMapCopyMode(copyMode), null);
+            bm.setCopyMode(CopyModeUtil.CreateCopyModeFromBackingMapCopyMode(copyMode), null);
 
             int lckStrategy = ebmc.ivLockStrategy;
             LockStrategy updateLockStatus = null;

@@ -3,19 +3,11 @@ using System.Text;
 using System.Collections.Generic;
 
 using IBM.VeltaNor.Caching;
-using IBM.VeltaNor.Caching.Router;
-using IBM.VeltaNor.Caching.Message;
-using IBM.VeltaNor.Caching.Session;
-using IBM.VeltaNor.Caching.Transaction;
 using IBM.VeltaNor.Caching.Map;
 using IBM.VeltaNor.Caching.Security;
 
-using IBM.Ws.Caching.Communication;
-using IBM.Ws.Caching.Communication.Routing;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Caching.Exceptions;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Admin;
 using IBM.Ws.Caching.Properties;
 using IBM.Ws.Caching.Security;
 

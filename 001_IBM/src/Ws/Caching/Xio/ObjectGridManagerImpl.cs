@@ -1,14 +1,13 @@
 using System;
 using System.Collections;
 
-using IBM.VeltaNor.ObjectGrid.Security;
-using IBM.VeltaNor.ObjectGrid.Security.Config;
 
 namespace IBM.Ws.Caching.Xio
 {
     using IBM.Ws.Caching.Logging;
     using NLog;
     using System.Collections.Generic;
+    using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
     
     /// <summary>
     /// Base for client-side grid managers; subclasses supply createClusteredObjectGrid, while this

@@ -6,7 +6,6 @@ using ByteString = Google.ProtocolBuffers.ByteString;
 
 using IBM.VeltaNor.Caching;
 using IBM.Ws.Caching.Logging;
-using com.ibm.ws.objectgrid.protobuf;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 
-using Google.ProtocolBuffers;
-using com.ibm.ws.xs.xio.protobuf;
 
 using IBM.VeltaNor.Caching.Map;
 

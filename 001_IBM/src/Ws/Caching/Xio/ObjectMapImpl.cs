@@ -2,15 +2,11 @@
 using System;
 using System.Text;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Diagnostics;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
-using IBM.VeltaNor.Caching.Plugins;
-using IBM.VeltaNor.Caching.Plugins.Data;
-using IBM.VeltaNor.Caching.Plugins.Operation;
 #endregion
 
 namespace IBM.Ws.Caching.Xio

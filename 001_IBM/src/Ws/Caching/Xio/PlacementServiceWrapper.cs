@@ -1,5 +1,6 @@
 using System;
 using IBM.Ws.Caching.Logging;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
 namespace IBM.Ws.Caching.Xio
 {

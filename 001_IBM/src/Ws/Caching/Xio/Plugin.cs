@@ -1,7 +1,5 @@
 using System;
 
-using Google.ProtocolBuffers;
-using com.ibm.ws.xs.xio.protobuf;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using IBM.Ws.Caching.Xio;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
 namespace IBM.Ws.Caching.Xio {
    /// <summary>

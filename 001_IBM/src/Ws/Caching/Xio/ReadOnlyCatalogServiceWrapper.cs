@@ -3,6 +3,7 @@ namespace IBM.Ws.Caching.Xio
     using System;
     using IBM.VeltaNor.Caching;
     using IBM.Ws.Caching.Logging;
+    using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
     /// <summary>ReadOnlyCatalogServiceWrapper</summary>
     internal abstract class ReadOnlyCatalogServiceWrapper : IReadOnlyCatalogService

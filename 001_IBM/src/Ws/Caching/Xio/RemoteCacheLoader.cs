@@ -15,12 +15,10 @@ namespace IBM.Ws.Caching.Xio
     using System.Collections;
     using System.Collections.Generic;
     using IBM.Ws.Caching.Logging;
-    using IBM.Ws.Caching.Config;
     using IBM.Ws.Caching.Utils;
     using IBM.Ws.Caching.Security;
     using IBM.VeltaNor.Caching.Map;
     using IBM.VeltaNor.Caching;
-    using IBM.VeltaNor.Caching.Plugins;
     using Modify = IBM.Ws.Caching.Logging.Modify;
 
     /// <summary>

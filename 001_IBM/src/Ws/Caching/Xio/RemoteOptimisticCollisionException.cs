@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
-using IBM.Ws.Caching.Exceptions;
 
 
 namespace IBM.Ws.Caching.Xio

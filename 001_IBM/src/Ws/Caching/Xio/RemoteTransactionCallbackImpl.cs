@@ -3,21 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 
 using IBM.VeltaNor.Caching;
-using IBM.VeltaNor.Caching.Session;
 using IBM.VeltaNor.Caching.Map;
-using IBM.VeltaNor.Caching.CacheObject;
 using IBM.VeltaNor.Caching.Security;
-using IBM.VeltaNor.Caching.Security.Credentials;
-using IBM.VeltaNor.Caching.Util;
 
 using IBM.Ws.Caching.Xio;
-using IBM.Ws.Caching.Config;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Map;
-using IBM.Ws.Caching.ObjectGridException;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Caching.Util;
 
 namespace IBM.Ws.Caching.Xio
 {
@@ -767,7 +759,7 @@ namespace IBM.Ws.Caching.Xio
         /// <exception cref="IBM.VeltaNor.Caching.TransactionCallbackException"> any connection error </exception>
         public Response sendMessage(ClientTransactionContext tranContext,
                                         string mapName, string mapSetName,
-                                        IBM.VeltaNor.Caching.Request requestMessage, int partitionKey)
+                                        Request requestMessage, int partitionKey)
         {
             TxID txid = tranContext.ivTxID;
 
@@ -1287,10 +1279,10 @@ namespace IBM.Ws.Caching.Xio
         /// </param>
         /// <param name="readOnlyForcedToPrimary"> whether a read only request is forced to the primary
         /// </param>
-        public IBM.VeltaNor.Caching.Response mapGet(ClientTransactionContext tranContext,
+        public Response mapGet(ClientTransactionContext tranContext,
                                                        string mapName,
                                                        string mapSetName,
-                                                       IBM.VeltaNor.Caching.Request outGoingMessage,
+                                                       Request outGoingMessage,
                                                        int partition,
                                                        bool readOnlyForcedToPrimary)
         {

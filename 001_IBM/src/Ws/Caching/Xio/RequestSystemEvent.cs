@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using IBM.Ws.Caching.Security;
+using IBM.Ws.Caching.Utils;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -1,5 +1,3 @@
-using Google.ProtocolBuffers;
-using com.ibm.ws.xs.xio.protobuf;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Remoting.Messaging;
 using System.Security.Principal;
-using com.ibm.ws.xs.xio.protobuf;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Utils;
 

@@ -2,7 +2,6 @@ using System;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Security;
 using IBM.Ws.Caching.Security;
-using IBM.Ws.Caching.Security.Util;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Utils;
 

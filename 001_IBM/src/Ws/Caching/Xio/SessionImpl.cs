@@ -6,13 +6,11 @@ using System.Collections.Generic;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
 using IBM.VeltaNor.Caching.Security;
-using IBM.Ws.Caching.Agent;
 using IBM.Ws.Caching.Properties;
 using IBM.Ws.Caching.Utils;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Xio;
-using IBM.Ws.Caching.Map;
 using com.ibm.ws.xs.xio.protobuf;
 
 namespace IBM.Ws.Caching.Xio

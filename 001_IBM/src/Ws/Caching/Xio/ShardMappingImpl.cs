@@ -1,6 +1,4 @@
 using System.Text;
-using IBM.Ws.Caching.Key;
-using IBM.Ws.Caching.Util;
 
 namespace IBM.Ws.Caching.Xio
 {

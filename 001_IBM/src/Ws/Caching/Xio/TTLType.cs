@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using IBM.VeltaNor.Serialization;
 using IBM.Ws.Caching.Xio.Plugins.Io;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Xio;

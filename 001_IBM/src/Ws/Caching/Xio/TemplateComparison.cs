@@ -6,8 +6,6 @@ using System.Security.AccessControl;
 using System.Text;
 using System.Text.RegularExpressions;
 using com.ibm.veltanor.objectgrid;
-using com.ibm.veltanor.objectgrid.plugins;
-using com.ibm.veltanor.objectgrid.plugins.index;
 using IBM.Ws.Caching.Logging;
 
 namespace IBM.Ws.Caching.Xio

@@ -5,7 +5,6 @@ using System.Text;
 
 namespace IBM.Ws.Caching.Xio
 {
-	using InvalidXIORefException = com.ibm.ws.xs.xio.protobuf.InvalidXIORefException;
 	using ClientLogger = IBM.Ws.Caching.Logging.ClientLogger;
 	using Message = Google.ProtocolBuffers.IMessage;
 	using XsByteBuffer = IBM.Ws.Caching.Utils.XsByteBuffer;

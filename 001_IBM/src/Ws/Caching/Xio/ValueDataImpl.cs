@@ -2,25 +2,12 @@ using System;
 using System.Text;
 using IBM.VeltaNor.Caching;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Ffdc;
-using IBM.VeltaNor.Caching.EntryManagement;
-using IBM.Ws.Caching.Managers;
-using IBM.Ws.Caching.Communication;
-using IBM.VeltaNor.Runtime;
-using IBM.Ws.Caching.Commands;
 using IBM.Ws.Caching.Xio;
-using IBM.Ws.Caching.dataobject;
 using IBM.Ws.Caching.Serializer;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Caching.Commands.logger;
-using IBM.Ws.Caching.RuntimeMBean;
-using IBM.Ws.Caching.util;
 using IBM.Ws.Caching.Client;
-using IBM.VeltaNor.Serialization;
 using IBM.Ws.Caching.Xio.Plugins.Io;
 using System.Runtime.CompilerServices;
-using IBM.VeltaNor.Service.Logging;
-using IBM.Ws.Caching.Commands.ssl.config;
 
 namespace IBM.Ws.Caching.Xio
 {

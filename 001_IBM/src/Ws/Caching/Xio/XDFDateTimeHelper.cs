@@ -4,7 +4,6 @@ using System;
 #if ObjectGrid8_5
 using IBM.Ws.Caching.Xio;
 #else
-using com.ibm.veltanor.xs.xio;
 #endif
 
 namespace IBM.Ws.Caching.Xio 

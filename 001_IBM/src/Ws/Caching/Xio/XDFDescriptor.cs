@@ -7,7 +7,6 @@ using System.Reflection;
 using IBM.VeltaNor.Caching.Map;
 using System.Collections;
 using System.IO;
-using IBM.VeltaNor.Caching.Query;
 
 using IBM.Ws.Caching.Logging;
 using IO = IBM.Ws.Caching.Xio.Plugins.Io;

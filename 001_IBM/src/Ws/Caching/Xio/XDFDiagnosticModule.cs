@@ -2,8 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using com.ibm.ws.xs.xio.protobuf;
 using IBM.VeltaNor.Caching;
-using IBM.VeltaNor.Serialization;
-using IBM.Ws.Caching.Ffdc;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Serializer;
 using IBM.Ws.Caching.Utils;

@@ -2,7 +2,6 @@ using com.ibm.ws.xs.xio.protobuf;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.ibm.ws.xs.utils;
 namespace IBM.Ws.Caching.Xio
 {
     /// <summary>

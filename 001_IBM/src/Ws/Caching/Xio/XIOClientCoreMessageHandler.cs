@@ -1,25 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using IBM.Ws.Caching.Comm;
 using com.ibm.ws.xs.xio.protobuf;
-using IBM.Ws.Caching.OM;
 using Google.ProtocolBuffers;
-using Actor.Actors;
-using Microsoft.Ccr.Core;
 using System.Threading;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.ObjectGrid.Security;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Comm.Exception;
-using IBM.Ws.ObjectGrid;
-using IBM.Ws.Caching.Locks;
-using IBM.Ws.Caching.Routing;
 using IBM.Ws.Caching.Properties;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
-using IBM.Ws.Caching.Exceptions;
 
 namespace IBM.Ws.Caching.Xio
 {

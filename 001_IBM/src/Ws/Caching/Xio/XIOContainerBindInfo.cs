@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using IBM.VeltaNor.Caching;
-using com.ibm.ws.objectgrid.proto;
 using com.ibm.ws.xs.xio.protobuf;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Logging;

@@ -3,6 +3,7 @@ using System.ServiceModel;
 using IBM.Ws.Caching.Logging;
 using com.ibm.ws.xs.xio.protobuf;
 using Google.ProtocolBuffers;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.CompilerServices;
 using com.ibm.ws.xs.xio.protobuf;
-using com.ibm.ws.xs.messages;
-using com.ibm.ws.xs.partitionmanager;
 using IBM.Ws.Caching.Utils;
 
 namespace IBM.Ws.Caching.Xio

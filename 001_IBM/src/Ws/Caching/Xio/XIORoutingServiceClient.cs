@@ -3,18 +3,13 @@ using System;
 using Google.ProtocolBuffers;
 
 using IBM.Ws.Caching;
-using IBM.Ws.Caching.Fault;
-using IBM.Ws.Caching.XIO.Base;
-using IBM.Ws.Caching.Routing;
 using IBM.Ws.Caching.Utils;
 using IBM.Ws.Caching.Logging;
 
 using com.ibm.veltanor.objectgrid;
-using com.ibm.veltanor.objectgrid.plugins;
-using com.ibm.veltanor.objectgrid.transaction;
-using com.ibm.veltanor.objectgrid.config;
 
 using Monitor = System.Threading.Monitor;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 
 namespace IBM.Ws.Caching.Xio {
 internal class XIORoutingServiceClient : IReadOnlyCatalogService

@@ -5,7 +5,6 @@ using IBM.Ws.Caching;
 using IBM.Ws.Caching.Utils;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Comm;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -8,6 +8,7 @@ using com.ibm.ws.xs.xio.protobuf;
 using IBM.VeltaNor.Caching;
 
 using Modify = IBM.Ws.Caching.Logging.Modify;
+using ClientInfo = IBM.Ws.Caching.Client.ClientInfo;
 namespace IBM.Ws.Caching.Xio
 {
     /// <summary> 

@@ -1,6 +1,4 @@
 using System;
-using ICSharpCode.SharpZipLib.Checksums;
-using ICSharpCode.SharpZipLib.Zip.Compression;
 using Google.ProtocolBuffers.DescriptorProtos;
 using Google.ProtocolBuffers;
 using com.ibm.ws.xs.xio.protobuf;

@@ -1,4 +1,3 @@
-using Google.ProtocolBuffers;
 using IBM.Ws.Caching.Serializer;
 using IBM.Ws.Caching.Utils;
 using System;

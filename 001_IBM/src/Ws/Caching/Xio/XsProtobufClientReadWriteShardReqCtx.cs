@@ -5,7 +5,6 @@ using IBM.Ws.Caching;
 using IBM.Ws.Caching.Logging; 
 using IBM.Ws.Caching.Utils; 
 using com.ibm.ws.xs.xio.protobuf; 
-using IBM.Ws.Caching.Session;
 using Google.ProtocolBuffers;
 
 namespace IBM.Ws.Caching.Xio

@@ -1,6 +1,5 @@
 using Google.ProtocolBuffers;
 using IBM.Ws.Caching.Client;
-using ObjectGridImpl = IBM.Ws.Caching.Client.ObjectGridImpl ;
 namespace IBM.Ws.Caching.Xio
 {
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using com.ibm.veltanor.objectgrid.plugins;
 
 namespace IBM.Ws.Caching.Xio
 {
