@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 
-using Google.ProtocolBuffers;
 
 using IBM.VeltaNor.Caching;
 

@@ -2,7 +2,7 @@ namespace IBM.Ws.Caching.Xio
 {
     using System;
     using System.Collections.Generic;
-    using Google.ProtocolBuffers.Collections;
+    using System.Collections.ObjectModel;
     using Initializable = IBM.Ws.Caching.Serializer.Initializable;
 
     /// <summary>
