@@ -342,6 +342,7 @@ namespace IBM.Ws.Caching.Transport
                             {
                                 client = new TcpClient(Factory, Target, tpoe, this.Factory.sslcb);
                                 tpes[i] = client;
+                                break;
                             }
                             else if (tpes[i].Released)
                             {

@@ -593,7 +593,7 @@ namespace IBM.Ws.Caching.Xio
             } else if (forUpdate && ivDefaultIsolationLevel == (int)TranIsol.REPEATABLE_READ) 
             {                
                 levelToUse = (int) TranIsol.REPEATABLE_READ;
-                lockModeToUse = (int)LockMode.PESSIMISTIC_UPDATE;
+                lockModeToUse = LockManager.LOCK_MODE_ULOCK;
             } 
             else if (ivOverrideTranIsolationLevel != -1)
             {
@@ -602,7 +602,7 @@ namespace IBM.Ws.Caching.Xio
             } else {
                 levelToUse = ivDefaultIsolationLevel;
                 if ( levelToUse == (int) TranIsol.REPEATABLE_READ ) {
-                    lockModeToUse = (int)LockMode.PESSIMISTIC_READ;
+                    lockModeToUse = LockManager.LOCK_MODE_SLOCK;
                 } else {
                     lockModeToUse = 0;
                 }
@@ -795,7 +795,7 @@ namespace IBM.Ws.Caching.Xio
             else if (forUpdate && ivDefaultIsolationLevel == (int) TranIsol.REPEATABLE_READ) 
             {                
                 levelToUse = (int) TranIsol.REPEATABLE_READ;
-                lockModeToUse = (int)LockMode.PESSIMISTIC_UPDATE;
+                lockModeToUse = LockManager.LOCK_MODE_ULOCK;
             }
             else if (ivOverrideTranIsolationLevel != -1) 
             {
@@ -808,7 +808,7 @@ namespace IBM.Ws.Caching.Xio
                 levelToUse = ivDefaultIsolationLevel;
                 if (levelToUse == (int) TranIsol.REPEATABLE_READ) 
                 {
-                    lockModeToUse = (int)LockMode.PESSIMISTIC_READ;
+                    lockModeToUse = LockManager.LOCK_MODE_SLOCK;
                     // NOTE: a valid case where autoCommit == true is
                     // when a query request is presened.
                     // (i.e scoped session has no transaction)

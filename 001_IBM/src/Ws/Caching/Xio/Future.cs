@@ -8,7 +8,7 @@ namespace IBM.Ws.Caching.Xio
 	/// <summary>
 	/// Obtains values for asynchronous computations.
 	/// </summary>
-    internal interface Future
+    internal interface Future : LocalActor
     {
 		/// <summary>
 		/// Waits up to a timeout for a value.

@@ -133,7 +133,7 @@ namespace IBM.Ws.Caching.Xio
             }
 
             // The key factory receives both the serialized bytes and the original key object.
-            return ctx.getKeyFactory().createKey(keyData, key);
+            return ((DataObjectKeyFactoryExtensions)ctx.getKeyFactory()).createKey(keyData, key);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace IBM.Ws.Caching.Xio
     /// </summary>
     /// <seealso cref="BytesKey"/>
     /// <seealso cref="DataObjectKey"/>
-    internal sealed class KeyDataBytesImpl : DataObjectEntryBase, BytesKey
+    internal sealed class KeyDataBytesImpl : DataObjectEntryBase, BytesKey, SerializedKeyExtensions
     {
         /// <summary>
         /// <code>serialVersionUID</code> is the serialization identifier for this class.

@@ -526,7 +526,7 @@ namespace IBM.Ws.Caching.Xio
 
       // if we succeeded, but didn't indicate our transport type, use the currently configured value. if we don't have a transport set, that means
       // we expect TCPIP
-      if (probeInfo.TransportType == XsTransportType.XIO_SSL_REQUIRED)
+      if (probeInfo.TransportType == ConstantsInternal.TCPSSLREQUIRED)
       {
         if (Log.IsDebugEnabled)
         {
@@ -556,7 +556,7 @@ namespace IBM.Ws.Caching.Xio
                                                     Messages.getMsg("CLIENT_SSL_NOT_CONFIGURE", probeInfo.Host,
                                                                     probeInfo.Port, sm), sm));
         }
-        if (csc.getTransportType() == XsTransportType.XIO)
+        if (csc.getTransportType() == SecurityConstants.TCP_IP)
         {
           // remote server requires SSL, but our security context is configured for TCP/IP
           //
@@ -567,7 +567,7 @@ namespace IBM.Ws.Caching.Xio
         }
       }
       else if
-      (XsTransportType.XIO == probeInfo.TransportType)
+      (SecurityConstants.TCP_IP == probeInfo.TransportType)
       {
         if (Log.IsDebugEnabled)
         {
@@ -578,7 +578,7 @@ namespace IBM.Ws.Caching.Xio
         // A client without security passes.
         if (csc != null && csc.isSecurityEnabled() && csc.getSSLConfiguration() != null)
         {
-          if (csc.getTransportType() == XsTransportType.XIO_SSL_REQUIRED)
+          if (csc.getTransportType() == ConstantsInternal.TCPSSLREQUIRED)
           {
             // remote server doesn't want this SSL, but our security context is configured for SSL
             //

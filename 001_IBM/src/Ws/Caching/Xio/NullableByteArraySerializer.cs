@@ -12,7 +12,7 @@ namespace IBM.Ws.Caching.Xio
         /// serializer.
         /// </summary>
         public NullableByteArraySerializer(SerializerFactory factory)
-            : base(factory, SerializerFactory.createXDFDescriptorKey((int)FieldType.NULLABLE_BYTEARRAY, 0)) { }
+            : base(factory, SerializerFactory.createXDFDescriptorKey((int)XDFTypeConstant.TypeNullableUInt8Array, 0)) { }
 
         /// <summary>
         /// Writes the element count and then, for each element, either NULL_VALUE alone or the
@@ -27,7 +27,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 if (nullableByteArray[i] != null)
                 {
-                    context.OutputStream.writeVarInt((int)FieldType.NULLABLE_BYTEVALUE);
+                    context.OutputStream.writeVarInt((int)XDFTypeConstant.TypeUInt8);
                     context.OutputStream.writeByte((byte)nullableByteArray[i]);
                 }
                 else

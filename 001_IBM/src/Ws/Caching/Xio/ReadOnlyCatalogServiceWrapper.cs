@@ -71,8 +71,8 @@ namespace IBM.Ws.Caching.Xio
 
             if (catalogServerVersion != null)
             {
-                IBM.VeltaNor.Caching.ConstantsAPI.XsVersion xxx = new IBM.VeltaNor.Caching.ConstantsAPI.XsVersion(7, 0, 0);
-                IBM.VeltaNor.Caching.ConstantsAPI.XsVersion minVersion = new IBM.VeltaNor.Caching.ConstantsAPI.XsVersion(catalogServerVersion);
+                ConstantsAPI.XsVersion xxx = new ConstantsAPI.XsVersion(7, 0, 0);
+                ConstantsAPI.XsVersion minVersion = new ConstantsAPI.XsVersion(catalogServerVersion);
                 
                 // Servers at 7.0.0 or later get the name prefixed with a route-request token;
                 // older servers, or an unknown version, get the bare name.

@@ -589,7 +589,7 @@ namespace IBM.Ws.Caching.Xio
                     if (baseMap == null)
                     {
                         // force BackingMaps to be auto-plugged when a transaction is started
-                        baseMap = daddy.getMap(cacheName, this, true, true);
+                        baseMap = (BaseMap)daddy.getMap(cacheName, this, true, true);
                     }
 
                     // The grid can still return null for an unknown name. failIfMissing chooses

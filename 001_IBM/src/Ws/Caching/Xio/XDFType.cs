@@ -210,8 +210,8 @@ namespace IBM.Ws.Caching.Xio
         /// typeMapArray.
         /// </summary>
         public static BuiltinComplexType[] complexTypeMapArray = {
-            new BuiltinComplexType() { classKey = SerializerFactory.createXDFDescriptorKey((int)XDFTypeConstant.TypeXDFClassDefKey), typeName = typeof(XDFClassDefinitionKey).FullName, classType = Type.GetType(typeof(XDFClassDefinitionKey).FullName)},
-            new BuiltinComplexType() { classKey = SerializerFactory.createXDFDescriptorKey((int)XDFTypeConstant.TypeXDFDescriptorKey), typeName = typeof(XDFDescriptorKey).FullName, classType = Type.GetType(typeof(XDFDescriptorKey).FullName)},
+            new BuiltinComplexType() { classKey = SerializerFactory.createXDFDescriptorKey((int)XDFTypeConstant.TypeXDFClassDefKey, null), typeName = typeof(XDFClassDefinitionKey).FullName, classType = Type.GetType(typeof(XDFClassDefinitionKey).FullName)},
+            new BuiltinComplexType() { classKey = SerializerFactory.createXDFDescriptorKey((int)XDFTypeConstant.TypeXDFDescriptorKey, null), typeName = typeof(XDFDescriptorKey).FullName, classType = Type.GetType(typeof(XDFDescriptorKey).FullName)},
           };
     }
 }
