@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 
-using Google.ProtocolBuffers;
 
 using IBM.VeltaNor.Caching;
 
@@ -22,7 +21,6 @@ namespace IBM.Ws.Caching.Xio
     using SysConfig = System.Configuration;
     using SysDraw = System.Drawing;
     using SysColl = System.Collections;
-    using SysWinForm = System.Windows.Forms;
     using SysData = System.Data;
     using SysLink = System.Web.UI.WebControls;
 

@@ -5,9 +5,7 @@ using System.Threading;
 using System.Collections.Generic;
 using IBM.Ws.Caching.Logging;
 using IBM.VeltaNor.Caching;
-using IBM.VeltaNor.Caching.Admin;
 using IBM.VeltaNor.Caching.Map;
-using IBM.VeltaNor.Caching.Index;
 using System.Text;
 
 namespace IBM.Ws.Caching.Xio
@@ -595,7 +593,7 @@ namespace IBM.Ws.Caching.Xio
             } else if (forUpdate && ivDefaultIsolationLevel == (int)TranIsol.REPEATABLE_READ) 
             {                
                 levelToUse = (int) TranIsol.REPEATABLE_READ;
-                lockModeToUse = (int)LockMode.PESSIMISTIC_UPDATE;
+                lockModeToUse = LockManager.LOCK_MODE_ULOCK;
             } 
             else if (ivOverrideTranIsolationLevel != -1)
             {
@@ -604,7 +602,7 @@ namespace IBM.Ws.Caching.Xio
             } else {
                 levelToUse = ivDefaultIsolationLevel;
                 if ( levelToUse == (int) TranIsol.REPEATABLE_READ ) {
-                    lockModeToUse = (int)LockMode.PESSIMISTIC_READ;
+                    lockModeToUse = LockManager.LOCK_MODE_SLOCK;
                 } else {
                     lockModeToUse = 0;
                 }
@@ -797,7 +795,7 @@ namespace IBM.Ws.Caching.Xio
             else if (forUpdate && ivDefaultIsolationLevel == (int) TranIsol.REPEATABLE_READ) 
             {                
                 levelToUse = (int) TranIsol.REPEATABLE_READ;
-                lockModeToUse = (int)LockMode.PESSIMISTIC_UPDATE;
+                lockModeToUse = LockManager.LOCK_MODE_ULOCK;
             }
             else if (ivOverrideTranIsolationLevel != -1) 
             {
@@ -810,7 +808,7 @@ namespace IBM.Ws.Caching.Xio
                 levelToUse = ivDefaultIsolationLevel;
                 if (levelToUse == (int) TranIsol.REPEATABLE_READ) 
                 {
-                    lockModeToUse = (int)LockMode.PESSIMISTIC_READ;
+                    lockModeToUse = LockManager.LOCK_MODE_SLOCK;
                     // NOTE: a valid case where autoCommit == true is
                     // when a query request is presened.
                     // (i.e scoped session has no transaction)

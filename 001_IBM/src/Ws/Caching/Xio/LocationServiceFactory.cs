@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.DDC;
 using IBM.Ws.Caching.Xio;
 using System.Linq;
 using IBM.Ws.Caching.Properties;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Transport.Xio;
 using IBM.VeltaNor.Caching;
 using IBM.Ws.Caching.Security;
 
 namespace IBM.Ws.Caching.Xio
 {
-  using ILocationService = IBM.Ws.Caching.Xio.ILocationService;
   /// <summary>
   /// This factory class is used to create and to manage location services
   /// instances. 
@@ -529,7 +526,7 @@ namespace IBM.Ws.Caching.Xio
 
       // if we succeeded, but didn't indicate our transport type, use the currently configured value. if we don't have a transport set, that means
       // we expect TCPIP
-      if (probeInfo.TransportType == XsTransportType.XIO_SSL_REQUIRED)
+      if (probeInfo.TransportType == ConstantsInternal.TCPSSLREQUIRED)
       {
         if (Log.IsDebugEnabled)
         {
@@ -559,7 +556,7 @@ namespace IBM.Ws.Caching.Xio
                                                     Messages.getMsg("CLIENT_SSL_NOT_CONFIGURE", probeInfo.Host,
                                                                     probeInfo.Port, sm), sm));
         }
-        if (csc.getTransportType() == XsTransportType.XIO)
+        if (csc.getTransportType() == SecurityConstants.TCP_IP)
         {
           // remote server requires SSL, but our security context is configured for TCP/IP
           //
@@ -570,7 +567,7 @@ namespace IBM.Ws.Caching.Xio
         }
       }
       else if
-      (XsTransportType.XIO == probeInfo.TransportType)
+      (SecurityConstants.TCP_IP == probeInfo.TransportType)
       {
         if (Log.IsDebugEnabled)
         {
@@ -581,7 +578,7 @@ namespace IBM.Ws.Caching.Xio
         // A client without security passes.
         if (csc != null && csc.isSecurityEnabled() && csc.getSSLConfiguration() != null)
         {
-          if (csc.getTransportType() == XsTransportType.XIO_SSL_REQUIRED)
+          if (csc.getTransportType() == ConstantsInternal.TCPSSLREQUIRED)
           {
             // remote server doesn't want this SSL, but our security context is configured for SSL
             //

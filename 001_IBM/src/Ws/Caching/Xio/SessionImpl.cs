@@ -6,13 +6,11 @@ using System.Collections.Generic;
 using IBM.VeltaNor.Caching;
 using IBM.VeltaNor.Caching.Map;
 using IBM.VeltaNor.Caching.Security;
-using IBM.Ws.Caching.Agent;
 using IBM.Ws.Caching.Properties;
 using IBM.Ws.Caching.Utils;
 using IBM.Ws.Caching.Logging;
 using IBM.Ws.Caching.Security;
 using IBM.Ws.Caching.Xio;
-using IBM.Ws.Caching.Map;
 using com.ibm.ws.xs.xio.protobuf;
 
 namespace IBM.Ws.Caching.Xio
@@ -591,7 +589,7 @@ namespace IBM.Ws.Caching.Xio
                     if (baseMap == null)
                     {
                         // force BackingMaps to be auto-plugged when a transaction is started
-                        baseMap = daddy.getMap(cacheName, this, true, true);
+                        baseMap = (BaseMap)daddy.getMap(cacheName, this, true, true);
                     }
 
                     // The grid can still return null for an unknown name. failIfMissing chooses
