@@ -217,7 +217,7 @@ namespace IBM.VeltaNor.Caching.Stubs
                     return CatalogServerBootstrapsMessage.DefaultInstance;
                 case 165:   // DomainName, to the placement actor
                     type = 165;
-                    return DomainName.CreateBuilder().SetDomainName(options.Domain).Build();
+                    return DomainName.CreateBuilder().SetDomainName_(options.Domain).Build();
                 case 172:   // GetPlacementServiceMessage
                     type = 172;
                     return GetPlacementServiceMessage.CreateBuilder().SetPlacementRef(Ior(Placement)).Build();
