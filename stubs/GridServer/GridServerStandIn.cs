@@ -99,7 +99,9 @@ namespace IBM.VeltaNor.Caching.Stubs
                 int first = s.ReadByte();
                 if (first == 0x16)
                 {
-                    // Transport probe (a TLS ClientHello): answer "XIO over TCP" and close.
+                    // Transport probe (a TLS ClientHello record): read it whole, answer "XIO over TCP" and close.
+                    byte[] rec = ReadExactly(s, 4);
+                    ReadExactly(s, rec[2] << 8 | rec[3]);
                     s.Write(new byte[] { 2, 8, 0 }, 0, 3);
                     return;
                 }
