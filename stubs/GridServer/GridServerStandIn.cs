@@ -5,8 +5,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using com.ibm.veltanor.objectgrid.security.plugins.builtins;
 using com.ibm.ws.xs.xio.protobuf;
 using Google.ProtocolBuffers;
 
@@ -25,7 +29,8 @@ namespace IBM.VeltaNor.Caching.Stubs
         // The client's XDF metadata maps (its Constants.XDF_CLASS_DEFINITION_CACHE_MAP / XDF_DESCRIPTOR_CACHE_MAP).
         public string ClassDefinitionMap = "IBM_XDF_CLASS_DEFINITION_CACHE";
         public string DescriptorMap = "IBM_XDF_DESCRIPTOR_CACHE";
-        // Issue 8 adds user/password (credential check in Dispatch) and a certificate (TLS in Serve).
+        public string User, Password;           // set: requests must carry this user's credential
+        public string Certificate, CertificatePassword;   // a PFX file: every connection is TLS (SSL-Required)
     }
 
     public class GridServerStandIn
@@ -38,6 +43,7 @@ namespace IBM.VeltaNor.Caching.Stubs
         readonly ShardStore store;
         readonly List<TcpClient> clients = new List<TcpClient>();
         TcpListener listener;
+        X509Certificate2 certificate;
         Endpoint self;
         long messageId;
 
@@ -58,6 +64,7 @@ namespace IBM.VeltaNor.Caching.Stubs
 
         public int Start()
         {
+            if (options.Certificate != null) certificate = new X509Certificate2(options.Certificate, options.CertificatePassword);
             listener = new TcpListener(IPAddress.Parse(options.Host), options.Port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -96,10 +103,19 @@ namespace IBM.VeltaNor.Caching.Stubs
             {
                 c.NoDelay = true;
                 Stream s = c.GetStream();
+                if (certificate != null)
+                {
+                    // SSL-Required: only TLS is served; the transport probe's ClientHello gets a real ServerHello.
+                    byte[] peek = new byte[1];
+                    if (c.Client.Receive(peek, SocketFlags.Peek) < 1 || peek[0] != 0x16) return;
+                    SslStream ssl = new SslStream(s);
+                    ssl.AuthenticateAsServer(certificate, false, SslProtocols.Tls | SslProtocols.Tls11 | SslProtocols.Tls12, false);
+                    s = ssl;
+                }
                 int first = s.ReadByte();
                 if (first == 0x16)
                 {
-                    // Transport probe (a TLS ClientHello record): read it whole, answer "XIO over TCP" and close.
+                    // Transport probe (a TLS ClientHello record) on plain TCP: read it whole, answer "XIO over TCP" and close.
                     byte[] rec = ReadExactly(s, 4);
                     ReadExactly(s, rec[2] << 8 | rec[3]);
                     s.Write(new byte[] { 2, 8, 0 }, 0, 3);
@@ -107,7 +123,13 @@ namespace IBM.VeltaNor.Caching.Stubs
                 }
                 if (first < 0) return;
                 // Handshake: delimited messages without a header; the first byte read begins the length.
-                ClientHelloRequest.ParseFrom(ReadExactly(s, ReadVarint(s, first)));
+                if (ClientHelloRequest.ParseFrom(ReadExactly(s, ReadVarint(s, first))).Version == 0)
+                {
+                    // The probe's hello after its TLS handshake: answer the transport type (20 + 2 = SSL-Required).
+                    s.Write(new byte[] { 2, 8, (byte)(certificate == null ? 0 : 2) }, 0, 3);
+                    s.Flush();
+                    return;
+                }
                 WriteDelimited(s, ServerHelloRequest.CreateBuilder().SetVersion(Version).Build());
                 EndpointHelloRequest.ParseFrom(ReadExactly(s, ReadVarint(s, s.ReadByte())));
                 WriteDelimited(s, EndpointHelloResponse.CreateBuilder().SetEndpointId(EndpointId).AddEndpoints(self).Build());
@@ -138,7 +160,9 @@ namespace IBM.VeltaNor.Caching.Stubs
             IMessage reply;
             try
             {
-                reply = Handle(hdr.MessageType, body, hdr.TargetRefId, chunks, outChunks, out type);
+                ExceptionMessage refused = Authenticate(hdr);
+                reply = refused == null ? Handle(hdr.MessageType, body, hdr.TargetRefId, chunks, outChunks, out type)
+                    : Refuse(hdr.MessageType, body, refused, out type);
             }
             catch (Exception e)
             {
@@ -233,6 +257,55 @@ namespace IBM.VeltaNor.Caching.Stubs
                 default:
                     type = 8;
                     return Fault(ExceptionMessage.Types.ExceptionType.UNKNOWN_MESSAGE_TYPE, "message type " + id);
+            }
+        }
+
+        /// <summary>Null when the request may pass: no user is set, or it carries the user's credential (session one first).</summary>
+        ExceptionMessage Authenticate(XIOMessageHdr hdr)
+        {
+            if (options.User == null) return null;
+            SessionSecurityContextMessage session = hdr.SessionSecurityContextMessage;
+            ClientSecurityContextMessage client = hdr.ClientSecurityContextMsg;
+            UserPasswordCredential credential = null;
+            if (session.HasIvCredential) credential = Credential(session.IvCredential, session.CredentialSerializedDescriptor);
+            else if (client.HasIvCredential) credential = Credential(client.IvCredential, client.CredentialSerializedDescriptor);
+            else if (!IsData(hdr.MessageType)) return null;
+            if (credential != null && credential.GetUserName() == options.User && credential.GetPassword() == options.Password) return null;
+            ExceptionMessage.Builder b = ExceptionMessage.CreateBuilder();
+            b.ClassName = "com.ibm.veltanor.objectgrid.security.InvalidCredentialException";
+            b.ExceptionMessage_ = "Authentication failed for " + (credential == null ? "a request without credential" : credential.ToString());
+            return b.Build();
+        }
+
+        /// <summary>The credential as the client's XDF serializer wrote it (UserPasswordCredential is type 130).</summary>
+        static UserPasswordCredential Credential(ByteString bytes, ByteString descriptor)
+        {
+            return IBM.Ws.Caching.Xio.SerializerFactory.createStandaloneXDFSerializer().deserializeObject(bytes.ToByteArray(),
+                descriptor.IsEmpty ? null : descriptor.ToByteArray()).getObject() as UserPasswordCredential;
+        }
+
+        static bool IsData(int id) { return id == 61 || id == 62 || id == 251; }
+
+        /// <summary>A refusal: data requests get it in their response's event data, the others as the reply.</summary>
+        static IMessage Refuse(int id, byte[] body, ExceptionMessage fault, out int type)
+        {
+            switch (id)
+            {
+                case 61:
+                    type = 63;
+                    return ReadWriteResponseMessage.CreateBuilder()
+                        .SetResponseEventData(ShardStore.Response(ReadWriteRequestMessage.ParseFrom(body).RequestEventData, 1011, fault)).Build();
+                case 62:
+                    type = 64;
+                    return GetResponseMessage.CreateBuilder()
+                        .SetResponseEventData(ShardStore.Response(GetRequestMessage.ParseFrom(body).RequestEventData, 1001, fault)).Build();
+                case 251:
+                    type = 252;
+                    return DynamicMapResponseMessage.CreateBuilder()
+                        .SetResponseEventData(ShardStore.Response(DynamicMapRequestMessage.ParseFrom(body).RequestEventData, 9001, fault)).Build();
+                default:
+                    type = 8;
+                    return fault;
             }
         }
 
