@@ -22,9 +22,9 @@ namespace IBM.VeltaNor.Caching.Stubs
         public int Partitions = 1;
         public string Domain = "DefaultDomain";
         public int LockTimeout = 10;             // seconds, the maps' default lock timeout
-        // The client's XDF metadata maps (its Constants.XDF_CLASS_DEFINITION_CACHE_MAP / XDF_DESCRIPTOR_CACHE_MAP).
-        public string ClassDefinitionMap = "IBM_XDF_CLASS_DEFINITION_CACHE";
-        public string DescriptorMap = "IBM_XDF_DESCRIPTOR_CACHE";
+        // The client's XDF metadata maps.
+        public string ClassDefinitionMap = IBM.Ws.Caching.Xio.Constants.XDF_CLASS_DEFINITION_CACHE_MAP;
+        public string DescriptorMap = IBM.Ws.Caching.Xio.Constants.XDF_DESCRIPTOR_CACHE_MAP;
         // Issue 8 adds user/password (credential check in Dispatch) and a certificate (TLS in Serve).
     }
 

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using IBM.Ws.Caching.Admin;
 using IBM.Ws.Caching.Xio;
 using IBM.VeltaNor.Caching.Map;
 using IBM.Ws.Caching.Utils;
-using IBM.Ws.Caching.Communication;
 using IBM.Ws.Caching.Logging;
-using IBM.Ws.Caching.Utils.Exceptions;
 using IBM.VeltaNor.Caching.Security;
-using IBM.Ws.Caching.Transaction;
 using System.Threading;
 using IBM.VeltaNor.Caching;
 using IBM.Ws.Caching.Properties;
@@ -106,7 +102,7 @@ namespace IBM.Ws.Caching.ApiImpl
        }        
 
         internal Grid(GridManager manager, String domainName, String objectGridname, int partitionId, IMapSet mapSetConfig, bool isInternal)
-            : base(domainName, objectGridname, (int)Session.APPLICATION, partitionId, mapSetConfig, isInternal)
+            : base(domainName, objectGridname, ObjectGridConstants.CLIENT, partitionId, mapSetConfig, isInternal)
         {
             this.Name = objectGridname;
             this.setManager(manager);

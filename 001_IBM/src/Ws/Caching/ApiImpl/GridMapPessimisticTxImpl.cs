@@ -173,7 +173,7 @@ namespace IBM.Ws.Caching.ApiImpl
             // Both conditions must hold: the XDF copy-to-bytes flag, and a backing map copy mode
             // of COPY_TO_BYTES. If either one is missing, the map is rejected.
             if ((!this.gridObjectMap.baseMap.isCopyToBytesXDF()) ||
-                (!this.gridObjectMap.getBackingMap().getCopyMode().Equals(CopyMode.COPY_TO_BYTES)))
+                (!this.gridObjectMap.getBackingMap().getCopyMode().Equals(com.ibm.ws.xs.xio.protobuf.CopyMode.COPY_TO_BYTES)))
             {
                 var exMsg = "IGridMapPessimisticTx does not support the copy mode '" +
                             this.gridObjectMap.baseMap.getCopyMode().ToString() +
@@ -243,7 +243,7 @@ namespace IBM.Ws.Caching.ApiImpl
 
             // The override configuration is fetched by grid name. Any entity configuration map
             // present on it, even an empty one, causes rejection.
-            IObjectGridConfiguration overrideConfig = ((Grid) grid).CDcontext.getOverrideConfigs(grid.Name);
+            IObjectGridConfiguration overrideConfig = (IObjectGridConfiguration)((Grid) grid).CDcontext.getOverrideConfigs(grid.Name);
 
             if (overrideConfig.getEntityConfigMap() != null)
             {

@@ -868,7 +868,7 @@ namespace IBM.Ws.Caching.Logging
             this._ClientLoggerImpl.FirstFail(msg, arg1, arg2, arg3);
         }
 
-        internal void FirstFail(string msg, object[] args)
+        internal void FirstFail(string msg, params object[] args)
         {
             if (this._ClientLoggerImpl == null)
             {
@@ -1542,7 +1542,7 @@ namespace IBM.Ws.Caching.Logging
             }
         }
 
-        internal void Entry(string msg, object[] args)
+        internal void Entry(string msg, params object[] args)
         {
             if (this.IsEntryEnabled)
             {
@@ -2504,7 +2504,7 @@ namespace IBM.Ws.Caching.Logging
             }
         }
 
-        internal void Warn(MessageKey msgKey, object[] args)
+        internal void Warn(MessageKey msgKey, params object[] args)
         {
             if (this.IsWarnEnabled)
             {

@@ -11,6 +11,7 @@ using IBM.Ws.Caching.Utils;
 using IBM.VeltaNor.Caching.Map;
 using XsByteBuffer = IBM.Ws.Caching.Utils.XsByteBuffer;
 using XsByteBufferManager = IBM.Ws.Caching.Utils.XsByteBufferManager;
+using com.ibm.ws.xs.xio.protobuf;
 
 namespace IBM.Ws.Caching.Xio
 {

@@ -20,6 +20,13 @@ namespace IBM.Ws.Caching.Xio
             this.bigIntegerSerializer = new BigIntegerSerializer();
         }
 
+        public override void writeNumElementsAndData(object input, OutputContext context)
+        {
+            Array values = (Array)input;
+            context.OutputStream.writeVarInt(values.Length);
+            foreach (object value in values) BigIntegerSerializer.writeValue(value, context);
+        }
+
         public override object readNumElementsAndData(InputContext context)
         {
             int numElements = context.InputStream.readVarintAsInt();

@@ -9,6 +9,34 @@ namespace IBM.Ws.Caching.Xio
     /// </summary>
     internal class BigIntegerSerializer : XDFFieldSerializer
     {
+        public override void serializeObject(int fieldId, Object input, OutputContext context)
+        {
+            if (fieldId > 0)
+            {
+                context.OutputStream.writeVarInt(fieldId);
+            }
+            context.OutputStream.writeVarInt(14);
+            writeValue(input, context);
+        }
+
+        /// <summary>
+        /// Writes what deserializeObject reads: the length, then a sign byte and the 8 value bytes
+        /// big-endian; a null as length NULL_VALUE.
+        /// </summary>
+        internal static void writeValue(Object input, OutputContext context)
+        {
+            if (input == null)
+            {
+                context.OutputStream.writeVarInt(XDFFieldSerializer.NULL_VALUE);
+                return;
+            }
+            ulong value = input is ulong ? (ulong)input : (ulong)Convert.ToInt64(input);
+            byte[] data = new byte[9];
+            data[0] = (byte)(input is ulong || (long)value >= 0 ? 0 : 0xFF);
+            for (int index = 8; index > 0; index--, value >>= 8) data[index] = (byte)value;
+            context.OutputStream.writeVarInt(data.Length);
+            context.OutputStream.writeBytes(data, 0, data.Length);
+        }
 
         /// <summary>
         /// Reads a big-endian two's complement value of any length but keeps at most its first 13

@@ -14,8 +14,9 @@ namespace IBM.Ws.Caching.Xio
 
         public const string SYSTEM_MAP_PREFIX = "IBM_SYSTEM_";
         public const string SYSTEM_ENTITYMANAGER_MAPSET_NAME = MapSetConstants.SYSTEM_ENTITYMANAGER_MAPSET_NAME;
-        public const string XDF_DESCRIPTOR_CACHE_MAP = SYSTEM_MAP_PREFIX + "XDF_DESCRIPTOR_CACHE";
-        public const string XDF_CLASS_DEFINITION_CACHE_MAP = SYSTEM_MAP_PREFIX + "XDF_CLASS_DEFINITION_CACHE";
+        /// <summary>The XDF metadata maps lack SYSTEM_MAP_PREFIX: they are found through the map set deployed with them.</summary>
+        public const string XDF_DESCRIPTOR_CACHE_MAP = "IBM_XDF_DESCRIPTOR_CACHE";
+        public const string XDF_CLASS_DEFINITION_CACHE_MAP = "IBM_XDF_CLASS_DEFINITION_CACHE";
         /// <summary>Global index maps are named by appending "_" and a two-digit number; the last three characters vary.</summary>
         public const string GLOBAL_INDEX_BACKINGMAP_NAME = SYSTEM_MAP_PREFIX + "GLOBAL_INDEX_00";
         public const string WRITE_BEHIND_QUEUE_MAP_PREFIX1 = "IBM_WB_QUEUE_";

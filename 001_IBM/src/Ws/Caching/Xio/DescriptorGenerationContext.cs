@@ -346,7 +346,7 @@ namespace IBM.Ws.Caching.Xio
                     }
                     else
                     {
-                        fieldDescKey = SerializerFactory.createXDFDescriptorKey(fieldDescId);
+                        fieldDescKey = SerializerFactory.createXDFDescriptorKey(fieldDescId, null);
 
                         fieldType = getGeneratedDescriptor(fieldDescKey);
 

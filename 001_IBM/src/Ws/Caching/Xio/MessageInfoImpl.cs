@@ -162,9 +162,7 @@ namespace IBM.Ws.Caching.Xio
                 msgWithHeadersBuf.flip();
 
                 // with appropriately sized buffer, it'll all fit, so no need to split chunks
-                XsByteBuffer[] _messageWithMergedChunks = new XsByteBuffer[1];
-                _messageWithMergedChunks[0] = msgWithHeadersBuf;
-                return _messageWithMergedChunks;
+                return new XsByteBuffer[] { msgWithHeadersBuf };
             }
 
             // Example: totallen 250 with pool 100 gives 2 full buffers plus a last one of 50.

@@ -16,6 +16,13 @@ namespace IBM.Ws.Caching.Xio
             bigIntegerSerializer = new BigIntegerSerializer();
         }
 
+        public override void writeNumElementsAndData(object input, OutputContext context)
+        {
+            Array values = (Array)input;
+            context.OutputStream.writeVarInt(values.Length);
+            foreach (object value in values) BigIntegerSerializer.writeValue(value, context);
+        }
+
         /// <summary>
         /// Each element is decoded by BigIntegerSerializer as a boxed object, so the element type
         /// is only known after reading.

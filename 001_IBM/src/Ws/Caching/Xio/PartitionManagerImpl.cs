@@ -104,7 +104,7 @@ namespace IBM.Ws.Caching.Xio
                 }
                 else
                 {
-                    hashCode = serializedKey.GetHashCode();
+                    hashCode = ((Key)serializedKey).GetHashCode();
                 }
                 partition = getPartitionFromHash(hashCode);
                 if (logger.IsDebugEnabled) logger.Debug("getPartition: key = '{0}', partition = '{1}'", serializedKey, partition);

@@ -149,7 +149,7 @@ namespace IBM.Ws.Caching.Xio {
             if (referencedObjects.ContainsKey(refId)) {
                 return referencedObjects[refId];
             }
-            object objToReturn = SpecialValue.NOT_FOUND;
+            object objToReturn = Plugins.Io.SpecialValue.NOT_FOUND;
 
             // Find the stream position of the referenced object
             int position = getPositionOfObject(refId);
@@ -378,7 +378,7 @@ namespace IBM.Ws.Caching.Xio {
         // 2)  CLASS_WITH_REFERENCES:  Deserialized object is a wrapped class which might contain references.
         //////////////////////////////////////////////////////////////////////////
         public enum PartitionCalculationType {
-            UNDEFINED, NO_REFERENCE_OPTIMIZATION, CLASS_WITH_REFERENCES
+            UNKNOWN, NO_REFERENCE_OPTIMIZATION, CLASS_WITH_REFERENCES
         }
     } // end PartitionContext
 }

@@ -32,7 +32,7 @@ namespace IBM.Ws.Caching.Xio
                 request.setCsContext(csc);
 
                 // 2. reset credential if it is null.  For unit functional test 
-                ICredential cred = csc.getCredential();
+                byte[] cred = csc.getCredential();
                 if (cred == null)
                 {
                     if (logger.IsDebugEnabled)

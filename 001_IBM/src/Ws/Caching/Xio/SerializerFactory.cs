@@ -805,7 +805,7 @@ namespace IBM.Ws.Caching.Xio {
         session = getInternalSession();
         // Read-committed isolation is used for the first existence check and the insert. A
         // duplicate key later switches the session to read-uncommitted.
-        session.setTransactionIsolation(Session.TRANSACTION_READ_COMMITTED);
+        session.setTransactionIsolation(SessionConstants.TRANSACTION_READ_COMMITTED);
         ObjectMap metadataMap = session.getMap(Constants.XDF_DESCRIPTOR_CACHE_MAP);
 
         XDFDescriptorProto proto = generateProtoDescriptorFromDescriptor(xdfDesc);
@@ -845,7 +845,7 @@ namespace IBM.Ws.Caching.Xio {
               // we want to ensure we are using the most recently committed data, since in general the metadata
               // is only set once and a simple "get" is sufficient.  We want to verify here though that we really
               // need to do an update.
-              session.setTransactionIsolation(Session.TRANSACTION_READ_UNCOMMITTED); // I really want latest, not commited
+              session.setTransactionIsolation(SessionConstants.TRANSACTION_READ_UNCOMMITTED); // I really want latest, not commited
               existingMetadata = (byte[]) metadataMap.get<byte[]>(key);
               logger.Debug("Re-fetched metadata from the ID_MAP");
               getNewData = true;
@@ -874,7 +874,7 @@ namespace IBM.Ws.Caching.Xio {
               // must be rebuilt.
               if (xdfDesc.getProtoBytes() != null && arrayEquals(xdfDesc.getProtoBytes(), existingMetadata)) {
                 logger.Debug("Previously retrieved metadata matches the current metadata - update is safe to perform");
-                session.setTransactionIsolation(Session.TRANSACTION_READ_COMMITTED);
+                session.setTransactionIsolation(SessionConstants.TRANSACTION_READ_COMMITTED);
                 // getForUpdate locks the record, and the comparison is repeated under the lock. A
                 // change made between the two reads is therefore caught before the write.
                 existingMetadata = (byte[]) metadataMap.getForUpdate<byte[]>(key);

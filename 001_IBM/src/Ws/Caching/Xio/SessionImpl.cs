@@ -17,6 +17,9 @@ namespace IBM.Ws.Caching.Xio
 {
     internal class SessionImpl : Session
     {
+        public const int ISOLATION_READ_UNCOMMITTED = SessionConstants.TRANSACTION_READ_UNCOMMITTED;
+        public const int ISOLATION_READ_COMMITTED = SessionConstants.TRANSACTION_READ_COMMITTED;
+        public const int ISOLATION_REPEATABLE_READ = SessionConstants.TRANSACTION_REPEATABLE_READ;
         public static class SessionAttribute
         {
             public const int SYSTEM_ACTIVITY_MODE = 0;

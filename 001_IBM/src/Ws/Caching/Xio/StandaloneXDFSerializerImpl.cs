@@ -370,7 +370,7 @@ namespace IBM.Ws.Caching.Xio
 
             tempKeySerializerPlugin.initialize();
 
-            TValue valObj = (TValue)tempKeySerializerPlugin.inflateDataObject<TValue>((TValue)((object)null),
+            TValue valObj = (TValue)tempKeySerializerPlugin.inflateDataObject<TValue>(null,
                 inputStream);
 
             XDFSerializedValue valWrapper = new XDFSerializedValueImpl(valObj);

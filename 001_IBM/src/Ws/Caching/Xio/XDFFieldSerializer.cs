@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using com.ibm.ws.xs.xio.protobuf._impl;
 using com.ibm.ws.xs.xio.protobuf;
 
 namespace IBM.Ws.Caching.Xio

@@ -233,7 +233,7 @@ namespace IBM.Ws.Caching.Xio
                             XDFDescriptor target = _serializerFactory.getDescriptor(typeof(TValue));
                             // A target type can read the stream directly only when both use the
                             // same format and that format is not binary.
-                            if (target.Serializer.getSerializationFormat() != SerializationFormat.FORMAT_CSHARP_NATIVE
+                            if (target.Serializer.getSerializationFormat() != com.ibm.ws.xs.xio.protobuf.SerializationFormat.FORMAT_CSHARP_NATIVE
                                      && target.Serializer.getSerializationFormat() == desc.Serializer.getSerializationFormat())
                             {
                                 val = target.Serializer.deserializeObject<TValue>(inputContext);

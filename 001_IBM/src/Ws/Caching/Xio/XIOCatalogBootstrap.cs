@@ -163,7 +163,7 @@ namespace IBM.Ws.Caching.Xio
                                             xioMessageHandler.getClientSecurityContext()); 
 
                 // Create a ActorRef for the catalog registry server with transparent failover
-                ActorRef loadBalancingCatalogRegistryActorWrapper = 
+                LoadBalancingActorRef loadBalancingCatalogRegistryActorWrapper = 
                     new LoadBalancingActorRef(xioRegistryActorWrappers);
 
                 // Create a place to store all this stuff

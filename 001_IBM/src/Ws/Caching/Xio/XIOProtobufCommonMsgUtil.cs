@@ -289,7 +289,7 @@ namespace IBM.Ws.Caching.Xio
               FieldDescriptor field = entry.Key;
               object value = entry.Value;
 
-              if (field.FieldType.GetType() == FieldType.Message.GetType())
+              if (field.FieldType == FieldType.Message)
               {
                 if (field.IsRepeated)
                 {

@@ -118,8 +118,7 @@ namespace IBM.Ws.Caching.Xio
 
         }
         /// <summary>
-        /// Partitions are placed by index with SetPartitions(i, ...), which replaces existing slots
-        /// rather than appending to the list.
+        /// Partitions are appended in the source order.
         /// </summary>
         public static MapSetRouteInfo abstractToProtoMapSetRouteInfo(IMapSetRouteInfo msri)
         {
@@ -132,7 +131,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 for (int i = 0; i < partitions.Count; i++)
                 {
-                    builder.SetPartitions(i, abstractToProtoReplicationGroupInfo(
+                    builder.AddPartitions(abstractToProtoReplicationGroupInfo(
                         partitions[i]));
                 }
             }
@@ -168,9 +167,8 @@ namespace IBM.Ws.Caching.Xio
             {
                 for (int i = 0; i < replicas.Count; i++)
                 {
-                    // Replicas are likewise placed by index with SetReplicaList(i, ...), keeping
-                    // the source order.
-                    builder.SetReplicaList(i,
+                    // Replicas are likewise appended, keeping the source order.
+                    builder.AddReplicaList(
                         abstractToProtoShardRouteInfo(replicas[i]));
                 }
             }

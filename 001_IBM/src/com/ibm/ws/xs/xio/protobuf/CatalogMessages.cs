@@ -292,144 +292,147 @@ namespace com.ibm.ws.xs.xio.protobuf {
       byte[] descriptorData = global::System.Convert.FromBase64String(
           "Cg1jYXRhbG9nLnByb3RvEhpjb20uaWJtLndzLnhzLnhpby5wcm90b2J1ZhoJeGlv" +
           "LnByb3RvGhRjb21tb24tcnVudGltZS5wcm90bxoRY2xpZW50LWluZm8ucHJvdG8i" +
-          "HgoLVmVyc2lvbkluZm8SDwoHdmVyc2lvbhgBIAEoBSKYAgoPQmluZEluZm9NZXNz" +
+          "HgoLVmVyc2lvbkluZm8SDwoHdmVyc2lvbhgBIAEoBSLNAgoPQmluZEluZm9NZXNz" +
           "YWdlEj0KDHZlcnNpb25faW5mbxgBIAEoCzInLmNvbS5pYm0ud3MueHMueGlvLnBy" +
           "b3RvYnVmLlZlcnNpb25JbmZvEhUKDWdlbmVyYXRlX25hbWUYAiABKAgSOgoLeGlv" +
           "X3JlZl9pb3IYAyABKAsyJS5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5YSU9S" +
-          "ZWZJT1ISFAoJYmluZF90eXBlGAQgASgFOgExEhEKCXpvbmVfbmFtZRgFIAEoCRIe" +
-          "ChZjb250YWluaW5nX3NlcnZlcl9uYW1lGAYgASgJEhcKD2pteF9zZXJ2aWNlX3Vy" +
-          "bBgHIAEoCRIRCglob3N0X25hbWUYCCABKAkiJAoOUmVzb2x2ZVJlcXVlc3QSEgoK" +
-          "Ym91bmRfbmFtZRgBIAEoCSIhCg5DdXJyZW50VmVyc2lvbhIPCgd2ZXJzaW9uGAEg" +
-          "ASgJIiEKCkRvbWFpbk5hbWUSEwoLZG9tYWluX25hbWUYASABKAkiMgobR2V0RG9t" +
-          "YWluSWRlbnRpZmllclJlc3BvbnNlEhMKC2RvbWFpbl9uYW1lGAEgASgJIloKGkdl" +
-          "dFBsYWNlbWVudFNlcnZpY2VNZXNzYWdlEjwKDXBsYWNlbWVudF9yZWYYASABKAsy" +
-          "JS5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5YSU9SZWZJT1IiVgoYR2V0Um91" +
-          "dGluZ1NlcnZpY2VNZXNzYWdlEjoKC3JvdXRpbmdfcmVmGAEgASgLMiUuY29tLmli" +
-          "bS53cy54cy54aW8ucHJvdG9idWYuWElPUmVmSU9SIjMKHkNhdGFsb2dTZXJ2ZXJC" +
-          "b290c3RyYXBzTWVzc2FnZRIRCglob3N0X3BvcnQYASADKAkiMgodR2V0T2JqZWN0" +
-          "R3JpZFJvdXRlSW5mb1JlcXVlc3QSEQoJZ3JpZF9uYW1lGAEgASgJIksKJ0NoZWNr" +
-          "RXBvY2hGb3JPYmplY3RHcmlkUm91dGVJbmZvUmVxdWVzdBIRCglncmlkX25hbWUY" +
-          "ASABKAkSDQoFZXBvY2gYAiABKAMivgEKD01hcFNldFJvdXRlSW5mbxINCgVlcG9j" +
-          "aBgBIAEoAxITCgtkb21haW5fbmFtZRgCIAEoCRIRCgl6b25lX25hbWUYAyABKAkS" +
-          "GAoQb2JqZWN0X2dyaWRfbmFtZRgEIAEoCRIUCgxtYXBfc2V0X25hbWUYBSABKAkS" +
-          "RAoKcGFydGl0aW9ucxgGIAMoCzIwLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVm" +
-          "LlJlcGxpY2F0aW9uR3JvdXBJbmZvIqUBChNPYmplY3RHcmlkUm91dGVJbmZvEg0K" +
-          "BWVwb2NoGAEgASgEEhMKC2RvbWFpbl9uYW1lGAIgASgJEhEKCXpvbmVfbmFtZRgD" +
-          "IAEoCRIYChBvYmplY3RfZ3JpZF9uYW1lGAQgASgJEj0KCG1hcF9zZXRzGAUgAygL" +
-          "MisuY29tLmlibS53cy54cy54aW8ucHJvdG9idWYuTWFwU2V0Um91dGVJbmZvImYK" +
-          "FkdldE9HRGVwbG95bWVudFJlcXVlc3QSDwoHb2dfbmFtZRgBIAEoCRI7CgtjbGll" +
-          "bnRfaW5mbxgCIAEoCzImLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLkNsaWVu" +
-          "dEluZm8iLAoOQ3VzdG9tUHJvcGVydHkSCwoDa2V5GAEgASgJEg0KBXZhbHVlGAIg" +
-          "ASgJIj8KDkNvbmZpZ01ldGFkYXRhEhMKC21pbl92ZXJzaW9uGAEgASgFEhgKEHJl" +
-          "cXVpcmVkX2ZlYXR1cmUYAiADKAkiRwoGUGx1Z2luEhIKCmNsYXNzX25hbWUYASAB" +
-          "KAkSFAoMb3NnaV9zZXJ2aWNlGAIgASgJEhMKC3BsdWdpbl90eXBlGAMgASgFIkQK" +
-          "CFpvbmVSdWxlEgwKBG5hbWUYASABKAkSGwoTZXhjbHVzaXZlX3BsYWNlbWVudBgC" +
-          "IAEoCBINCgV6b25lcxgDIAMoCSJbCgxTaGFyZE1hcHBpbmcSEgoKc2hhcmRfdHlw" +
-          "ZRgBIAEoBRI3Cgl6b25lX3J1bGUYAiABKAsyJC5jb20uaWJtLndzLnhzLnhpby5w" +
-          "cm90b2J1Zi5ab25lUnVsZSLqAwoXQmFja2luZ01hcENvbmZpZ3VyYXRpb24SDAoE" +
-          "bmFtZRgBIAEoCRIUCgxpbnRlcm5hbF9tYXAYAiABKAgSFAoMdGltZV90b19saXZl" +
-          "GAMgASgFEhgKEHR0bF9ldmljdG9yX3R5cGUYBCABKAUSMgoGcGx1Z2luGAUgAygL" +
-          "MiIuY29tLmlibS53cy54cy54aW8ucHJvdG9idWYuUGx1Z2luEiIKGnZhbHVlX2lu" +
-          "dGVyZmFjZV9jbGFzc19uYW1lGAYgASgJEhEKCWNvcHlfbW9kZRgHIAEoBRIVCg1s" +
-          "b2NrX3N0cmF0ZWd5GAggASgFEhQKDGxvY2tfdGltZW91dBgJIAEoBRIRCglyZWFk" +
-          "X29ubHkYCiABKAgSHAoUbnVsbF92YWx1ZV9zdXBwb3J0ZWQYCyABKAgSFAoMd3Jp" +
-          "dGVfYmVoaW5kGAwgASgJEhAKCHRlbXBsYXRlGA0gASgIEkMKD2NvbmZpZ19tZXRh" +
-          "ZGF0YRgOIAEoCzIqLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLkNvbmZpZ01l" +
-          "dGFkYXRhEkUKEWN1c3RvbV9wcm9wZXJ0aWVzGA8gAygLMiouY29tLmlibS53cy54" +
-          "cy54aW8ucHJvdG9idWYuQ3VzdG9tUHJvcGVydHkitgQKBk1hcFNldBIMCgRuYW1l" +
-          "GAEgASgJEhwKFG51bWJlcl9vZl9wYXJ0aXRpb25zGAIgASgFEhkKEW1pbl9zeW5j" +
-          "X3JlcGxpY2FzGAMgASgFEhkKEW1heF9zeW5jX3JlcGxpY2FzGAQgASgFEhoKEm1h" +
-          "eF9hc3luY19yZXBsaWNhcxgFIAEoBRIcChRyZXBsaWNhX3JlYWRfZW5hYmxlZBgG" +
-          "IAEoCBIeChZudW1faW5pdGlhbF9jb250YWluZXJzGAcgASgFEiAKGGF1dG9fcmVw" +
-          "bGFjZV9sb3N0X3NoYXJkcxgIIAEoCBIYChBkZXZlbG9wbWVudF9tb2RlGAkgASgI" +
-          "EhoKEnBsYWNlbWVudF9zdHJhdGVneRgKIAEoBRIXCg9wbGFjZW1lbnRfc2NvcGUY" +
-          "CyABKAUSIAoYcGxhY2VtZW50X3Njb3BlX3RvcG9sb2d5GAwgASgFEkMKD2NvbmZp" +
-          "Z19tZXRhZGF0YRgNIAEoCzIqLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLkNv" +
-          "bmZpZ01ldGFkYXRhElYKGWJhY2tpbmdfbWFwX2NvbmZpZ3VyYXRpb24YDiADKAsy" +
-          "My5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5CYWNraW5nTWFwQ29uZmlndXJh" +
-          "dGlvbhJACg5zaGFyZF9tYXBwaW5ncxgPIAMoCzIoLmNvbS5pYm0ud3MueHMueGlv" +
-          "LnByb3RvYnVmLlNoYXJkTWFwcGluZyL+AwoXT2JqZWN0R3JpZENvbmZpZ3VyYXRp" +
-          "b24SDAoEbmFtZRgBIAEoCRIaChJ0eF9pc29sYXRpb25fbGV2ZWwYAiABKAUSEgoK" +
-          "dHhfdGltZW91dBgDIAEoBRJWChliYWNraW5nX21hcF9jb25maWd1cmF0aW9uGAQg" +
-          "AygLMjMuY29tLmlibS53cy54cy54aW8ucHJvdG9idWYuQmFja2luZ01hcENvbmZp" +
-          "Z3VyYXRpb24SQwoPY29uZmlnX21ldGFkYXRhGAUgASgLMiouY29tLmlibS53cy54" +
-          "cy54aW8ucHJvdG9idWYuQ29uZmlnTWV0YWRhdGESGAoQc2VjdXJpdHlfZW5hYmxl" +
-          "ZBgGIAEoCBIfChdwZXJtaXNzaW9uX2NoZWNrX3BlcmlvZBgHIAEoBRIfChdhdXRo" +
-          "b3JpemF0aW9uX21lY2hhbmlzbRgIIAEoBRJFChFlbnRpdHlfY29uZmlnX21hcBgJ" +
-          "IAMoCzIqLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLkN1c3RvbVByb3BlcnR5" +
-          "Eh4KFmFjY2Vzc19ieV9jcmVhdG9yX29ubHkYCiABKAUSRQoRY3VzdG9tX3Byb3Bl" +
-          "cnRpZXMYCyADKAsyKi5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5DdXN0b21Q" +
-          "cm9wZXJ0eSKjAQoUT2JqZWN0R3JpZERlcGxveW1lbnQSVgoZb2JqZWN0X2dyaWRf" +
-          "Y29uZmlndXJhdGlvbhgBIAEoCzIzLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVm" +
-          "Lk9iamVjdEdyaWRDb25maWd1cmF0aW9uEjMKB21hcF9zZXQYAiADKAsyIi5jb20u" +
-          "aWJtLndzLnhzLnhpby5wcm90b2J1Zi5NYXBTZXQiEgoQQ3JlYXRlTWFwUmVxdWVz" +
-          "dCIQCg5NYXBTZXRJZGVudGl0eSINCgtCaW5kUmVxdWVzdCIOCgxCaW5kUmVzcG9u" +
-          "c2UiDwoNQ2x1c3RlckNvbmZpZyIcChpHZXREb21haW5JZGVudGlmaWVyUmVxdWVz" +
-          "dCIYChZEZXBsb3ltZW50Qnl0ZXNSZXF1ZXN0IhkKF0RlcGxveW1lbnRCeXRlc1Jl" +
-          "c3BvbnNlIh4KHENvbnRhaW5lclJlZ2lzdHJhdGlvblJlcXVlc3QiHwodQ29udGFp" +
-          "bmVyUmVnaXN0cmF0aW9uUmVzcG9uc2UiHQobSW1wb3J0Um91dGVJbmZvQmF0Y2hS" +
-          "ZXF1ZXN0IhYKFEpvaW5QbGFjZW1lbnRSZXF1ZXN0IhUKE0NvcmVHcm91cFByb3Bl" +
-          "cnRpZXMiFwoVQ2xhc3NpZnlTZXJ2ZXJSZXF1ZXN0IhgKFkNsYXNzaWZ5U2VydmVy" +
-          "UmVzcG9uc2UiFAoSSm9pblBsYWNlbWVudEdyb3VwIhIKEEhlYXJ0YmVhdFJlcXVl" +
-          "c3QiEwoRSGVhcnRiZWF0UmVzcG9uc2UiGgoYVGVhckRvd25Db250YWluZXJSZXF1" +
-          "ZXN0IhsKGVRlYXJEb3duQ29udGFpbmVyUmVzcG9uc2UiIwohRGVyZWdpc3Rlck9i" +
-          "amVjdEdyaWRTZXJ2ZXJSZXF1ZXN0IhIKEE1vdmVTaGFyZFJlcXVlc3QiGAoWUmVn" +
-          "aXN0ZXJXaXRoV0FTUmVxdWVzdCIZChdSZWdpc3RlcldpdGhXQVNSZXNwb25zZSIb" +
-          "ChlPYmplY3RHcmlkTWFwU2V0UGFydGl0aW9uIg8KDVVuYmluZFJlcXVlc3QiFgoU" +
-          "Sk1YQWRkcmVzc2VzUmVzcG9uc2UiDwoNQm9vdHN0cmFwRGF0YSInCiVVcGRhdGVD" +
-          "YXRhbG9nU2VydmVyQm9vdHN0cmFwc1Jlc3BvbnNlIh0KG0xpc3RTZXJ2ZXJKTVhB" +
-          "ZGRyZXNzUmVxdWVzdCIeChxMaXN0U2VydmVySk1YQWRkcmVzc1Jlc3BvbnNlIiYK" +
-          "JExpc3RTZXJ2ZXJKTVhBZGRyZXNzV2l0aEluZm9SZXNwb25zZSIlCiNMaXN0U2Vy" +
-          "dmVySk1YQWRkcmVzc1dpdGhJbmZvUmVxdWVzdCIiCiBHZXRBbGxTZXJ2ZXJzSW5D" +
-          "b3JlR3JvdXBSZXNwb25zZSIhCh9HZXRBbGxTZXJ2ZXJzSW5Db3JlR3JvdXBSZXF1" +
-          "ZXN0IhIKEFJlY29ubmVjdFdpdGhXQVMiDwoNR2V0Q29yZUdyb3VwcyIYChZUZWFy" +
-          "RG93blNlcnZlcnNSZXF1ZXN0IhkKF1RlYXJEb3duU2VydmVyc1Jlc3BvbnNlIhwK" +
-          "Gkxpc3RBbGxTZXJ2ZXJzSk1YQWRkcmVzc2VzIh4KHExpc3RDb3JlR3JvdXBNZW1i" +
-          "ZXJzUmVzcG9uc2UiHQobTGlzdENvcmVHcm91cE1lbWJlcnNSZXF1ZXN0IiEKH0xp" +
-          "c3RPYmplY3RHcmlkUGxhY2VtZW50UmVzcG9uc2UiIAoeTGlzdE9iamVjdEdyaWRQ" +
-          "bGFjZW1lbnRSZXF1ZXN0IhYKFExpc3RQYXJ0aXRpb25SZXF1ZXN0IhcKFUxpc3RQ" +
-          "YXJ0aXRpb25SZXNwb25zZSIZChdTZXREQ1NIZWFydEJlYXRJbnRlcnZhbCIbChlT" +
-          "ZXREQ1NIZWFydEJlYXRNYXhUaHJlYWRzIhsKGVNldERDU0hlYXJ0QmVhdE1pblRo" +
-          "cmVhZHMiGAoWU2V0RENTSGVhcnRCZWF0VGltZW91dCIJCgdIQVBvcnRzIhUKE0hB" +
-          "UG9ydHNGb3JDb3JlR3JvdXAiEQoPT2JqZWN0R3JpZE5hbWVzIhEKD0ltcG9ydFJv" +
-          "dXRlSW5mbyIQCg5JbmhpYml0UmVxdWVzdCIRCg9JbmhpYml0UmVzcG9uc2UiIgog" +
-          "VmVyaWZ5Q29yZUdyb3VwTWVtYmVyc2hpcFJlcXVlc3QiIwohVmVyaWZ5Q29yZUdy" +
-          "b3VwTWVtYmVyc2hpcFJlc3BvbnNlIhkKF1RyaWdnZXJQbGFjZW1lbnRSZXF1ZXN0" +
-          "IhoKGFRyaWdnZXJQbGFjZW1lbnRSZXNwb25zZSIaChhTd2FwUm9sZVBhcnRpdGlv" +
-          "blJlcXVlc3QiGwoZU3dhcFJvbGVQYXJ0aXRpb25SZXNwb25zZSInCiVMZWFkZXJN" +
-          "YW5hZ2VySGVhcnRCZWF0UHJvcGVydHlSZXF1ZXN0IhQKElJlc2VydmF0aW9uUmVx" +
-          "dWVzdCIVChNSZXNlcnZhdGlvblJlc3BvbnNlIhkKF1NsaWRlQmFyUG9zaXRpb25S" +
-          "ZXF1ZXN0IhoKGFNsaWRlQmFyUG9zaXRpb25SZXNwb25zZSITChFMaXN0U2hhcmRz" +
-          "UmVxdWVzdCIUChJMaXN0U2hhcmRzUmVzcG9uc2UiIQofTGlzdFZlcmlmaWVkUm91" +
-          "dGluZ1RhYmxlUmVxdWVzdCIiCiBMaXN0VmVyaWZpZWRSb3V0aW5nVGFibGVSZXNw" +
-          "b25zZSIaChhSZWdpc3RlckNvbnRhaW5lclJlcXVlc3QiGwoZUmVnaXN0ZXJDb250" +
-          "YWluZXJSZXNwb25zZSIaChhCYWxhbmNlU2hhcmRUeXBlc1JlcXVlc3QiGwoZQmFs" +
-          "YW5jZVNoYXJkVHlwZXNSZXNwb25zZSIWChRCYWxhbmNlU3RhdHVzUmVxdWVzdCIX" +
-          "ChVCYWxhbmNlU3RhdHVzUmVzcG9uc2UiGgoYUmVwbGFjZUxvc3RTaGFyZHNSZXF1" +
-          "ZXN0IhsKGVJlcGxhY2VMb3N0U2hhcmRzUmVzcG9uc2UiFAoSUGxhY2VtZW50RXhj" +
-          "ZXB0aW9uIhkKF0RlcGxveW1lbnRQb2xpY3lSZXF1ZXN0IhkKF0RlcGxveW1lbnRQ" +
-          "b2xpY3lNZXNzYWdlIiAKHkdldE9iamVjdEdyaWRDb250YWluZXJzUmVxdWVzdCIh" +
-          "Ch9HZXRPYmplY3RHcmlkQ29udGFpbmVyc1Jlc3BvbnNlIhsKGURvZXNQYXJ0aXRp" +
-          "b25FeGlzdFJlcXVlc3QiHAoaRG9lc1BhcnRpdGlvbkV4aXN0UmVzcG9uc2UiGQoX" +
-          "RGlzam9pblBsYWNlbWVudFJlcXVlc3QiGgoYRGlzam9pblBsYWNlbWVudFJlc3Bv" +
-          "bnNlIh8KHUNvbGxlY3RDb250YWluZXJTdGF0dXNSZXF1ZXN0IiAKHkNvbGxlY3RD" +
-          "b250YWluZXJTdGF0dXNSZXNwb25zZSIlCiNDaGVja0Vwb2NoRm9yTWFwU2V0Um91" +
-          "dGVJbmZvUmVxdWVzdCImCiRDaGVja0Vwb2NoRm9yTWFwU2V0Um91dGVJbmZvUmVz" +
-          "cG9uc2UiJgokUmVtb3ZlT2JqZWN0R3JpZFNlcnZlcldpdGhXQVNSZXF1ZXN0IicK" +
-          "JVJlbW92ZU9iamVjdEdyaWRTZXJ2ZXJXaXRoV0FTUmVzcG9uc2UiGwoZVGVybWlu" +
-          "YXRlQ29udGFpbmVyUmVxdWVzdCIcChpUZXJtaW5hdGVDb250YWluZXJSZXNwb25z" +
-          "ZSIOCgxDaGFuZ2VNYXN0ZXIiHwodU3RvcFNlcnZlckFuZENvbnRhaW5lclJlcXVl" +
-          "c3QiIAoeU3RvcFNlcnZlckFuZENvbnRhaW5lclJlc3BvbnNlIiEKH01vdmVSZXBs" +
-          "aWNhc09mZkNvbnRhaW5lclJlcXVlc3QiIgogTW92ZVJlcGxpY2FzT2ZmQ29udGFp" +
-          "bmVyUmVzcG9uc2UiEAoOUmVsZWFzZVJlcXVlc3QiEQoPUmVsZWFzZVJlc3BvbnNl" +
-          "IhsKGVJldHJpZXZlTWFwU2V0TmFtZVJlcXVlc3QiHAoaUmV0cmlldmVNYXBTZXRO" +
-          "YW1lUmVzcG9uc2UiGAoWVGVhckRvd25TZXJ2ZXJzV2l0aElETCIWChRSZXNvbHZl" +
-          "RG9tYWluUmVxdWVzdCIcChpSZWNvbm5lY3RDb250YWluZXJzUmVxdWVzdCIdChtS" +
-          "ZWNvbm5lY3RDb250YWluZXJzUmVzcG9uc2UiFwoVSm9pblBsYWNlbWVudFJlc3Bv" +
-          "bnNlIhUKE0pvaW5QbGFjZW1lbnRHcm91cDIiGgoYR2V0WEMxME51bVNlcnZlcnNS" +
-          "ZXF1ZXN0IhsKGUdldFhDMTBOdW1TZXJ2ZXJzUmVzcG9uc2UiEwoRU2V0WEMxME51" +
-          "bVNlcnZlcnMiHAoaU2luZ2xlQ2F0YWxvZ1NlcnZlclJlY3ljbGUiJgokRG9lc1Bh" +
-          "cnRpdGlvbkV4aXN0T25Db250YWluZXJSZXF1ZXN0");
+          "ZWZJT1ISSQoJYmluZF90eXBlGAQgASgOMiguY29tLmlibS53cy54cy54aW8ucHJv" +
+          "dG9idWYuQmluZEluZm9UeXBlOgxHRU5FUklDX0JJTkQSEQoJem9uZV9uYW1lGAUg" +
+          "ASgJEh4KFmNvbnRhaW5pbmdfc2VydmVyX25hbWUYBiABKAkSFwoPam14X3NlcnZp" +
+          "Y2VfdXJsGAcgASgJEhEKCWhvc3RfbmFtZRgIIAEoCSIkCg5SZXNvbHZlUmVxdWVz" +
+          "dBISCgpib3VuZF9uYW1lGAEgASgJIiEKDkN1cnJlbnRWZXJzaW9uEg8KB3ZlcnNp" +
+          "b24YASABKAkiIQoKRG9tYWluTmFtZRITCgtkb21haW5fbmFtZRgBIAEoCSIyChtH" +
+          "ZXREb21haW5JZGVudGlmaWVyUmVzcG9uc2USEwoLZG9tYWluX25hbWUYASABKAki" +
+          "WgoaR2V0UGxhY2VtZW50U2VydmljZU1lc3NhZ2USPAoNcGxhY2VtZW50X3JlZhgB" +
+          "IAEoCzIlLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLlhJT1JlZklPUiJWChhH" +
+          "ZXRSb3V0aW5nU2VydmljZU1lc3NhZ2USOgoLcm91dGluZ19yZWYYASABKAsyJS5j" +
+          "b20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5YSU9SZWZJT1IiMwoeQ2F0YWxvZ1Nl" +
+          "cnZlckJvb3RzdHJhcHNNZXNzYWdlEhEKCWhvc3RfcG9ydBgBIAMoCSIyCh1HZXRP" +
+          "YmplY3RHcmlkUm91dGVJbmZvUmVxdWVzdBIRCglncmlkX25hbWUYASABKAkiSwon" +
+          "Q2hlY2tFcG9jaEZvck9iamVjdEdyaWRSb3V0ZUluZm9SZXF1ZXN0EhEKCWdyaWRf" +
+          "bmFtZRgBIAEoCRINCgVlcG9jaBgCIAEoAyK+AQoPTWFwU2V0Um91dGVJbmZvEg0K" +
+          "BWVwb2NoGAEgASgDEhMKC2RvbWFpbl9uYW1lGAIgASgJEhEKCXpvbmVfbmFtZRgD" +
+          "IAEoCRIYChBvYmplY3RfZ3JpZF9uYW1lGAQgASgJEhQKDG1hcF9zZXRfbmFtZRgF" +
+          "IAEoCRJECgpwYXJ0aXRpb25zGAYgAygLMjAuY29tLmlibS53cy54cy54aW8ucHJv" +
+          "dG9idWYuUmVwbGljYXRpb25Hcm91cEluZm8ipQEKE09iamVjdEdyaWRSb3V0ZUlu" +
+          "Zm8SDQoFZXBvY2gYASABKAQSEwoLZG9tYWluX25hbWUYAiABKAkSEQoJem9uZV9u" +
+          "YW1lGAMgASgJEhgKEG9iamVjdF9ncmlkX25hbWUYBCABKAkSPQoIbWFwX3NldHMY" +
+          "BSADKAsyKy5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5NYXBTZXRSb3V0ZUlu" +
+          "Zm8iZgoWR2V0T0dEZXBsb3ltZW50UmVxdWVzdBIPCgdvZ19uYW1lGAEgASgJEjsK" +
+          "C2NsaWVudF9pbmZvGAIgASgLMiYuY29tLmlibS53cy54cy54aW8ucHJvdG9idWYu" +
+          "Q2xpZW50SW5mbyIsCg5DdXN0b21Qcm9wZXJ0eRILCgNrZXkYASABKAkSDQoFdmFs" +
+          "dWUYAiABKAkiPwoOQ29uZmlnTWV0YWRhdGESEwoLbWluX3ZlcnNpb24YASABKAUS" +
+          "GAoQcmVxdWlyZWRfZmVhdHVyZRgCIAMoCSJHCgZQbHVnaW4SEgoKY2xhc3NfbmFt" +
+          "ZRgBIAEoCRIUCgxvc2dpX3NlcnZpY2UYAiABKAkSEwoLcGx1Z2luX3R5cGUYAyAB" +
+          "KAUiRAoIWm9uZVJ1bGUSDAoEbmFtZRgBIAEoCRIbChNleGNsdXNpdmVfcGxhY2Vt" +
+          "ZW50GAIgASgIEg0KBXpvbmVzGAMgAygJIlsKDFNoYXJkTWFwcGluZxISCgpzaGFy" +
+          "ZF90eXBlGAEgASgFEjcKCXpvbmVfcnVsZRgCIAEoCzIkLmNvbS5pYm0ud3MueHMu" +
+          "eGlvLnByb3RvYnVmLlpvbmVSdWxlIuoDChdCYWNraW5nTWFwQ29uZmlndXJhdGlv" +
+          "bhIMCgRuYW1lGAEgASgJEhQKDGludGVybmFsX21hcBgCIAEoCBIUCgx0aW1lX3Rv" +
+          "X2xpdmUYAyABKAUSGAoQdHRsX2V2aWN0b3JfdHlwZRgEIAEoBRIyCgZwbHVnaW4Y" +
+          "BSADKAsyIi5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5QbHVnaW4SIgoadmFs" +
+          "dWVfaW50ZXJmYWNlX2NsYXNzX25hbWUYBiABKAkSEQoJY29weV9tb2RlGAcgASgF" +
+          "EhUKDWxvY2tfc3RyYXRlZ3kYCCABKAUSFAoMbG9ja190aW1lb3V0GAkgASgFEhEK" +
+          "CXJlYWRfb25seRgKIAEoCBIcChRudWxsX3ZhbHVlX3N1cHBvcnRlZBgLIAEoCBIU" +
+          "Cgx3cml0ZV9iZWhpbmQYDCABKAkSEAoIdGVtcGxhdGUYDSABKAgSQwoPY29uZmln" +
+          "X21ldGFkYXRhGA4gASgLMiouY29tLmlibS53cy54cy54aW8ucHJvdG9idWYuQ29u" +
+          "ZmlnTWV0YWRhdGESRQoRY3VzdG9tX3Byb3BlcnRpZXMYDyADKAsyKi5jb20uaWJt" +
+          "LndzLnhzLnhpby5wcm90b2J1Zi5DdXN0b21Qcm9wZXJ0eSK2BAoGTWFwU2V0EgwK" +
+          "BG5hbWUYASABKAkSHAoUbnVtYmVyX29mX3BhcnRpdGlvbnMYAiABKAUSGQoRbWlu" +
+          "X3N5bmNfcmVwbGljYXMYAyABKAUSGQoRbWF4X3N5bmNfcmVwbGljYXMYBCABKAUS" +
+          "GgoSbWF4X2FzeW5jX3JlcGxpY2FzGAUgASgFEhwKFHJlcGxpY2FfcmVhZF9lbmFi" +
+          "bGVkGAYgASgIEh4KFm51bV9pbml0aWFsX2NvbnRhaW5lcnMYByABKAUSIAoYYXV0" +
+          "b19yZXBsYWNlX2xvc3Rfc2hhcmRzGAggASgIEhgKEGRldmVsb3BtZW50X21vZGUY" +
+          "CSABKAgSGgoScGxhY2VtZW50X3N0cmF0ZWd5GAogASgFEhcKD3BsYWNlbWVudF9z" +
+          "Y29wZRgLIAEoBRIgChhwbGFjZW1lbnRfc2NvcGVfdG9wb2xvZ3kYDCABKAUSQwoP" +
+          "Y29uZmlnX21ldGFkYXRhGA0gASgLMiouY29tLmlibS53cy54cy54aW8ucHJvdG9i" +
+          "dWYuQ29uZmlnTWV0YWRhdGESVgoZYmFja2luZ19tYXBfY29uZmlndXJhdGlvbhgO" +
+          "IAMoCzIzLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLkJhY2tpbmdNYXBDb25m" +
+          "aWd1cmF0aW9uEkAKDnNoYXJkX21hcHBpbmdzGA8gAygLMiguY29tLmlibS53cy54" +
+          "cy54aW8ucHJvdG9idWYuU2hhcmRNYXBwaW5nIv4DChdPYmplY3RHcmlkQ29uZmln" +
+          "dXJhdGlvbhIMCgRuYW1lGAEgASgJEhoKEnR4X2lzb2xhdGlvbl9sZXZlbBgCIAEo" +
+          "BRISCgp0eF90aW1lb3V0GAMgASgFElYKGWJhY2tpbmdfbWFwX2NvbmZpZ3VyYXRp" +
+          "b24YBCADKAsyMy5jb20uaWJtLndzLnhzLnhpby5wcm90b2J1Zi5CYWNraW5nTWFw" +
+          "Q29uZmlndXJhdGlvbhJDCg9jb25maWdfbWV0YWRhdGEYBSABKAsyKi5jb20uaWJt" +
+          "LndzLnhzLnhpby5wcm90b2J1Zi5Db25maWdNZXRhZGF0YRIYChBzZWN1cml0eV9l" +
+          "bmFibGVkGAYgASgIEh8KF3Blcm1pc3Npb25fY2hlY2tfcGVyaW9kGAcgASgFEh8K" +
+          "F2F1dGhvcml6YXRpb25fbWVjaGFuaXNtGAggASgFEkUKEWVudGl0eV9jb25maWdf" +
+          "bWFwGAkgAygLMiouY29tLmlibS53cy54cy54aW8ucHJvdG9idWYuQ3VzdG9tUHJv" +
+          "cGVydHkSHgoWYWNjZXNzX2J5X2NyZWF0b3Jfb25seRgKIAEoBRJFChFjdXN0b21f" +
+          "cHJvcGVydGllcxgLIAMoCzIqLmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLkN1" +
+          "c3RvbVByb3BlcnR5IqMBChRPYmplY3RHcmlkRGVwbG95bWVudBJWChlvYmplY3Rf" +
+          "Z3JpZF9jb25maWd1cmF0aW9uGAEgASgLMjMuY29tLmlibS53cy54cy54aW8ucHJv" +
+          "dG9idWYuT2JqZWN0R3JpZENvbmZpZ3VyYXRpb24SMwoHbWFwX3NldBgCIAMoCzIi" +
+          "LmNvbS5pYm0ud3MueHMueGlvLnByb3RvYnVmLk1hcFNldCISChBDcmVhdGVNYXBS" +
+          "ZXF1ZXN0IhAKDk1hcFNldElkZW50aXR5Ig0KC0JpbmRSZXF1ZXN0Ig4KDEJpbmRS" +
+          "ZXNwb25zZSIPCg1DbHVzdGVyQ29uZmlnIhwKGkdldERvbWFpbklkZW50aWZpZXJS" +
+          "ZXF1ZXN0IhgKFkRlcGxveW1lbnRCeXRlc1JlcXVlc3QiGQoXRGVwbG95bWVudEJ5" +
+          "dGVzUmVzcG9uc2UiHgocQ29udGFpbmVyUmVnaXN0cmF0aW9uUmVxdWVzdCIfCh1D" +
+          "b250YWluZXJSZWdpc3RyYXRpb25SZXNwb25zZSIdChtJbXBvcnRSb3V0ZUluZm9C" +
+          "YXRjaFJlcXVlc3QiFgoUSm9pblBsYWNlbWVudFJlcXVlc3QiFQoTQ29yZUdyb3Vw" +
+          "UHJvcGVydGllcyIXChVDbGFzc2lmeVNlcnZlclJlcXVlc3QiGAoWQ2xhc3NpZnlT" +
+          "ZXJ2ZXJSZXNwb25zZSIUChJKb2luUGxhY2VtZW50R3JvdXAiEgoQSGVhcnRiZWF0" +
+          "UmVxdWVzdCITChFIZWFydGJlYXRSZXNwb25zZSIaChhUZWFyRG93bkNvbnRhaW5l" +
+          "clJlcXVlc3QiGwoZVGVhckRvd25Db250YWluZXJSZXNwb25zZSIjCiFEZXJlZ2lz" +
+          "dGVyT2JqZWN0R3JpZFNlcnZlclJlcXVlc3QiEgoQTW92ZVNoYXJkUmVxdWVzdCIY" +
+          "ChZSZWdpc3RlcldpdGhXQVNSZXF1ZXN0IhkKF1JlZ2lzdGVyV2l0aFdBU1Jlc3Bv" +
+          "bnNlIhsKGU9iamVjdEdyaWRNYXBTZXRQYXJ0aXRpb24iDwoNVW5iaW5kUmVxdWVz" +
+          "dCIWChRKTVhBZGRyZXNzZXNSZXNwb25zZSIPCg1Cb290c3RyYXBEYXRhIicKJVVw" +
+          "ZGF0ZUNhdGFsb2dTZXJ2ZXJCb290c3RyYXBzUmVzcG9uc2UiHQobTGlzdFNlcnZl" +
+          "ckpNWEFkZHJlc3NSZXF1ZXN0Ih4KHExpc3RTZXJ2ZXJKTVhBZGRyZXNzUmVzcG9u" +
+          "c2UiJgokTGlzdFNlcnZlckpNWEFkZHJlc3NXaXRoSW5mb1Jlc3BvbnNlIiUKI0xp" +
+          "c3RTZXJ2ZXJKTVhBZGRyZXNzV2l0aEluZm9SZXF1ZXN0IiIKIEdldEFsbFNlcnZl" +
+          "cnNJbkNvcmVHcm91cFJlc3BvbnNlIiEKH0dldEFsbFNlcnZlcnNJbkNvcmVHcm91" +
+          "cFJlcXVlc3QiEgoQUmVjb25uZWN0V2l0aFdBUyIPCg1HZXRDb3JlR3JvdXBzIhgK" +
+          "FlRlYXJEb3duU2VydmVyc1JlcXVlc3QiGQoXVGVhckRvd25TZXJ2ZXJzUmVzcG9u" +
+          "c2UiHAoaTGlzdEFsbFNlcnZlcnNKTVhBZGRyZXNzZXMiHgocTGlzdENvcmVHcm91" +
+          "cE1lbWJlcnNSZXNwb25zZSIdChtMaXN0Q29yZUdyb3VwTWVtYmVyc1JlcXVlc3Qi" +
+          "IQofTGlzdE9iamVjdEdyaWRQbGFjZW1lbnRSZXNwb25zZSIgCh5MaXN0T2JqZWN0" +
+          "R3JpZFBsYWNlbWVudFJlcXVlc3QiFgoUTGlzdFBhcnRpdGlvblJlcXVlc3QiFwoV" +
+          "TGlzdFBhcnRpdGlvblJlc3BvbnNlIhkKF1NldERDU0hlYXJ0QmVhdEludGVydmFs" +
+          "IhsKGVNldERDU0hlYXJ0QmVhdE1heFRocmVhZHMiGwoZU2V0RENTSGVhcnRCZWF0" +
+          "TWluVGhyZWFkcyIYChZTZXREQ1NIZWFydEJlYXRUaW1lb3V0IgkKB0hBUG9ydHMi" +
+          "FQoTSEFQb3J0c0ZvckNvcmVHcm91cCIRCg9PYmplY3RHcmlkTmFtZXMiEQoPSW1w" +
+          "b3J0Um91dGVJbmZvIhAKDkluaGliaXRSZXF1ZXN0IhEKD0luaGliaXRSZXNwb25z" +
+          "ZSIiCiBWZXJpZnlDb3JlR3JvdXBNZW1iZXJzaGlwUmVxdWVzdCIjCiFWZXJpZnlD" +
+          "b3JlR3JvdXBNZW1iZXJzaGlwUmVzcG9uc2UiGQoXVHJpZ2dlclBsYWNlbWVudFJl" +
+          "cXVlc3QiGgoYVHJpZ2dlclBsYWNlbWVudFJlc3BvbnNlIhoKGFN3YXBSb2xlUGFy" +
+          "dGl0aW9uUmVxdWVzdCIbChlTd2FwUm9sZVBhcnRpdGlvblJlc3BvbnNlIicKJUxl" +
+          "YWRlck1hbmFnZXJIZWFydEJlYXRQcm9wZXJ0eVJlcXVlc3QiFAoSUmVzZXJ2YXRp" +
+          "b25SZXF1ZXN0IhUKE1Jlc2VydmF0aW9uUmVzcG9uc2UiGQoXU2xpZGVCYXJQb3Np" +
+          "dGlvblJlcXVlc3QiGgoYU2xpZGVCYXJQb3NpdGlvblJlc3BvbnNlIhMKEUxpc3RT" +
+          "aGFyZHNSZXF1ZXN0IhQKEkxpc3RTaGFyZHNSZXNwb25zZSIhCh9MaXN0VmVyaWZp" +
+          "ZWRSb3V0aW5nVGFibGVSZXF1ZXN0IiIKIExpc3RWZXJpZmllZFJvdXRpbmdUYWJs" +
+          "ZVJlc3BvbnNlIhoKGFJlZ2lzdGVyQ29udGFpbmVyUmVxdWVzdCIbChlSZWdpc3Rl" +
+          "ckNvbnRhaW5lclJlc3BvbnNlIhoKGEJhbGFuY2VTaGFyZFR5cGVzUmVxdWVzdCIb" +
+          "ChlCYWxhbmNlU2hhcmRUeXBlc1Jlc3BvbnNlIhYKFEJhbGFuY2VTdGF0dXNSZXF1" +
+          "ZXN0IhcKFUJhbGFuY2VTdGF0dXNSZXNwb25zZSIaChhSZXBsYWNlTG9zdFNoYXJk" +
+          "c1JlcXVlc3QiGwoZUmVwbGFjZUxvc3RTaGFyZHNSZXNwb25zZSIUChJQbGFjZW1l" +
+          "bnRFeGNlcHRpb24iGQoXRGVwbG95bWVudFBvbGljeVJlcXVlc3QiGQoXRGVwbG95" +
+          "bWVudFBvbGljeU1lc3NhZ2UiIAoeR2V0T2JqZWN0R3JpZENvbnRhaW5lcnNSZXF1" +
+          "ZXN0IiEKH0dldE9iamVjdEdyaWRDb250YWluZXJzUmVzcG9uc2UiGwoZRG9lc1Bh" +
+          "cnRpdGlvbkV4aXN0UmVxdWVzdCIcChpEb2VzUGFydGl0aW9uRXhpc3RSZXNwb25z" +
+          "ZSIZChdEaXNqb2luUGxhY2VtZW50UmVxdWVzdCIaChhEaXNqb2luUGxhY2VtZW50" +
+          "UmVzcG9uc2UiHwodQ29sbGVjdENvbnRhaW5lclN0YXR1c1JlcXVlc3QiIAoeQ29s" +
+          "bGVjdENvbnRhaW5lclN0YXR1c1Jlc3BvbnNlIiUKI0NoZWNrRXBvY2hGb3JNYXBT" +
+          "ZXRSb3V0ZUluZm9SZXF1ZXN0IiYKJENoZWNrRXBvY2hGb3JNYXBTZXRSb3V0ZUlu" +
+          "Zm9SZXNwb25zZSImCiRSZW1vdmVPYmplY3RHcmlkU2VydmVyV2l0aFdBU1JlcXVl" +
+          "c3QiJwolUmVtb3ZlT2JqZWN0R3JpZFNlcnZlcldpdGhXQVNSZXNwb25zZSIbChlU" +
+          "ZXJtaW5hdGVDb250YWluZXJSZXF1ZXN0IhwKGlRlcm1pbmF0ZUNvbnRhaW5lclJl" +
+          "c3BvbnNlIg4KDENoYW5nZU1hc3RlciIfCh1TdG9wU2VydmVyQW5kQ29udGFpbmVy" +
+          "UmVxdWVzdCIgCh5TdG9wU2VydmVyQW5kQ29udGFpbmVyUmVzcG9uc2UiIQofTW92" +
+          "ZVJlcGxpY2FzT2ZmQ29udGFpbmVyUmVxdWVzdCIiCiBNb3ZlUmVwbGljYXNPZmZD" +
+          "b250YWluZXJSZXNwb25zZSIQCg5SZWxlYXNlUmVxdWVzdCIRCg9SZWxlYXNlUmVz" +
+          "cG9uc2UiGwoZUmV0cmlldmVNYXBTZXROYW1lUmVxdWVzdCIcChpSZXRyaWV2ZU1h" +
+          "cFNldE5hbWVSZXNwb25zZSIYChZUZWFyRG93blNlcnZlcnNXaXRoSURMIhYKFFJl" +
+          "c29sdmVEb21haW5SZXF1ZXN0IhwKGlJlY29ubmVjdENvbnRhaW5lcnNSZXF1ZXN0" +
+          "Ih0KG1JlY29ubmVjdENvbnRhaW5lcnNSZXNwb25zZSIXChVKb2luUGxhY2VtZW50" +
+          "UmVzcG9uc2UiFQoTSm9pblBsYWNlbWVudEdyb3VwMiIaChhHZXRYQzEwTnVtU2Vy" +
+          "dmVyc1JlcXVlc3QiGwoZR2V0WEMxME51bVNlcnZlcnNSZXNwb25zZSITChFTZXRY" +
+          "QzEwTnVtU2VydmVycyIcChpTaW5nbGVDYXRhbG9nU2VydmVyUmVjeWNsZSImCiRE" +
+          "b2VzUGFydGl0aW9uRXhpc3RPbkNvbnRhaW5lclJlcXVlc3QqVQoMQmluZEluZm9U" +
+          "eXBlEhAKDEdFTkVSSUNfQklORBABEg8KC1NFUlZFUl9CSU5EEAISEgoOQ09OVEFJ" +
+          "TkVSX0JJTkQQAxIOCgpFTVBUWV9CSU5EEAQ=");
       pbd::FileDescriptor.InternalDescriptorAssigner assigner = delegate(pbd::FileDescriptor root) {
         descriptor = root;
         internal__static_com_ibm_ws_xs_xio_protobuf_VersionInfo__Descriptor = Descriptor.MessageTypes[0];
@@ -1026,7 +1029,7 @@ namespace com.ibm.ws.xs.xio.protobuf {
     public bool HasXioRefIor { get { return Has(2); } }
     public XIORefIOR XioRefIor { get { return Get<XIORefIOR>(2); } }
     public bool HasBindType { get { return Has(3); } }
-    public int BindType { get { return Get<int>(3); } }
+    public BindInfoType BindType { get { return Get<BindInfoType>(3); } }
     public bool HasZoneName { get { return Has(4); } }
     public string ZoneName { get { return Get<string>(4); } }
     public bool HasContainingServerName { get { return Has(5); } }
@@ -1052,8 +1055,8 @@ namespace com.ibm.ws.xs.xio.protobuf {
       public Builder SetXioRefIor(XIORefIOR.Builder builderForValue) { return Set(2, builderForValue.Build()); }
       public Builder ClearXioRefIor() { return Clear(2); }
       public bool HasBindType { get { return Has(3); } }
-      public int BindType { get { return Get<int>(3); } set { Set(3, value); } }
-      public Builder SetBindType(int value) { return Set(3, value); }
+      public BindInfoType BindType { get { return Get<BindInfoType>(3); } set { Set(3, value); } }
+      public Builder SetBindType(BindInfoType value) { return Set(3, value); }
       public Builder ClearBindType() { return Clear(3); }
       public bool HasZoneName { get { return Has(4); } }
       public string ZoneName { get { return Get<string>(4); } set { Set(4, value); } }

@@ -112,7 +112,24 @@ namespace com.ibm.ws.xs.xio.protobuf {
     SQL_DATE_V2 = 160,
     SQL_TIME_V2 = 161,
     SQL_TIMESTAMP_V2 = 162,
-    JAVA_SERIALIZED_V3 = 163
+    JAVA_SERIALIZED_V3 = 163,
+    INT = 2,
+    LONG = 3,
+    SHORT = 4,
+    SBYTE = 8,
+    UINT = 33,
+    UINT32 = 33,
+    ULONG = 34,
+    UINT64 = 34,
+    USHORT = 35,
+    UINT16 = 35,
+    INT_VALUE_ARRAY = 20,
+    INT16_VALUE_ARRAY = 25,
+    INT_INT_VALUE_ARRAY = 26,
+    UINT16_VALUE_ARRAY = 37,
+    UINT_VALUE_ARRAY = 38,
+    UINT_UINT_VALUE_ARRAY = 39,
+    MAX_TYPEID = 69
   }
 
   [global::System.CodeDom.Compiler.GeneratedCodeAttribute("ProtoGen", "2.4.1.473")]
@@ -135,7 +152,9 @@ namespace com.ibm.ws.xs.xio.protobuf {
     FORMAT_SET = 15,
     FORMAT_JAVA_NATIVE2 = 16,
     FORMAT_DATETIME_V2 = 17,
-    FORMAT_JAVA_NATIVE3 = 18
+    FORMAT_JAVA_NATIVE3 = 18,
+    FORMAT_UNSPECIFIED = 0,
+    JAVA = 0
   }
 
   [global::System.CodeDom.Compiler.GeneratedCodeAttribute("ProtoGen", "2.4.1.473")]
