@@ -246,7 +246,8 @@ namespace IBM.VeltaNor.Caching.Stubs
                 // Pessimistic, copy-to-bytes, last-access TTL evictor: what both map APIs accept.
                 BackingMapConfiguration bmc = BackingMapConfiguration.CreateBuilder().SetName(map)
                     .SetInternalMap(!options.Maps.Contains(map)).SetCopyMode(35).SetLockStrategy(52)
-                    .SetLockTimeout(options.LockTimeout).SetTtlEvictorType(2).SetNullValueSupported(false).Build();
+                    .SetLockTimeout(options.LockTimeout).SetTtlEvictorType(2).SetNullValueSupported(false)
+                    .SetConfigMetadata(ConfigMetadata.DefaultInstance).Build();
                 og.AddBackingMapConfiguration(bmc);
                 ms.AddBackingMapConfiguration(bmc);
             }
