@@ -238,7 +238,8 @@ namespace IBM.VeltaNor.Caching.Stubs
 
         ObjectGridDeployment Deployment()
         {
-            ObjectGridConfiguration.Builder og = ObjectGridConfiguration.CreateBuilder().SetName(options.Grid);
+            ObjectGridConfiguration.Builder og = ObjectGridConfiguration.CreateBuilder().SetName(options.Grid)
+                .SetTxTimeout(IBM.Ws.Caching.Xio.ObjectGridConstants.DEFAULT_TX_TIMEOUT_VALUE);
             MapSet.Builder ms = MapSet.CreateBuilder().SetName(MapSetName).SetNumberOfPartitions(options.Partitions)
                 .SetNumInitialContainers(1).SetPlacementStrategy(0).SetPlacementScope(2).SetPlacementScopeTopology(0);
             foreach (string map in options.Maps.Concat(new[] { options.ClassDefinitionMap, options.DescriptorMap }))
