@@ -154,7 +154,7 @@ namespace IBM.Ws.Caching.Xio
                                 if(numExpectedKeyPaths > 0)
                                 {
                                     List<PartitionKeyAttribute> attributes = new List<PartitionKeyAttribute>(); 
-                                    foreach (Attribute attribute in fieldInfoArray[i].GetCustomAttributes(typeof(PartitionKeyAttribute), false))
+                                    foreach (System.Attribute attribute in fieldInfoArray[i].GetCustomAttributes(typeof(PartitionKeyAttribute), false))
                                     {
                                         PartitionKeyAttribute keyAttr = (PartitionKeyAttribute)attribute;
                                         attributes.Add(keyAttr); 

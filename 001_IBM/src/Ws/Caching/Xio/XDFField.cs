@@ -228,7 +228,7 @@ namespace IBM.Ws.Caching.Xio
                     // First try to see if there is a field with the given alias.
                     if (!(_fieldNameAlias.Equals(fieldName)))
                     {
-                        System.Reflection.FieldInfo[] fields = _owningClass.GetFields();
+                        System.Reflection.FieldInfo[] fields = _owningClass.GetFields((System.Reflection.BindingFlags)DescriptorGenerationContext.fieldBindingFlags);
                         foreach (System.Reflection.FieldInfo f in fields)
                         {
                             Object[] fieldAliasAttributes = f.GetCustomAttributes(typeof(IBM.VeltaNor.Caching.Map.FieldAliasAttribute), false);
