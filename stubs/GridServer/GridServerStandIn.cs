@@ -26,9 +26,9 @@ namespace IBM.VeltaNor.Caching.Stubs
         public int Partitions = 1;
         public string Domain = "DefaultDomain";
         public int LockTimeout = 10;             // seconds, the maps' default lock timeout
-        // The client's XDF metadata maps (its Constants.XDF_CLASS_DEFINITION_CACHE_MAP / XDF_DESCRIPTOR_CACHE_MAP).
-        public string ClassDefinitionMap = "IBM_XDF_CLASS_DEFINITION_CACHE";
-        public string DescriptorMap = "IBM_XDF_DESCRIPTOR_CACHE";
+        // The client's XDF metadata maps.
+        public string ClassDefinitionMap = IBM.Ws.Caching.Xio.Constants.XDF_CLASS_DEFINITION_CACHE_MAP;
+        public string DescriptorMap = IBM.Ws.Caching.Xio.Constants.XDF_DESCRIPTOR_CACHE_MAP;
         public string User, Password;           // set: requests must carry this user's credential
         public string Certificate, CertificatePassword;   // a PFX file: every connection is TLS (SSL-Required)
     }
@@ -311,7 +311,8 @@ namespace IBM.VeltaNor.Caching.Stubs
 
         ObjectGridDeployment Deployment()
         {
-            ObjectGridConfiguration.Builder og = ObjectGridConfiguration.CreateBuilder().SetName(options.Grid);
+            ObjectGridConfiguration.Builder og = ObjectGridConfiguration.CreateBuilder().SetName(options.Grid)
+                .SetTxTimeout(IBM.Ws.Caching.Xio.ObjectGridConstants.DEFAULT_TX_TIMEOUT_VALUE);
             MapSet.Builder ms = MapSet.CreateBuilder().SetName(MapSetName).SetNumberOfPartitions(options.Partitions)
                 .SetNumInitialContainers(1).SetPlacementStrategy(0).SetPlacementScope(2).SetPlacementScopeTopology(0);
             foreach (string map in options.Maps.Concat(new[] { options.ClassDefinitionMap, options.DescriptorMap }))
@@ -319,7 +320,8 @@ namespace IBM.VeltaNor.Caching.Stubs
                 // Pessimistic, copy-to-bytes, last-access TTL evictor: what both map APIs accept.
                 BackingMapConfiguration bmc = BackingMapConfiguration.CreateBuilder().SetName(map)
                     .SetInternalMap(!options.Maps.Contains(map)).SetCopyMode(35).SetLockStrategy(52)
-                    .SetLockTimeout(options.LockTimeout).SetTtlEvictorType(2).SetNullValueSupported(false).Build();
+                    .SetLockTimeout(options.LockTimeout).SetTtlEvictorType(2).SetNullValueSupported(false)
+                    .SetConfigMetadata(ConfigMetadata.DefaultInstance).Build();
                 og.AddBackingMapConfiguration(bmc);
                 ms.AddBackingMapConfiguration(bmc);
             }
