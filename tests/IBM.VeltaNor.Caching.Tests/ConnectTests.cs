@@ -8,6 +8,8 @@ namespace IBM.VeltaNor.Caching.Tests
 {
     public class ConnectTests
     {
+        public ConnectTests() { Assert.NotNull(TestLog.Dir); }   // the client's logging starts in the test directory
+
         private static IClientConnectionContext Connect(IGridManager gm, int port)
         {
             return gm.Connect(gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + port),

@@ -31,9 +31,9 @@ namespace IBM.VeltaNor.Caching.Tests
             int port = server.Start();
             try
             {
+                string props = TestLog.Write("logPruningEnabled=false", "xioTimeout=5");
                 IGridManager gm = GridManagerFactory.GetGridManager();
                 ICatalogDomainInfo info = gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + port);
-                string props = TestLog.Write("logPruningEnabled=false", "xioTimeout=5");
                 IClientConnectionContext c1 = gm.Connect(info, props), c2 = gm.Connect(info, props);
                 IGridMapPessimisticAutoTx<OrderKey, Order> m1 = gm.GetGrid(c1, "G").GetGridMapPessimisticAutoTx<OrderKey, Order>("Orders");
                 IGridMapPessimisticAutoTx<OrderKey, Order> m2 = gm.GetGrid(c2, "G").GetGridMapPessimisticAutoTx<OrderKey, Order>("Orders");

@@ -1,0 +1,64 @@
+using System;
+using IBM.VeltaNor.Caching.Map;
+using IBM.VeltaNor.Caching.Security;
+using IBM.VeltaNor.Caching.Stubs;
+using Xunit;
+
+// Connect keeps its properties and security context in process-wide state (the one GridManager, the
+// transport factory), so tests that connect with different properties must not run at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IBM.VeltaNor.Caching.Tests
+{
+    public class SecurityTests
+    {
+        internal static IGrid Open(GridServerStandIn server, params string[] properties)
+        {
+            string file = TestLog.Write(properties);   // first: the client's logging starts in the test directory
+            IGridManager gm = GridManagerFactory.GetGridManager();
+            IClientConnectionContext ctx = gm.Connect(gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + server.Port), file);
+            return gm.GetGrid(ctx, "Grid");
+        }
+
+        internal static string[] Secure(string credential, params string[] more)
+        {
+            string[] p = { "logPruningEnabled=false", "securityEnabled=true", "credentialAuthentication=Required",
+                "credentialGeneratorAssembly=IBM.VeltaNor.Caching",
+                "credentialGeneratorClass=IBM.VeltaNor.Caching.Security.UserPasswordCredentialGenerator",
+                "credentialGeneratorProps=" + credential };
+            string[] all = new string[p.Length + more.Length];
+            p.CopyTo(all, 0);
+            more.CopyTo(all, p.Length);
+            return all;
+        }
+
+        internal static T Cause<T>(Exception e) where T : Exception
+        {
+            while (e != null && !(e is T)) e = e.InnerException;
+            return (T)e;
+        }
+
+        [Fact]
+        public void ServerAcceptsTheRightCredentialAndRefusesAWrongOne()
+        {
+            GridServerStandIn server = new GridServerStandIn(new GridServerOptions { User = "alice", Password = "secret", Domain = "SecureDomain" });
+            server.Start();
+            try
+            {
+                IGrid grid = Open(server, Secure("alice secret", "transportType=TCP/IP"));
+                IGridMapPessimisticAutoTx<string, string> map = grid.GetGridMapPessimisticAutoTx<string, string>("Map1");
+                map.Put("k", "v");
+                Assert.Equal("v", grid.GetGridMapPessimisticAutoTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "secret")).Get("k"));
+                IGridMapPessimisticTx<string, string> wrong = grid.GetGridMapPessimisticTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "guess"));
+                Exception e = Record.Exception(() => { wrong.Transaction.Begin(); wrong.Put("k", "w"); wrong.Transaction.Commit(); });
+                Assert.IsType<TransactionException>(e);
+                Assert.NotNull(Cause<InvalidCredentialException>(e));
+                Assert.Equal("v", map.Get("k"));
+                e = Record.Exception(() => Open(server, Secure("alice guess", "transportType=TCP/IP")));
+                Assert.IsType<ConnectException>(e);
+                Assert.NotNull(Cause<InvalidCredentialException>(e));
+            }
+            finally { server.Stop(); }
+        }
+    }
+}
