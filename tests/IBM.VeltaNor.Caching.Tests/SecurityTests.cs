@@ -20,16 +20,12 @@ namespace IBM.VeltaNor.Caching.Tests
             return gm.GetGrid(ctx, "Grid");
         }
 
-        internal static string[] Secure(string credential, params string[] more)
+        static string[] Secure(string credential)
         {
-            string[] p = { "logPruningEnabled=false", "securityEnabled=true", "credentialAuthentication=Required",
+            return new[] { "logPruningEnabled=false", "securityEnabled=true", "transportType=TCP/IP", "credentialAuthentication=Required",
                 "credentialGeneratorAssembly=IBM.VeltaNor.Caching",
                 "credentialGeneratorClass=IBM.VeltaNor.Caching.Security.UserPasswordCredentialGenerator",
                 "credentialGeneratorProps=" + credential };
-            string[] all = new string[p.Length + more.Length];
-            p.CopyTo(all, 0);
-            more.CopyTo(all, p.Length);
-            return all;
         }
 
         internal static T Cause<T>(Exception e) where T : Exception
@@ -45,7 +41,7 @@ namespace IBM.VeltaNor.Caching.Tests
             server.Start();
             try
             {
-                IGrid grid = Open(server, Secure("alice secret", "transportType=TCP/IP"));
+                IGrid grid = Open(server, Secure("alice secret"));
                 IGridMapPessimisticAutoTx<string, string> map = grid.GetGridMapPessimisticAutoTx<string, string>("Map1");
                 map.Put("k", "v");
                 Assert.Equal("v", grid.GetGridMapPessimisticAutoTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "secret")).Get("k"));
@@ -54,7 +50,7 @@ namespace IBM.VeltaNor.Caching.Tests
                 Assert.IsType<TransactionException>(e);
                 Assert.NotNull(Cause<InvalidCredentialException>(e));
                 Assert.Equal("v", map.Get("k"));
-                e = Record.Exception(() => Open(server, Secure("alice guess", "transportType=TCP/IP")));
+                e = Record.Exception(() => Open(server, Secure("alice guess")));
                 Assert.IsType<ConnectException>(e);
                 Assert.NotNull(Cause<InvalidCredentialException>(e));
             }

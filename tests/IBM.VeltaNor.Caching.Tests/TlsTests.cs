@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using IBM.VeltaNor.Caching.Map;
 using IBM.VeltaNor.Caching.Stubs;
 using Xunit;
@@ -40,11 +41,11 @@ namespace IBM.VeltaNor.Caching.Tests
             {
                 string[] tls = { "logPruningEnabled=false", "securityEnabled=true", "transportType=SSL-Required", "protocol=Tls12",
                     "credentialAuthentication=Never" };
-                IGrid grid = SecurityTests.Open(s, Concat(tls, "publicKeyFile=" + server + ".cer"));
+                IGrid grid = SecurityTests.Open(s, tls.Concat(new[] { "publicKeyFile=" + server + ".cer" }).ToArray());
                 IGridMapPessimisticAutoTx<string, string> map = grid.GetGridMapPessimisticAutoTx<string, string>("Map1");
                 map.Put("k", "v");
                 Assert.Equal("v", map.Get("k"));
-                Exception e = Record.Exception(() => SecurityTests.Open(s2, Concat(tls, "publicKeyFile=" + other + ".cer")));
+                Exception e = Record.Exception(() => SecurityTests.Open(s2, tls.Concat(new[] { "publicKeyFile=" + other + ".cer" }).ToArray()));
                 Assert.IsType<ConnectException>(e);
                 Assert.NotNull(SecurityTests.Cause<System.Security.Authentication.AuthenticationException>(e));
             }
@@ -56,7 +57,5 @@ namespace IBM.VeltaNor.Caching.Tests
                 IBM.Ws.Caching.Xio.XIOConnectionControllerFactory.Shutdown();
             }
         }
-
-        static string[] Concat(string[] a, string b) { string[] r = new string[a.Length + 1]; a.CopyTo(r, 0); r[a.Length] = b; return r; }
     }
 }
