@@ -724,8 +724,7 @@ namespace IBM.Ws.Caching.Xio
                     transactionAttributes[TransactionAttribute.TIMER_RUNNING] = false;
                     long current = XioDotNetUtils.currentTimeMillis();
                     // An expired timer at completion makes the transaction rollback-only with a
-                    // timeout cause. commit then fails through ROLLBACK_PENDING or later checks,
-                    // not here.
+                    // timeout cause, so commit fails on the check below.
                     if (current >= ivTxExpirationTime)
                     {
                         String startEndInfo = getTimeoutInfo(ivTxStartTime, ivTxExpirationTime);
@@ -746,7 +745,7 @@ namespace IBM.Ws.Caching.Xio
                     }
                 }
 
-                if (transactionAttributes[TransactionAttribute.ROLLBACK_PENDING])
+                if (transactionAttributes[TransactionAttribute.ROLLBACK_PENDING] || transactionAttributes[TransactionAttribute.ROLLBACK_ONLY])
                     optmisticCollisionOccurredEarlier = true;
 
             }//end lock(this)
