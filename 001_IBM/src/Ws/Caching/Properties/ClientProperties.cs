@@ -744,6 +744,8 @@ namespace IBM.Ws.Caching.Properties
             foreach (string filter in filters)
             {
                 string testFilter = filter.Trim();
+                if (testFilter.Length == 0)
+                    continue;
                 if (IsValidDirectoryFilterString(testFilter))
                 {
                     filterSet.Add(testFilter);
@@ -784,6 +786,8 @@ namespace IBM.Ws.Caching.Properties
             foreach (string filter in filters)
             {
                 string testFilter = filter.Trim();
+                if (testFilter.Length == 0)
+                    continue;
                 if (IsValidFileFilterString(testFilter))
                 {
                     filterSet.Add(testFilter);
