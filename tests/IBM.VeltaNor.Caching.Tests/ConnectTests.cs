@@ -8,20 +8,25 @@ namespace IBM.VeltaNor.Caching.Tests
 {
     public class ConnectTests
     {
-        private static IClientConnectionContext Connect(IGridManager gm, int port)
+        internal static IClientConnectionContext Connect(int port, params string[] properties)
         {
-            return gm.Connect(gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + port),
-                TestLog.Write("logPruningEnabled=false", "xioTimeout=5"));
+            IGridManager gm = GridManagerFactory.GetGridManager();
+            return gm.Connect(gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + port), TestLog.Write(properties));
         }
 
-        [Fact]
-        public void ConnectWhereNothingListensGivesConnectException()
+        internal static int FreePort()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            Assert.Throws<ConnectException>(() => Connect(GridManagerFactory.GetGridManager(), port));
+            return port;
+        }
+
+        [Fact]
+        public void ConnectWhereNothingListensGivesConnectException()
+        {
+            Assert.Throws<ConnectException>(() => Connect(FreePort(), "logPruningEnabled=false", "xioTimeout=5"));
         }
 
         [Fact]
@@ -33,7 +38,7 @@ namespace IBM.VeltaNor.Caching.Tests
             try
             {
                 IGridManager gm = GridManagerFactory.GetGridManager();
-                IClientConnectionContext context = Connect(gm, port);
+                IClientConnectionContext context = Connect(port, "logPruningEnabled=false", "xioTimeout=5");
                 Assert.Equal("D1", context.DomainName);
                 IGrid grid = gm.GetGrid(context, "G1");
                 Assert.Equal("G1", grid.Name);

@@ -1,16 +1,17 @@
 using System;
 using System.IO;
 using System.Threading;
-using IBM.Ws.Caching.LogFilePruner;
-using IBM.Ws.Caching.Properties;
 using Xunit;
 
 namespace IBM.VeltaNor.Caching.Tests
 {
+    // The only test that connects with pruning on. Connect starts one pruner per AppDomain from GridManager's
+    // shared clientProps field, which a parallel Connect could overwrite, so this runs alone.
+    [CollectionDefinition("Pruner", DisableParallelization = true), Collection("Pruner")]
     public class LogPrunerTests
     {
         [Fact]
-        public void OldLogDirectoriesArePruned()
+        public void ThePrunerThatConnectStartsPrunesOldLogDirectories()
         {
             string old = Path.Combine(TestLog.Dir, "logs", "app_100_1"), young = Path.Combine(TestLog.Dir, "logs", "app_200_1");
             Directory.CreateDirectory(old);
@@ -22,14 +23,12 @@ namespace IBM.VeltaNor.Caching.Tests
             }
             File.WriteAllText(Path.Combine(young, "SystemOut.log"), "young");
 
-            ClientProperties props = new ClientProperties(TestLog.Write("logPruningMaxLogfileAge=5"));
-            new Thread(new LogPrunerThread(props).LogPrunerThreadStart) { IsBackground = true }.Start();
+            Assert.Throws<ConnectException>(() => ConnectTests.Connect(ConnectTests.FreePort(), "logPruningMaxLogfileAge=5", "xioTimeout=5"));
 
-            for (int i = 0; i < 100 && Directory.Exists(old); i++)
+            for (int i = 0; i < 100 && !TestLog.Read("SystemOut.log").Contains("CWOBJ6211I: Log pruning of"); i++)
                 Thread.Sleep(100);
             Assert.False(Directory.Exists(old));
             Assert.True(File.Exists(Path.Combine(young, "SystemOut.log")));
-            Assert.Contains("CWOBJ6211I: Log pruning of", TestLog.Read("SystemOut.log"));
         }
     }
 }

@@ -12,6 +12,10 @@ namespace IBM.VeltaNor.Caching.Tests
     {
         internal static readonly string Dir = Init();
 
+        // Runs when the assembly loads, so no test, in any order, reaches ClientLogger before Init.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Start() { GC.KeepAlive(Dir); }
+
         private static string Init()
         {
             string dir = Path.Combine(Path.GetTempPath(), "vn-" + Guid.NewGuid().ToString("N"));
@@ -69,4 +73,9 @@ namespace IBM.VeltaNor.Caching.Tests
             Assert.False(log.IsEnabled(LogLevel.Debug));
         }
     }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }
