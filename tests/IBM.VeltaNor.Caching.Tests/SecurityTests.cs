@@ -14,10 +14,7 @@ namespace IBM.VeltaNor.Caching.Tests
     {
         internal static IGrid Open(GridServerStandIn server, params string[] properties)
         {
-            string file = TestLog.Write(properties);   // first: the client's logging starts in the test directory
-            IGridManager gm = GridManagerFactory.GetGridManager();
-            IClientConnectionContext ctx = gm.Connect(gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + server.Port), file);
-            return gm.GetGrid(ctx, "Grid");
+            return GridManagerFactory.GetGridManager().GetGrid(ConnectTests.Connect(server.Port, properties), "Grid");
         }
 
         static string[] Secure(string credential)
@@ -26,12 +23,6 @@ namespace IBM.VeltaNor.Caching.Tests
                 "credentialGeneratorAssembly=IBM.VeltaNor.Caching",
                 "credentialGeneratorClass=IBM.VeltaNor.Caching.Security.UserPasswordCredentialGenerator",
                 "credentialGeneratorProps=" + credential };
-        }
-
-        internal static T Cause<T>(Exception e) where T : Exception
-        {
-            while (e != null && !(e is T)) e = e.InnerException;
-            return (T)e;
         }
 
         [Fact]
@@ -48,11 +39,11 @@ namespace IBM.VeltaNor.Caching.Tests
                 IGridMapPessimisticTx<string, string> wrong = grid.GetGridMapPessimisticTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "guess"));
                 Exception e = Record.Exception(() => { wrong.Transaction.Begin(); wrong.Put("k", "w"); wrong.Transaction.Commit(); });
                 Assert.IsType<TransactionException>(e);
-                Assert.NotNull(Cause<InvalidCredentialException>(e));
+                Assert.IsType<InvalidCredentialException>(TestGrid.Root(e));
                 Assert.Equal("v", map.Get("k"));
                 e = Record.Exception(() => Open(server, Secure("alice guess")));
                 Assert.IsType<ConnectException>(e);
-                Assert.NotNull(Cause<InvalidCredentialException>(e));
+                Assert.IsType<InvalidCredentialException>(TestGrid.Root(e));
             }
             finally { server.Stop(); }
         }

@@ -47,7 +47,8 @@ namespace IBM.VeltaNor.Caching.Tests
                 Assert.Equal("v", map.Get("k"));
                 Exception e = Record.Exception(() => SecurityTests.Open(s2, tls.Concat(new[] { "publicKeyFile=" + other + ".cer" }).ToArray()));
                 Assert.IsType<ConnectException>(e);
-                Assert.NotNull(SecurityTests.Cause<System.Security.Authentication.AuthenticationException>(e));
+                while (e != null && !(e is System.Security.Authentication.AuthenticationException)) e = e.InnerException;
+                Assert.NotNull(e);
             }
             finally
             {
