@@ -43,6 +43,9 @@ namespace IBM.VeltaNor.Caching.Tests
                 IGrid grid = gm.GetGrid(context, "G1");
                 Assert.Equal("G1", grid.Name);
                 Assert.Equal(new[] { "M1", "M2" }, grid.GetGridMapNames().OrderBy(n => n));
+                Assert.False(grid.IsSecurityEnabled);
+                Assert.Equal(System.TimeSpan.FromSeconds(600), grid.TransactionTimeout);
+                Assert.Throws<System.ArgumentException>(() => gm.Disconnect(null));
                 Assert.True(gm.Disconnect(context));
                 Assert.False(gm.Disconnect(context));
             }
