@@ -27,6 +27,31 @@ namespace IBM.VeltaNor.Caching.Tests
             }
         }
 
+        /// <summary>The map's time to live goes with each write; a touch restarts it, an invalidate drops the entry.</summary>
+        [Fact]
+        public void TimeToLiveTouchAndInvalidate()
+        {
+            using (TestGrid g = new TestGrid(3))
+            {
+                IGridMapPessimisticAutoTx<string, string> map = g.Open().GetGridMapPessimisticAutoTx<string, string>("M1");
+                IGridMapPessimisticAutoTx<string, string> other = g.Open().GetGridMapPessimisticAutoTx<string, string>("M1");
+                map.TimeToLive = System.TimeSpan.FromSeconds(2);
+                map.PutAll(new Dictionary<string, string> { { "t", "1" }, { "u", "2" }, { "i", "3" } });
+                map.Invalidate("i");
+                Assert.Equal(new[] { true, true, false }, other.ContainsKeyAll(new[] { "t", "u", "i" }));
+                System.Threading.Thread.Sleep(1200);
+                other.Touch("t");
+                Assert.False(other.TryTouch("i"));
+                System.Threading.Thread.Sleep(1200);
+                Assert.Equal(new[] { true, false }, other.ContainsKeyAll(new[] { "t", "u" }));
+                map.ResetToDefaults();
+                map.Put("u", "4");
+                System.Threading.Thread.Sleep(2200);
+                Assert.Equal("4", other.Get("u"));
+                Assert.False(other.ContainsKey("t"));
+            }
+        }
+
         /// <summary>A bulk write runs one transaction per partition: a refused partition leaves the others written.</summary>
         [Fact]
         public void BulkCallsSplitPerPartition()

@@ -18,14 +18,12 @@ namespace IBM.VeltaNor.Caching.Tests
             port = Server.Start();
         }
 
-        /// <summary>A new client's grid G1 (the properties first: they set up the log folder).</summary>
+        /// <summary>A new client's grid G1.</summary>
         internal IGrid Open()
         {
-            string props = TestLog.Write("logPruningEnabled=false", "xioTimeout=5");
-            IGridManager gm = GridManagerFactory.GetGridManager();
-            IClientConnectionContext context = gm.Connect(gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + port), props);
+            IClientConnectionContext context = ConnectTests.Connect(port, "logPruningEnabled=false", "xioTimeout=5");
             contexts.Add(context);
-            return gm.GetGrid(context, "G1");
+            return GridManagerFactory.GetGridManager().GetGrid(context, "G1");
         }
 
         /// <summary>The innermost cause: what the server refused with.</summary>
