@@ -1051,7 +1051,10 @@ namespace IBM.Ws.Caching.ApiImpl
             // setters, so they are logged and truncated to whole seconds again.
             this._transaction.TransactionTimeout = this.defaulttxtimeout;
             this._transaction.TransactionIsolationLevel = this.defaulttxisolationlevel;
-            this.TimeToLive = this.defaulttl;
+            // Only a changed time-to-live is set back: the map refuses the setter for evictors
+            // other than last access and last update time.
+            if (this._ttl != this.defaulttl)
+                this.TimeToLive = this.defaulttl;
             this.LockTimeout = this.defaultlocktimeout;
         }
 
