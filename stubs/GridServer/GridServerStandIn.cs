@@ -140,8 +140,8 @@ namespace IBM.VeltaNor.Caching.Stubs
                     XIOMessageHdr hdr = XIOMessageHdr.ParseFrom(ReadExactly(s, ReadVarint(s, b)));
                     byte[] body = ReadExactly(s, ReadVarint(s, s.ReadByte()));
                     List<byte[]> chunks = hdr.ChunkSizesList.Select(n => ReadExactly(s, n)).ToList();
-                    // Requests run apart, so one waiting for a lock does not hold up the others.
-                    ThreadPool.QueueUserWorkItem(_ => Dispatch(s, hdr, body, chunks));
+                    // Each request on its own thread, so one waiting for a lock does not hold up the others.
+                    new Thread(() => Dispatch(s, hdr, body, chunks)) { IsBackground = true }.Start();
                 }
             }
             catch (Exception) { }   // connection closed or broken
@@ -213,13 +213,13 @@ namespace IBM.VeltaNor.Caching.Stubs
                     return el.Build();
                 case 21:    // CurrentVersion (location or routing actor)
                     type = 21;
-                    return CurrentVersion.CreateBuilder().SetVersion("8.6.0.3").Build();
+                    return CurrentVersion.CreateBuilder().SetVersion(IBM.Ws.Caching.Xio.ConstantsAPI.OBJECTGRID_BOOTSTRAP_API_VERSION_VALUE).Build();
                 case 26:    // GetDomainIdentifierRequest
                     type = 27;
                     return GetDomainIdentifierResponse.CreateBuilder().SetDomainName(options.Domain).Build();
                 case 34:    // GetObjectGridRouteInfoRequest: "55" + token + grid name
                     string grid = GetObjectGridRouteInfoRequest.ParseFrom(body).GridName;
-                    bool known = grid == options.Grid || grid.StartsWith(Version.ToString()) && grid.EndsWith(options.Grid);
+                    bool known = grid == options.Grid || grid == Version + IBM.Ws.Caching.Xio.Constants.CLIENT_VERSION_ROUTE_REQUEST_TOKEN + options.Grid;
                     type = known ? 35 : 9;
                     return known ? (IMessage)RouteInfo() : EmptyMessage.DefaultInstance;
                 case 36:    // CheckEpochForObjectGridRouteInfoRequest: the route never changes

@@ -107,16 +107,14 @@ namespace IBM.VeltaNor.Caching.Stubs
                         End(tx, false);
                         return Response(red, 1011);
                     }
-                    int first = 0;
+                    int offset = 0;
                     foreach (LogSequenceContext seq in rw.LogSequenceContextList)
                     {
                         IList<ProtoDiffMapValue> dmvs = seq.ProtoDiffMapValuesList;
                         if (dmvs.Count == 0) continue;
-                        // Chunk numbers count from this sequence's first chunk, unless they already count message-wide.
-                        int low = dmvs.Min(d => d.KeyChunk), high = dmvs.Max(d => Math.Max(d.KeyChunk, d.HasValueChunk ? d.ValueChunk : -1));
-                        int offset = low >= first ? 0 : first;
+                        // Chunk numbers count from this sequence's first chunk; the sequences' chunks follow each other.
                         foreach (ProtoDiffMapValue d in dmvs) Apply(tx, Key(partition, seq.MapName, chunks[offset + d.KeyChunk]), d, chunks, offset);
-                        first = offset + high + 1;
+                        offset += dmvs.Max(d => Math.Max(d.KeyChunk, d.HasValueChunk ? d.ValueChunk : -1)) + 1;
                     }
                     if (red.OperationType == 1201) End(tx, true);
                     return Response(red, 1011);
@@ -215,13 +213,12 @@ namespace IBM.VeltaNor.Caching.Stubs
         Tx Find(RequestEventData red)
         {
             Tx tx;
-            return red.HasTranXid && txs.TryGetValue(TxId(red), out tx) ? tx : null;
+            return txs.TryGetValue(TxId(red), out tx) ? tx : null;
         }
 
         static string TxId(RequestEventData red)
         {
-            return red.HasTranXid ? red.TranXid.FormatId + ":" + Convert.ToBase64String(red.TranXid.GlobalTransactionId.ToByteArray())
-                : Guid.NewGuid().ToString();
+            return red.TranXid.FormatId + ":" + Convert.ToBase64String(red.TranXid.GlobalTransactionId.ToByteArray());
         }
 
         static string Key(int partition, string map, byte[] key)
