@@ -237,8 +237,8 @@ namespace Google.ProtocolBuffers
             foreach (object v in values)
             {
                 IList list = v as IList;
-                if (list == null) h = h * 31 + (v == null ? 0 : v.GetHashCode());
-                else foreach (object e in list) h = h * 31 + e.GetHashCode();
+                h = h * 31 + (v == null || list != null ? 0 : v.GetHashCode());
+                if (list != null) foreach (object e in list) h = h * 31 + e.GetHashCode();
             }
             return h;
         }
