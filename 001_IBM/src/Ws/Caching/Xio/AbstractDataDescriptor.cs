@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using IBM.Ws.Caching.Serializer;
 using IBM.Ws.Caching.Logging;
+using Google.ProtocolBuffers.Collections;
 
 namespace IBM.Ws.Caching.Xio
 {
@@ -128,7 +129,7 @@ namespace IBM.Ws.Caching.Xio
             }
             else
             {
-                attributes = new System.Collections.ObjectModel.ReadOnlyDictionary<string, Attribute>(attributes);
+                attributes = new Google.ProtocolBuffers.Collections.ReadOnlyDictionary<string, Attribute>(attributes);
             }
 
             this.validate();

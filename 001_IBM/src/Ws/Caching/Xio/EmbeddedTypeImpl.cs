@@ -2,7 +2,7 @@ namespace IBM.Ws.Caching.Xio
 {
     using System;
     using System.Collections.Generic;
-    using System.Collections.ObjectModel;
+    using Google.ProtocolBuffers.Collections;
     using Initializable = IBM.Ws.Caching.Serializer.Initializable;
 
     /// <summary>
