@@ -11,30 +11,33 @@ namespace IBM.Ws.Caching.Utils
     {
         private static readonly ClientLogger logger = ClientLogger.GetClientLogger("Client.Utils", "XsByteBufferManager");
 
-        /// <summary>Buffer sizes of the pools, smallest first.</summary>
+        /// <summary>Buffer sizes of the pools when the properties name none.</summary>
         private static readonly int[] POOL_SIZES = { 1024, 8 * 1024, 64 * 1024 };
 
         private static volatile XsByteBufferManager instance;
 
         private readonly XsByteBufferPool[] pools;
 
-        private XsByteBufferManager()
+        /// <summary>One pool per size, smallest first, each keeping up to depth buffers.</summary>
+        private XsByteBufferManager(int depth, int[] sizes)
         {
-            pools = new XsByteBufferPool[POOL_SIZES.Length];
-            for (int i = 0; i < POOL_SIZES.Length; i++)
+            sizes = (int[])sizes.Clone();
+            System.Array.Sort(sizes);
+            pools = new XsByteBufferPool[sizes.Length];
+            for (int i = 0; i < sizes.Length; i++)
             {
-                pools[i] = new XsByteBufferPool(XsByteBufferPool.DEFAULT_BYTE_BUFFER_POOL_DEPTH, POOL_SIZES[i]);
+                pools[i] = new XsByteBufferPool(depth, sizes[i]);
             }
         }
 
-        /// <summary>Creates the manager once; later calls keep the first one.</summary>
+        /// <summary>Creates the manager once, from the bufferPoolDepth and bufferPoolSizes properties; later calls keep the first one.</summary>
         public static void Initialize(ClientProperties props)
         {
             lock (logger)
             {
                 if (instance == null)
                 {
-                    instance = new XsByteBufferManager();
+                    instance = new XsByteBufferManager(props.BufferPoolDepth, props.BufferPoolSizes ?? POOL_SIZES);
                     if (logger.IsDebugEnabled) logger.Debug("Initialize: largest pool size " + instance.getLargestPoolSize());
                 }
             }
@@ -48,7 +51,7 @@ namespace IBM.Ws.Caching.Utils
 
         public int getLargestPoolSize()
         {
-            return POOL_SIZES[POOL_SIZES.Length - 1];
+            return pools[pools.Length - 1].Size;
         }
 
         public XsByteBuffer allocate(int size)
