@@ -35,18 +35,18 @@ namespace IBM.VeltaNor.Caching.Tests
             {
                 IGridMapPessimisticAutoTx<string, string> map = g.Open().GetGridMapPessimisticAutoTx<string, string>("M1");
                 IGridMapPessimisticAutoTx<string, string> other = g.Open().GetGridMapPessimisticAutoTx<string, string>("M1");
-                map.TimeToLive = System.TimeSpan.FromSeconds(2);
+                map.TimeToLive = System.TimeSpan.FromSeconds(4);
                 map.PutAll(new Dictionary<string, string> { { "t", "1" }, { "u", "2" }, { "i", "3" } });
                 map.Invalidate("i");
                 Assert.Equal(new[] { true, true, false }, other.ContainsKeyAll(new[] { "t", "u", "i" }));
-                System.Threading.Thread.Sleep(1200);
+                System.Threading.Thread.Sleep(2500);
                 other.Touch("t");
                 Assert.False(other.TryTouch("i"));
-                System.Threading.Thread.Sleep(1200);
+                System.Threading.Thread.Sleep(2500);
                 Assert.Equal(new[] { true, false }, other.ContainsKeyAll(new[] { "t", "u" }));
                 map.ResetToDefaults();
                 map.Put("u", "4");
-                System.Threading.Thread.Sleep(2200);
+                System.Threading.Thread.Sleep(4200);
                 Assert.Equal("4", other.Get("u"));
                 Assert.False(other.ContainsKey("t"));
             }

@@ -5,9 +5,7 @@ using Xunit;
 
 namespace IBM.VeltaNor.Caching.Tests
 {
-    // The only test that connects with pruning on. Connect starts one pruner per AppDomain from GridManager's
-    // shared clientProps field, which a parallel Connect could overwrite, so this runs alone.
-    [CollectionDefinition("Pruner", DisableParallelization = true), Collection("Pruner")]
+    // The only test that connects with pruning on: Connect starts one pruner per AppDomain.
     public class LogPrunerTests
     {
         [Fact]

@@ -32,9 +32,8 @@ namespace IBM.VeltaNor.Caching.Tests
             try
             {
                 IGridManager gm = GridManagerFactory.GetGridManager();
-                ICatalogDomainInfo info = gm.CatalogDomainManager.CreateCatalogDomainInfo("127.0.0.1:" + port);
-                string props = TestLog.Write("logPruningEnabled=false", "xioTimeout=5");
-                IClientConnectionContext c1 = gm.Connect(info, props), c2 = gm.Connect(info, props);
+                IClientConnectionContext c1 = ConnectTests.Connect(port, "logPruningEnabled=false", "xioTimeout=5");
+                IClientConnectionContext c2 = ConnectTests.Connect(port, "logPruningEnabled=false", "xioTimeout=5");
                 IGridMapPessimisticAutoTx<OrderKey, Order> m1 = gm.GetGrid(c1, "G").GetGridMapPessimisticAutoTx<OrderKey, Order>("Orders");
                 IGridMapPessimisticAutoTx<OrderKey, Order> m2 = gm.GetGrid(c2, "G").GetGridMapPessimisticAutoTx<OrderKey, Order>("Orders");
 
