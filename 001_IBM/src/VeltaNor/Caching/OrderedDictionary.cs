@@ -376,10 +376,13 @@ namespace IBM.VeltaNor.Caching
         /// <returns>True if the key value pair is in the collection, false otherwise</returns>
         public Boolean Remove(KeyValuePair<TKey, TValue> kvp)
         {
-            // Only the key is compared. The entry is removed even when its value differs from
-            // kvp.Value, which differs from ICollection semantics.
-            Boolean result = this._orderedDictionary.Contains(kvp.Key);
-            this._orderedDictionary.Remove(kvp.Key);
+            // Both the key and the value are compared. The entry is removed only when its value
+            // matches kvp.Value, as ICollection semantics require.
+            Boolean result = this.Contains(kvp);
+            if (result)
+            {
+                this._orderedDictionary.Remove(kvp.Key);
+            }
             return result;
         }
 
