@@ -223,9 +223,9 @@ namespace IBM.Ws.Caching.ApiImpl
                 // passes.
                 foreach (Plugin pluginType in pluginTypes)
                 {
-                    if (pluginType.Equals(PluginTypeImpl.MAP_SERIALIZER_PLUGIN)
-                        || pluginType.Equals(PluginTypeImpl.OBJECT_TRANSFORMER)
-                        || pluginType.Equals(PluginTypeImpl.OPTIMISTIC_CALLBACK))
+                    if (PluginTypeImpl.MAP_SERIALIZER_PLUGIN.Equals(pluginType.getPluginType())
+                        || PluginTypeImpl.OBJECT_TRANSFORMER.Equals(pluginType.getPluginType())
+                        || PluginTypeImpl.OPTIMISTIC_CALLBACK.Equals(pluginType.getPluginType()))
                     {
                         var exMsg = "IGridMapPessimisticTx does not support the '" + pluginType.getPluginType().ToString()
                                     + "' plugin type found in map '" + mapName + "'";
