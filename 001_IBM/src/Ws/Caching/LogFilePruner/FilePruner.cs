@@ -50,8 +50,8 @@ namespace IBM.Ws.Caching.LogFilePruner
         }
 
         /// <summary>
-        /// Subdirectories are found with AllDirectories and then recursed into again, so nested
-        /// matching directories can be counted more than once.
+        /// Subdirectories are found with AllDirectories, so each one is sized once without
+        /// recursing into it again.
         /// </summary>
         public long GetTotalLogFileSize(String directoryPath)
         {
@@ -62,9 +62,10 @@ namespace IBM.Ws.Caching.LogFilePruner
                 // Recursively find all files under 'build specified hostname'/'server name'
                 HashSet<String> subDirPaths = GetMatchingSubDirNames(directoryPath);
 
-                // Recursive call
+                // Size the matching files in each subdirectory found above
                 foreach (String subDirPath in subDirPaths)
-                    totalSize += GetTotalLogFileSize(subDirPath);
+                    foreach (String subFileName in GetMatchingFileNames(subDirPath))
+                        totalSize += new FileInfo(subFileName).Length;
 
                 // Add up the file size in the current directory if any of the file names match 
                 // our list
@@ -137,6 +138,10 @@ namespace IBM.Ws.Caching.LogFilePruner
                     HashSet<String> subDirs = GetMatchingSubDirNames(directoryPath);
                     foreach (String subDirPath in subDirs)
                     {
+                        // A nested directory may already have been removed by an earlier pass
+                        if (!Directory.Exists(subDirPath))
+                            continue;
+
                         // Assume this subdirectory can be deleted
                         bool subDirDeletedSuccessfully = true;
 
@@ -279,7 +284,7 @@ namespace IBM.Ws.Caching.LogFilePruner
             {
                 // The search is recursive. Combined with the recursion in PruneFilesInDir, deeper
                 // matches are visited from several ancestors, and a directory deleted earlier
-                // makes later calls throw.
+                // is skipped by the caller.
                 String[] subDirNames = Directory.GetDirectories(dirPath, dirPattern, SearchOption.AllDirectories);
                 foreach (String subDirName in subDirNames)
                 {
