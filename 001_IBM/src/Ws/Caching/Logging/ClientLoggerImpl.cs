@@ -409,9 +409,10 @@ namespace IBM.Ws.Caching.Logging
         // there are more than 4 parms
         public static String GetMsg<TArgs>(String key, TArgs[] args)
         {
-            // TArgs is unconstrained, so the array does not convert to Object[]. It binds to the
-            // params form as one single argument filling {0}.
-            return String.Format(GetMsgFromKey(key), args);
+            // TArgs is unconstrained, so the array does not convert to Object[]. Each element is
+            // boxed into an Object[] so it is spread as the format arguments.
+            Object[] boxedArgs = (args == null) ? new Object[] { null } : Array.ConvertAll(args, a => (Object)a);
+            return String.Format(GetMsgFromKey(key), boxedArgs);
         }
 
         //This method is to convert key into corresponding message in current locale.
