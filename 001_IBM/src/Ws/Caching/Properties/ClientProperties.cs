@@ -902,7 +902,7 @@ namespace IBM.Ws.Caching.Properties
             watcher = new FileSystemWatcher(parentDirectoryPath, fileToBeMonitored);
 
             // The handler captures clientProp and its current propertyMap. Later edits are
-            // compared against this map as loaded at the time watching began.
+            // compared against this map, whose requestRetryTimeout entry follows each applied change.
             watcher.Changed += new FileSystemEventHandler((s, e) => FileModified(s, e, clientProp.propertyMap, clientProp));
             watcher.Error += new System.IO.ErrorEventHandler(FileError);
             watcher.IncludeSubdirectories = false;
@@ -930,7 +930,16 @@ namespace IBM.Ws.Caching.Properties
             Thread.Sleep(2000);
 
             // Parse the client properties file.
-            IDictionary<string, string> newClientProperties = prop.ParseProperties(e.FullPath);
+            IDictionary<string, string> newClientProperties;
+            try
+            {
+                newClientProperties = prop.ParseProperties(e.FullPath);
+            }
+            catch (IOException ex)
+            {
+                if (logger.IsDebugEnabled) logger.Debug("Error reading client properties file {0} - {1}. {2}", e.FullPath, ex.GetType(), ex.Message);
+                return;
+            }
 
             var changedPropertyList = new Dictionary<string, string>();
 
@@ -991,6 +1000,7 @@ namespace IBM.Ws.Caching.Properties
                         }
                         if (logger.IsDebugEnabled) logger.Debug("Only requestRetryTimout is dynamically modifiable at this time.");
                     }
+                    iProp[REQUEST_RETRY_TIMEOUT] = changedPropertyList[REQUEST_RETRY_TIMEOUT];
                 }
                 else
                 {
