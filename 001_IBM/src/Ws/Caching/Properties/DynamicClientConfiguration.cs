@@ -78,10 +78,9 @@ namespace IBM.Ws.Caching.Properties
                 {
                     logger.Debug("Listening for events in the loaded client property file");
                 }
-                // Blocks this worker thread on console input so the using block, and with it the
-                // watcher, stays alive. Once a line is read the watcher is disposed and monitoring
-                // stops.
-                Console.ReadLine(); 
+                // Blocks this worker thread indefinitely so the using block, and with it the
+                // watcher, stays alive.
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite); 
             }
         }
 
@@ -96,11 +95,21 @@ namespace IBM.Ws.Caching.Properties
             // event rather than at once. A single save can raise several Changed events, and each
             // one repeats this whole comparison.
             System.Threading.Thread.Sleep(2000);
-            IDictionary<String, String> nprop = ReReadFile(e.FullPath);
+            IDictionary<String, String> nprop;
+            try
+            {
+                nprop = ReReadFile(e.FullPath);
+            }
+            catch (IOException e2)
+            {
+                logger.Error("Error while reading Client properties file: " + e2.Message);
+                return;
+            }
             IDictionary<String, String> diffProp = new Dictionary<String, String>();
             // Only keys loaded at startup are compared, so a key added to the file later is
-            // ignored. Values are compared against the startup map, not the last reread, so a
-            // changed value keeps showing as different on every later event.
+            // ignored. Values are compared against the startup map, which only records an applied
+            // requestRetryTimeout, so another changed value keeps showing as different on every
+            // later event.
             foreach (String key in iProp.Keys)
             {
                 if (nprop.Keys.Contains(key))
@@ -133,6 +142,7 @@ namespace IBM.Ws.Caching.Properties
                     // A non-numeric value throws here. The catch below then skips the update, so
                     // the timeout keeps its old value.
                     int i = Convert.ToInt32(diffProp["requestRetryTimeout"]);
+                    iProp["requestRetryTimeout"] = diffProp["requestRetryTimeout"];
                     if (diffProp.Count == 1)
                     {
                         prop.RequestRetryTimeout = i;
