@@ -634,6 +634,15 @@ namespace IBM.Ws.Caching.Serializer
 		/// </summary>
 		public void reOpen()
 		{
+			if (bufferMgr == null)
+			{
+				bufferMgr = XsByteBufferManager.getInstance();
+				if (bufferMgr == null)
+				{
+					XsByteBufferManager.Initialize(new IBM.Ws.Caching.Properties.ClientProperties());
+					bufferMgr = XsByteBufferManager.getInstance();
+				}
+			}
 			isallocated = true;
             byteBuffer = bufferMgr.allocate(_size);
 			_bytes = byteBuffer.array();
