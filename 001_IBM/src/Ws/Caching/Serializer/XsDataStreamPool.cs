@@ -188,10 +188,9 @@ namespace IBM.Ws.Caching.Serializer
                     throw new IBM.VeltaNor.Caching.GridException(ioe);
                 }
 
-                // XsByteArrayInputStream instances always go to the buffer stack, while the
-                // byte-array getters take from the byte stack and cast to that type, so the byte
-                // stack only feeds them streams of another type.
-                if(stream is XsByteArrayInputStream)
+                // XsByteArrayInputStream instances go to the byte stack, which the byte-array
+                // getters take from and cast to that type; other streams go to the buffer stack.
+                if(!(stream is XsByteArrayInputStream))
                 {
                     lock (bufInputStream)
                     {
