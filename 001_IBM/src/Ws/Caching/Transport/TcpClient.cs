@@ -305,7 +305,7 @@ namespace IBM.Ws.Caching.Transport
             }
 
             // The stream is closed before the socket it wraps.
-            Stream.Close();
+            if (Stream != null) Stream.Close();
             Client.Close();
         }
 
