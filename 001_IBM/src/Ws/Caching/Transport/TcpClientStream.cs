@@ -282,7 +282,8 @@ namespace IBM.Ws.Caching.Transport
             }
             // The caller's callback is invoked outside the lock, so it may call EndWrite or start
             // the next write.
-            this.writeCB(result);
+            AsyncCallback cb = this.writeCB;
+            if (cb != null) cb(result);
         }
         
         /// <summary>
@@ -548,7 +549,8 @@ namespace IBM.Ws.Caching.Transport
                 }
             }
             // Invoked outside the lock so the callback can call EndRead or begin another read.
-            this.readCB(result);
+            AsyncCallback cb = this.readCB;
+            if (cb != null) cb(result);
         }
         #endregion - - - - - - - - - - Read - - - - - - - - - -
 
