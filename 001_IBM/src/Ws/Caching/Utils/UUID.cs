@@ -174,8 +174,8 @@ namespace IBM.Ws.Caching.Utils{
             }
 
             // The low 44 bits hold about 557 years of milliseconds from 1970. The process ID
-            // starts at bit 44 and the version nibble sits on top.
-            _uuidHigh = _CURRENT_VERSION_ID | ((ulong)_PID << 44) | (now & 0x00000fffffffffffL);
+            // keeps its low 16 bits from bit 44 and the version nibble sits on top.
+            _uuidHigh = _CURRENT_VERSION_ID | ((ulong)(_PID & 0xffff) << 44) | (now & 0x00000fffffffffffL);
             // The top three bits are always set. The 13-bit clock sequence occupies bits 48 to 60.
             _uuidLow = 0xe000000000000000L | ((setClockSeq & 0x00001fffUL) << 48);
             // Only the low 48 bits of the adapter value are kept.
