@@ -229,10 +229,6 @@ namespace IBM.Ws.Caching.Xio
             {
                 result = result * 17 + _id.GetHashCode();
             }
-            if (_xsTargetServer != null)
-            {
-                result = result * 17 + _xsTargetServer.GetHashCode();
-            }
             return result;
         }
     }
