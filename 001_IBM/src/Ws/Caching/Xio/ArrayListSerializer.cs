@@ -134,7 +134,7 @@ namespace IBM.Ws.Caching.Xio
             // Skip over the reference Id bytes
             int totalNumBytes = dataStream.readInt();
 
-            dataStream.position();
+            int listStart = dataStream.position();
             int size = dataStream.readVarintAsInt();
 
             // since list is of unknown size at this point, use it as is
@@ -160,12 +160,17 @@ namespace IBM.Ws.Caching.Xio
                     {
                         deserializerFromTypeId = serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
                     }
-                    // An element whose type id has no descriptor or serializer is not added, so
-                    // the list can end up shorter than size.
+                    // An element whose type id has no descriptor or serializer has no known size, so
+                    // it and the remaining elements are skipped and the read jumps to the list end.
                     if (deserializerFromTypeId != null && deserializerFromTypeId.Serializer != null)
                     {
                         object valueFieldVal = deserializerFromTypeId.Serializer.deserializeObject<Object>(context);
                         list.Add(valueFieldVal);
+                    }
+                    else
+                    {
+                        dataStream.position(listStart + totalNumBytes);
+                        break;
                     }
                 }
             }
