@@ -131,8 +131,8 @@ namespace IBM.Ws.Caching.Xio
                 {
                     descriptor = this.serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
                 }
-                // An element whose type has no descriptor or serializer is left as null in the
-                // array.
+                // An element whose type has no descriptor or serializer has no known size, so it
+                // and the remaining elements are left as null and the read jumps to the array end.
                 if (descriptor != null && descriptor.Serializer != null)
                 {
                     Object enumObj = descriptor.Serializer.deserializeObject<Object>(context);
@@ -146,6 +146,15 @@ namespace IBM.Ws.Caching.Xio
                     {
                         logger.Debug(e.Message);
                     }
+                    catch (InvalidCastException e)
+                    {
+                        logger.Debug(e.Message);
+                    }
+                }
+                else
+                {
+                    stream.position((int)startPosition + serLength);
+                    break;
                 }
             }
             return retObject;
@@ -223,6 +232,7 @@ namespace IBM.Ws.Caching.Xio
                         // bytes.
                         hashCode = (hashCode * 31) + (sbyte)stream.readByte();
                     }
+                    break;
                 }
             }
             return hashCode;
@@ -284,6 +294,10 @@ namespace IBM.Ws.Caching.Xio
                     if (descriptor == null || !descriptor.getClassKey().Equals(context.typeId, context.domainHashCode))
                     {
                         descriptor = this.serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
+                    }
+                    if (descriptor == null || descriptor.Serializer == null)
+                    {
+                        break;
                     }
                     // Searches inside each element until a match is found, then stops reading
                     // elements.
