@@ -81,8 +81,8 @@ namespace IBM.Ws.Caching.Xio
         }
 
         /// <summary>
-        /// Throws ArgumentException on null input. The rebuilt string is only assembled in
-        /// strBuilder and is never stored in keyProperties or valueProperties.
+        /// Throws ArgumentException on null input. Each rebuilt entry is assembled in
+        /// strBuilder and stored in keyProperties or valueProperties.
         /// </summary>
         private void internalSetProperties(string propertyIn, bool key)
         {
@@ -96,6 +96,7 @@ namespace IBM.Ws.Caching.Xio
             propertyIn = propertyIn.Replace("\\\\,", "\\ ,"); // Convert actual \, to "backslash" and separate ","
             string[] arrFields = propertyIn.Split(',');
             StringBuilder strBuilder = new StringBuilder();
+            LinkedHashMap<string, string> props = new LinkedHashMap<string, string>();
             for (int i = 0; i < arrFields.Length; i++)
             {
                 // Empty fields, as from ",," or a leading or trailing comma, are dropped and never
@@ -110,8 +111,30 @@ namespace IBM.Ws.Caching.Xio
                         // add the comma back
                         strBuilder.Append(",");
                     }
+                    else
+                    {
+                        if (arrFields[i].EndsWith("\\ "))  // value ended in a backslash
+                            strBuilder.Remove(strBuilder.Length - 1, 1);
+                        storeProperty(props, strBuilder.ToString());
+                        strBuilder.Length = 0;
+                    }
                 }
             }
+            if (strBuilder.Length != 0)
+                storeProperty(props, strBuilder.ToString());
+            if (key)
+                keyProperties = props;
+            else
+                valueProperties = props;
+        }
+
+        private static void storeProperty(LinkedHashMap<string, string> props, string entry)
+        {
+            int eq = entry.IndexOf('=');
+            if (eq < 0)
+                props[entry] = "";
+            else
+                props[entry.Substring(0, eq)] = entry.Substring(eq + 1);
         }
 
         private String internalGetProperties(bool key)
