@@ -113,6 +113,14 @@ namespace IBM.Ws.Caching.Xio
             {
                 value[index2] = twosCompleStream[12 - index2];
             }
+            for (int index3 = 8; index3 < 13; index3++)
+            {
+                if (value[index3] != 0)
+                {
+                    String msg = Messages.getMsg("XDF_VALUE_EXCEEDS_CAPACITY_OF_TARGET_TYPE_CWOBJ6342", new object[] { value, (negative ? typeof(long) : typeof(ulong)).FullName });
+                    throw new System.IO.IOException(msg);
+                }
+            }
 
             if (negative)
             {
