@@ -97,6 +97,24 @@ namespace IBM.Ws.Caching.Xio
                     }
                 }
             }
+            else
+            {
+                // Without chunks there is nothing to duplicate, so every listener from index 1 on
+                // gets the message itself.
+                for (int i = 1; i < visibleListeners.Length; i++)
+                {
+                    listener = visibleListeners[i];
+                    try
+                    {
+                        listener.onBroadcast(message);
+                    }
+                    catch (Exception ex)
+                    {
+                        if (logger.IsTraceEnabled)
+                            logger.Trace("dispatch: Error dispatching to listener: {0}, {1} {2} {3}", listener, ex.GetType(), ex.Message, message.ToString());
+                    }
+                }
+            }
 
             // Always dispatch to at least one listener.
             try
