@@ -27,8 +27,8 @@ namespace IBM.Ws.Caching.Xio
 
         public override void deserializeFieldToObject(XDFField field, Object targetObject, InputContext context)
         {
-            // Reads one boolean and stores it in the field as it is.
-            bool obj = context.InputStream.readBoolean();
+            // Calendar deserialization is not supported, so this fails the same way deserializeObject does.
+            Object obj = deserializeObject<Object>(context);
             field.setFieldValue(targetObject, obj);
         }
 
