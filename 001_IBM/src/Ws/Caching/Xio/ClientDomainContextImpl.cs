@@ -132,6 +132,13 @@ namespace IBM.Ws.Caching.Xio
             this.clientSecurityConfiguration = (csContext == null) ? null : csContext.getCsConfig();
             clientSecurityContext = csContext;
             isInternal = internalBool;
+            if (overrideObjectGridConfigs != null)
+            {
+                foreach (ObjectGridConfiguration ogConfig in overrideObjectGridConfigs)
+                {
+                    this.overrideObjectGridConfigs[ogConfig.getName()] = ogConfig;
+                }
+            }
             lock (_lockObject)
             {
                 // Pre-increment under the lock, so numbers start at 1 and no two instances share
