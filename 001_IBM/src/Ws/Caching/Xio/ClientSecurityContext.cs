@@ -61,7 +61,8 @@ namespace IBM.Ws.Caching.Xio
             }
             ivCsConfig = new ClientSecurityConfigurationImpl(clientProperties);
 
-            ivCcAuthenType = ivCsConfig.getCredentialAuthenticationType();
+            ivCredentialAuthenType = ivCsConfig.getCredentialAuthenticationType();
+            ivCcAuthenType = ivCsConfig.getClientCertificateAuthentication();
         }
 
         private bool setCredentialObj(IBM.Ws.Caching.Properties.ClientProperties props)
