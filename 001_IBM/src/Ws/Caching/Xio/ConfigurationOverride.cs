@@ -76,9 +76,9 @@ namespace IBM.Ws.Caching.Xio
                             /// start of BML override
                             IList serverSideBackingMaps = serverSideOGCDefinition.getBackingMapConfigurations();
 
-                            // This map is created once per call and never cleared between grids,
-                            // so a backing map name already added for an earlier matched grid
-                            // makes Add throw here.
+                            // This map is created once per call and cleared for each matched grid,
+                            // so only this grid's backing maps are looked up.
+                            ogNameMap.Clear();
                             foreach (Object bmOj in serverSideBackingMaps)
                             {
                                 IBackingMapConfiguration bmDefinition = (IBackingMapConfiguration)bmOj;
