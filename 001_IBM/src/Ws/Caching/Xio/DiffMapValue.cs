@@ -843,6 +843,7 @@ namespace IBM.Ws.Caching.Xio
                 default:
                     // May need to set the updated value separately so the serialized form is not lost if we are no longer using the POJO form of the entry
                     updatedValue = newLogElement.updatedValue;
+                    updatedValueBytes = newLogElement.updatedValueBytes;
                     cacheEntry = newLogElement.cacheEntry;
                     break;
             }
