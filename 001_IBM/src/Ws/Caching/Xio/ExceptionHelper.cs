@@ -23,9 +23,8 @@ namespace IBM.Ws.Caching.Xio
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.ClientServerMultipleReplicationGroupMemberWriteTransactionCallbackException", typeof(MultiplePartitionWriteException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.ClientServerTransactionCallbackException", typeof(ClientServerTransactionCallbackException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.DuplicateKeyException", typeof(DuplicateKeyException));
-      // This key ends with a space, so only a name with that same trailing space will find this
-      // entry.
-      javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.KeyNotFoundException ", typeof (CacheKeyNotFoundException));
+      // This key is the exact server-side class name, with no trailing space.
+      javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.KeyNotFoundException", typeof (CacheKeyNotFoundException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.LockDeadlockException", typeof(IBM.VeltaNor.Caching.Map.LockDeadlockException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.LockException", typeof(IBM.VeltaNor.Caching.Map.LockException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.LockTimeoutException", typeof(IBM.VeltaNor.Caching.Map.LockTimeoutException));
@@ -40,9 +39,8 @@ namespace IBM.Ws.Caching.Xio
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.TargetNotAvailableException", typeof(TargetNotAvailableException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.TransactionException", typeof(TransactionException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.TransactionAffinityException", typeof(TransactionAffinityException));
-      // This key has extra text after the class name, so the server-side name alone will not find
-      // this entry.
-      javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.TransactionAlreadyActiveExceptiontypeof ", typeof(TransactionAlreadyActiveException));
+      // This key is the exact server-side class name, with no extra text after it.
+      javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.TransactionAlreadyActiveException", typeof(TransactionAlreadyActiveException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.TransactionTimeoutException", typeof(TransactionTimeoutException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.UnavailableServiceException", typeof(UnavailableServiceException));
       javaToDotNetExceptions.Add("com.ibm.veltanor.objectgrid.UndefinedMapException", typeof(UndefinedMapException));
