@@ -28,8 +28,8 @@ namespace IBM.Ws.Caching.Xio
         protected Object _lock = new Object();
         protected MessageInfo _result;
         /// <summary>
-        /// Starts unsignalled and is only ever Set, never Reset, so once a future completes every
-        /// later Await returns at once.
+        /// Starts unsignalled and is Set on completion and cleared only by Reset, so once a future
+        /// completes every later Await returns at once until it is Reset.
         /// </summary>
         protected System.Threading.ManualResetEvent _condition =
          new System.Threading.ManualResetEvent(false);
@@ -495,8 +495,8 @@ namespace IBM.Ws.Caching.Xio
        }
 
        /// <summary>
-       /// Clears per-request state so a reusable future can be Reinit'd; the timer, timedOut and
-       /// the event are left as they were.
+       /// Clears per-request state so a reusable future can be Reinit'd; the timer is disposed,
+       /// timedOut is cleared and the event is reset.
        /// </summary>
        public void Reset ()
        {
@@ -506,6 +506,11 @@ namespace IBM.Ws.Caching.Xio
             _targetXIORef = null;
             _currentTimeout = 0;
             xiocc = null;
+            if (timer != null)
+                timer.Dispose();
+            timer = null;
+            timedOut = false;
+            _condition.Reset();
             _result = null;
        }
 
