@@ -341,6 +341,11 @@ namespace IBM.Ws.Caching.Xio
                 if (context.typeId != 0)
                 {
                     XDFDescriptor serializedClassXdfDesc = serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
+                    if (serializedClassXdfDesc == null || serializedClassXdfDesc.Serializer == null)
+                    {
+                        skipUnknownField(context);
+                        continue;
+                    }
 
                     // Simple-valued fields advance through the plan's columns. When the stream's
                     // field id has passed the plan's next id, later columns are consumed until one
@@ -360,7 +365,7 @@ namespace IBM.Ws.Caching.Xio
                                 {
                                     nextFieldIdToProcessAtThisLevel = XDFQueryPlan.FIELD_NOT_AT_CURRENT_LEVEL;
                                 }
-                            } while (currentColumn != null && (nextFieldIdToProcessAtThisLevel >= fieldId || nextFieldIdToProcessAtThisLevel == XDFQueryPlan.FIELD_NOT_AT_CURRENT_LEVEL));
+                            } while (currentColumn != null && (nextFieldIdToProcessAtThisLevel < fieldId || nextFieldIdToProcessAtThisLevel == XDFQueryPlan.FIELD_NOT_AT_CURRENT_LEVEL));
                         }
                         if (fieldId == nextFieldIdToProcessAtThisLevel)
                         {
@@ -598,8 +603,8 @@ namespace IBM.Ws.Caching.Xio
                         else
                         {
                             // An unknown type id may come from a descriptor that is stale in the
-                            // cache, so it is recomputed once. The continue goes on to the next
-                            // field id, and the value bytes of this field are not consumed.
+                            // cache, so it is recomputed once. The recomputed descriptor then
+                            // hashes this field's value bytes.
                             XDFDescriptorKey key = SerializerFactory.createXDFDescriptorKey(context.typeId, context.domainHashCode);
 
                             // Invalidate descriptor to recompute it
@@ -609,7 +614,7 @@ namespace IBM.Ws.Caching.Xio
 
                             if (serializedClassXdfDesc != null)
                             {
-                                continue;
+                                hashCode = hashCode * 31 + serializedClassXdfDesc.Serializer.hashCode(context);
                             }
                             else
                             {
