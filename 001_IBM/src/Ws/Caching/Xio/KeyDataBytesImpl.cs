@@ -411,6 +411,10 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         private static int bytesHashcode(byte[] obj1)
         {
+            if (obj1 == null)
+            {
+                return 0;
+            }
             int result = 1;
             // Declaring the loop variable as sbyte converts each byte, so values above 127 add in
             // as negatives.
