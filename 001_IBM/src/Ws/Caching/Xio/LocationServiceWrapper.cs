@@ -401,7 +401,7 @@ namespace IBM.Ws.Caching.Xio
 
                     if (connected)
                     {
-                        if (oldService.getHostPort().Equals(localHostColonPort[i]))
+                        if (oldService != null && oldService.getHostPort().Equals(localHostColonPort[i]))
                         {
                             //the old service is back on-line!
                             return oldService;
@@ -421,7 +421,7 @@ namespace IBM.Ws.Caching.Xio
                     else
                     {
                         //if this is the old service then do not use it.
-                        if (oldService.getHostPort().Equals(localHostColonPort[i]))
+                        if (oldService != null && oldService.getHostPort().Equals(localHostColonPort[i]))
                         {
                             //Only continue looking if we have no knowledge of other servers
                             //if we do we assume that the old server is down and we need to find an alternative
