@@ -56,7 +56,7 @@ namespace IBM.Ws.Caching.Xio
                 // The cursor advances even when the element is filtered out, so each array slot is
                 // examined at most once.
                 DiffMapValue o = ivList[ivCursor++];
-                if (!filter(o))
+                if (!filter(o) && o != null)
                 {
                     theNext = o;
                     return true;
