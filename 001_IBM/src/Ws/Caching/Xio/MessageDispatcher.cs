@@ -46,8 +46,8 @@ namespace IBM.Ws.Caching.Xio
         }
 
         /// <summary>
-        /// Runs a local send on a queue worker. It has no caller to report to, so failures are only
-        /// logged.
+        /// Runs a local send on a queue worker. Failures are logged and sent back to the message's
+        /// sender.
         /// </summary>
         private class LocalAsyncTask : Runnable
         {
@@ -71,6 +71,7 @@ namespace IBM.Ws.Caching.Xio
                     if (LOGGER.IsDebugEnabled)
                         LOGGER.Debug("LocalAsyncExec: Exception '{0}' while sending message '{1}' to local ref '{2}'",
                                      ex, message, XIORefUtility.toString(xioRef));
+                    sendException(message, ex);
                 }
             }
         }
