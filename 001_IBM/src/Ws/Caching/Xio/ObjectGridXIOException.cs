@@ -185,9 +185,16 @@ namespace IBM.Ws.Caching.Xio
             StringBuilder b = new StringBuilder();
             b.Append(GetType().Name);
             b.Append(" [originating=");
-            // If originatingEndpointId is null, ByteString.CopyFrom throws here. That happens when
-            // an empty id was rejected or null was set.
-            b.Append(XIOProtobufCommonMsgUtil.getStringReadableEndpoint(ByteString.CopyFrom(originatingEndpointId)));
+            // originatingEndpointId is null when an empty id was rejected or null was set; "null" is
+            // written then.
+            if (originatingEndpointId != null)
+            {
+                b.Append(XIOProtobufCommonMsgUtil.getStringReadableEndpoint(ByteString.CopyFrom(originatingEndpointId)));
+            }
+            else
+            {
+                b.Append("null");
+            }
             if (causedByEndpointId != null)
             {
                 b.Append(";causedby=");
