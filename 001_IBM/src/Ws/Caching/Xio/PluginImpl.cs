@@ -25,7 +25,7 @@ namespace IBM.Ws.Caching.Xio {
         private String osgiService = null;
 
         /// <summary>
-        /// Both type and class name start as null; ToString then throws on the type comparison
+        /// Both type and class name start as null; ToString then prints the type as "UNKNOWN"
         /// until setPluginType is called.
         /// </summary>
         public PluginImpl(): this(null,null){
@@ -134,7 +134,9 @@ namespace IBM.Ws.Caching.Xio {
             String pluginType;
             // Matches the type against each known PluginTypeImpl value by Equals; a type outside
             // this list prints as "UNKNOWN", so adding a new type needs a branch here.
-            if (ivPluginType.Equals(PluginTypeImpl.EVICTOR)) {
+            if (ivPluginType == null) {
+                pluginType = "UNKNOWN";
+            } else if (ivPluginType.Equals(PluginTypeImpl.EVICTOR)) {
                 pluginType = "Evictor";
             } else if (ivPluginType.Equals(PluginTypeImpl.LOADER)) {
                 pluginType = "Loader";
