@@ -151,8 +151,8 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public override bool Equals(Object o)
         {
-            PluginTypeImpl other = (PluginTypeImpl)o;
-            return this.id == other.id;
+            PluginTypeImpl other = o as PluginTypeImpl;
+            return other != null && this.id == other.id;
         }
 
         public int getId()
