@@ -151,6 +151,10 @@ namespace IBM.Ws.Caching.Xio {
             }
             object objToReturn = Plugins.Io.SpecialValue.NOT_FOUND;
 
+            // The referencing field's type id was read before this call; getPositionOfObject may
+            // overwrite it, so it is kept here.
+            int refTypeId = this.typeId;
+            int? refDomainHashCode = this.domainHashCode;
             // Find the stream position of the referenced object
             int position = getPositionOfObject(refId);
             // A negative position returns SpecialValue.NOT_FOUND instead of throwing, and the
@@ -158,9 +162,8 @@ namespace IBM.Ws.Caching.Xio {
             if (position >= 0) {
                 InputStream.position(position);
 
-                // This uses the typeId and domainHashCode already held in this context, so the
-                // referenced object is assumed to be of the type last read by readTypeId.
-                XDFDescriptor desc = this.queryPlan.getSerializerFactory().getDescriptorFromID(this.typeId, this.domainHashCode);
+                // The descriptor is chosen from the referencing field's typeId and domainHashCode.
+                XDFDescriptor desc = this.queryPlan.getSerializerFactory().getDescriptorFromID(refTypeId, refDomainHashCode);
                 objToReturn = desc.Serializer.deserializeObject<TValue>(this);
             }
             return objToReturn;
