@@ -476,11 +476,6 @@ namespace IBM.Ws.Caching.Xio
                 }
             }
 
-            // A second flush request is sent whatever happened above, so a read/write transaction
-            // with pending changes sends two flush requests. For a read only transaction this call
-            // does nothing, because processReadWriteAsyncRequest returns null.
-            this.processReadWriteRequestAndResponse(tranContext, 1, requestOperations[1], false);
-
             if (Log.IsExitEnabled)
             {
                 Log.Exit("flush (Remote TCB) complete for TxID: " + id);
