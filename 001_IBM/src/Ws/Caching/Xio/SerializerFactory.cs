@@ -257,8 +257,8 @@ namespace IBM.Ws.Caching.Xio {
         // The descriptor is fetched again after finalization so the caller receives the instance
         // that now has its class key and serializer set.
         desc = classGenContext.getDescriptor(objectClass);
-        // fieldsNeedingSerializerUpdates is an instance list that persists across calls. A field
-        // left unresolved by an earlier generation also makes this call fail.
+        // fieldsNeedingSerializerUpdates is an instance list that persists across calls. It is
+        // cleared when a generation fails, so unresolved fields do not carry over to later calls.
         if (fieldsNeedingSerializerUpdates.Count > 0) {
           StringBuilder errorBuilder = new StringBuilder();
           foreach (XDFField f in fieldsNeedingSerializerUpdates) {
@@ -275,6 +275,7 @@ namespace IBM.Ws.Caching.Xio {
           // The new descriptors are removed before throwing, so a failed generation leaves no
           // partially built types in the cache.
           removeDescriptorsFromCache(classGenContext);
+          fieldsNeedingSerializerUpdates.Clear();
 
           throw new XDFError(errorMsg);
         }
@@ -912,6 +913,8 @@ namespace IBM.Ws.Caching.Xio {
         // The descriptor is marked registered only when every path above finished without
         // throwing.
         xdfDesc.registeredWithGlobalMap = true;
+      } catch (XDFMetadataConflictException) {
+        throw;
       } catch (Exception ex) {
         if (logger.IsDebugEnabled) {
           logger.Debug<string>(new NLog.LogMessageGenerator(() => "addClassToGlobalMap Exception {0}"), ex.ToString());
@@ -1272,9 +1275,9 @@ namespace IBM.Ws.Caching.Xio {
     }
 
     private static void initUInt64ArraySerializers() {
-      uint64ArraySerializers[(int)TypeId.UINT_UINT_VALUE_ARRAY] = new LongArraySerializer();
+      uint64ArraySerializers[(int)TypeId.UINT_UINT_VALUE_ARRAY] = new UInt64ArraySerializer();
       uint64ArraySerializers[(int)TypeId.INT_INT_VALUE_ARRAY] = new UInt64ArraySerializer();
-      uint64ArraySerializers[(int)TypeId.INT_VALUE_ARRAY] = new LongArraySerializer();
+      uint64ArraySerializers[(int)TypeId.INT_VALUE_ARRAY] = new UInt64ArraySerializer();
     }
 
     private static void initSByteSerializers() {
