@@ -2258,6 +2258,7 @@ namespace IBM.Ws.Caching.Xio
             // Clearing everything also clears POOLED_SESSION. reOpen sets it again.
             sessionAttributes.SetAll(false);
             ivCredGen = null;
+            ivCred = null;
             ivSessSContext = null;
             type = "DEFAULT";
             ivTxTimeout = defaultTxTimeout;
