@@ -375,13 +375,16 @@ namespace IBM.Ws.Caching.Xio
             {
                 LinkedList<TxID> txIDsToPurge = new LinkedList<TxID>();
 
-                foreach (TxID txID in bucket)
+                lock (bucket)
                 {
-                    // Only entries this call actually removed are rolled back. This keeps each
-                    // transaction from being rolled back twice.
-                    if (bucket.Remove(txID))
-                        txIDsToPurge.AddLast(txID);
+                    foreach (TxID txID in new List<TxID>(bucket))
+                    {
+                        // Only entries this call actually removed are rolled back. This keeps each
+                        // transaction from being rolled back twice.
+                        if (bucket.Remove(txID))
+                            txIDsToPurge.AddLast(txID);
 
+                    }
                 }
 
                 if (logger.IsDebugEnabled && txIDsToPurge.Count != 0)
@@ -745,7 +748,8 @@ namespace IBM.Ws.Caching.Xio
         {
             HashSet<TxID> bucket = getCreateBucket(bucketId);
 
-            bucket.Add(txid);
+            lock (bucket)
+                bucket.Add(txid);
 
             return bucket;
         }
@@ -758,28 +762,33 @@ namespace IBM.Ws.Caching.Xio
             if (bucket == null)
                 return false;
 
-            bool removed = bucket.Remove(txid);
+            bool removed;
+            lock (bucket)
+                removed = bucket.Remove(txid);
 
             return removed;
         }
 
 
         /// <summary>
-        /// A newly created bucket is not stored in the table, so the caller must not assume it was
-        /// registered.
+        /// A newly created bucket is stored in the table before it is returned.
         /// </summary>
         private HashSet<TxID> getCreateBucket(int bucketId)
         {
             HashSet<TxID> bucket;
-            buckets.TryGetValue(bucketId, out bucket);
+            lock (buckets)
+            {
+                buckets.TryGetValue(bucketId, out bucket);
 
-            if (bucket != null)
-                return bucket;
+                if (bucket != null)
+                    return bucket;
 
-            // no matching bucket so create a bucket
-            HashSet<TxID> newBucket = new HashSet<TxID>();
-            // Return the new bucket
-            return newBucket;
+                // no matching bucket so create a bucket
+                HashSet<TxID> newBucket = new HashSet<TxID>();
+                buckets[bucketId] = newBucket;
+                // Return the new bucket
+                return newBucket;
+            }
         }
 
         public static void shutdown()
