@@ -786,7 +786,8 @@ namespace IBM.Ws.Caching.Xio
             StringBuilder str = new StringBuilder();
             str.Append("Class Type=").Append(ClassKey.ToString());
             str.Append(" ;Object Type=").Append(ClassName);
-            str.Append("(" + _type.Assembly.ToString() + ")");
+            if (_type != null)
+                str.Append("(" + _type.Assembly.ToString() + ")");
             str.Append(" ;proto assemblyName=").Append(AssemblyName);
 
             if (Serializer == null)
@@ -1077,7 +1078,7 @@ namespace IBM.Ws.Caching.Xio
             if (aType != null) {
                 if (aType.IsClass)
                 {
-                    MethodInfo toStringMethod = aType.GetMethod("ToString");
+                    MethodInfo toStringMethod = aType.GetMethod("ToString", Type.EmptyTypes);
 
                     if (toStringMethod != null)
                     {
