@@ -118,7 +118,7 @@ namespace IBM.Ws.Caching.Xio
         /// <summary>Compute a hashcode</summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked(typeId * 31 + (domainHashCode.HasValue ? domainHashCode.Value : 0));
         }
 
         /// <summary>Render the domain hash in a friendly way</summary>
