@@ -364,7 +364,7 @@ namespace IBM.Ws.Caching.Xio
 
         public bool IsNullable()
         {
-            return IsNullable<Type>(definedClass);
+            return (definedClass != null) && (Nullable.GetUnderlyingType(definedClass) != null);
         }
 
         public int FieldId
