@@ -144,7 +144,7 @@ namespace IBM.Ws.Caching.Xio
 
         virtual public void toString(InputContext context, StringBuilder stringBuilder)
         {
-            stringBuilder.Append(deserializeObject<object>(context).ToString());
+            stringBuilder.Append(deserializeObject<object>(context));
         }
     }
 }
