@@ -88,10 +88,10 @@ namespace IBM.Ws.Caching.Xio {
                      + " in the field list of class " + descriptorToBeParsed.ClassName + ".  Returning not found";});
                   allQueryCols.Add(new QueryColumnNotFound(numCols++));
                }
-               // A top-level attribute that is not a field ends parsing here; fields and
-               // allQueryResults stay null and later attributes are ignored.
+               // A top-level attribute that is not a field adds no query field; parsing
+               // goes on with the next attribute.
                this.initialized = true;
-               return;
+               continue;
             }
 
             // Nested path, e.g. "a.b.c" with "." gives levels a and b and a leaf of c.
@@ -108,15 +108,21 @@ namespace IBM.Ws.Caching.Xio {
                else {
                   logger.Debug(delegate() { return "Did not find an attribute named " + pathAttr
                      + " in the field list of class " + descriptorToBeParsed.ClassName + ".  Returning not found";});
-                  // Uses numCols without incrementing it, so this placeholder shares the index
-                  // already given to qf.
-                  allQueryCols.Add(new QueryColumnNotFound(numCols));
+                  // Takes the index already given to qf, which is then dropped.
+                  allQueryCols.Add(new QueryColumnNotFound(numCols - 1));
+                  qf = null;
+                  break;
                }
                qf.addNestedLevel(field);
                index = field1.IndexOf(pathSeperator);
             }
+            if (qf == null) continue;
             
             field = descriptorToBeParsed.getFieldByName(field1);
+            if (field == null) {
+               allQueryCols.Add(new QueryColumnNotFound(numCols - 1));
+               continue;
+            }
 
             qf.setXDFField(field);
             queryFields.Add(qf);
@@ -156,9 +162,8 @@ namespace IBM.Ws.Caching.Xio {
       }
 
       public QueryField getColumn(int index) {
-         // Checks the bound against allQueryResults but indexes fields, which can be shorter when
-         // some columns were not found.
-         return (allQueryResults != null && index < allQueryResults.Length) ? fields[index] : null;
+         // Indexes the sorted found fields; returns null past their end.
+         return (fields != null && index < fields.Length) ? fields[index] : null;
       }
 
       public bool returnRootObject() {
@@ -217,10 +222,14 @@ namespace IBM.Ws.Caching.Xio {
                   if (o1.getFieldId() != o2.getFieldId())
                      break;
                }
-               // When one path is a prefix of the other, the shorter path's leaf is compared with
-               // the longer one's next level.
+               // Paths of equal length compare their leaves; when one path is a prefix of the
+               // other, the shorter path's leaf is compared with the longer one's next level.
                if (o1.getFieldId() == o2.getFieldId()) {
-                  if (qc1.nestedFields.Length == size) {
+                  if (qc1.nestedFields.Length == qc2.nestedFields.Length) {
+                     o1 = qc1.xdfField;
+                     o2 = qc2.xdfField;
+                  }
+                  else if (qc1.nestedFields.Length == size) {
                      o1 = qc1.xdfField;
                      o2 = qc2.nestedFields[size];
                   }
