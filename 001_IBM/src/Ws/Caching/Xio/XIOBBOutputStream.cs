@@ -140,6 +140,8 @@ namespace IBM.Ws.Caching.Xio
             if (logger.IsTraceEnabled)
                 logger.Trace("Closing {0}", this);
 
+            if (closed)
+                return;
             closed = true;
             if (index < buffers.Length)
                 buffers[index].flip();
