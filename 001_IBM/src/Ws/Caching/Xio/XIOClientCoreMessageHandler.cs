@@ -145,7 +145,7 @@ namespace IBM.Ws.Caching.Xio
                     {
                         long timeout = tranContext.getRequestExpirationTime(clientProp);
                         IReplicationGroupInfo repGrpInfo = cs.getReplicationGroupInfo(domainName, ivObjectGridName, mapSetName, partition,
-                        (Int32)timeout);
+                        timeout);
                         long epoch = repGrpInfo == null ? 0 : repGrpInfo.getEpoch();
                         requestContext.setEpoch(epoch);
                         if (logger.IsDebugEnabled)
