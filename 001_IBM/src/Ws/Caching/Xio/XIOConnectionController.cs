@@ -138,10 +138,12 @@ namespace IBM.Ws.Caching.Xio
             }
             catch (Exception e)
             {
-                // Any failure ends the read loop for this connection; it is only logged, and
-                // callers are not notified from here.
+                // Any failure ends the read loop for this connection; the connection is marked to
+                // close and pending futures are failed.
                 if (logger.IsDebugEnabled)
                     logger.Debug("Error in HandleInboundMessage: {0} '{1}', {2}", e.GetType(), e.Message, this);
+                reader.Client.ShouldClose = true;
+                XIORegistry.notifyPendingFuturesOfError(this, e);
             }
         }
 
