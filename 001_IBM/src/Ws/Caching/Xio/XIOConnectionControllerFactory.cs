@@ -153,7 +153,10 @@ namespace IBM.Ws.Caching.Xio
                 logger.Debug("Stopping XIO connection controller factory");
             
             factory.CloseAll();
-            map.Clear();
+            lock (map)
+            {
+                map.Clear();
+            }
         }
 
         public void ConnectCallback(IAsyncResult result)
@@ -164,7 +167,12 @@ namespace IBM.Ws.Caching.Xio
             XIOConnectionController cc;
             // The callback only starts a controller that is still registered; after Close clears
             // the map a late connect is ignored.
-            if (map.TryGetValue(tcpClient.RemoteEndPoint, out cc))
+            bool found;
+            lock (map)
+            {
+                found = map.TryGetValue(tcpClient.RemoteEndPoint, out cc);
+            }
+            if (found)
             {
                 cc.Start(tcpClient);
             }
@@ -177,10 +185,15 @@ namespace IBM.Ws.Caching.Xio
         private XIOConnectionController getController(Transport.XIOTargetServer target)
         {
             XIOConnectionController cc;
-            // Double-checked lookup: the unlocked read skips the monitor for known targets, and
+            // Double-checked lookup: the first read holds the monitor only briefly for known targets, and
             // the second read under the monitor keeps two threads from creating two controllers
             // for one target.
-            if (!map.TryGetValue(target, out cc))
+            bool found;
+            lock (map)
+            {
+                found = map.TryGetValue(target, out cc);
+            }
+            if (!found)
             {
 				System.Collections.Generic.IDictionary<Transport.XIOTargetServer, XIOConnectionController> syncMap = map;
                 System.Threading.Monitor.Enter(syncMap);
