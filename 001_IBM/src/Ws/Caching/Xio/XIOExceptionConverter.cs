@@ -429,8 +429,7 @@ namespace IBM.Ws.Caching.Xio
                         Object[] cnstrArgs = new Object[]{em.ExceptionMessage_, em.ObjectGridName,
                             em.MapName, null};
                         // One key is passed as a single object at index 3. With several keys,
-                        // CopyTo writes past index 3 of a four-slot array. That throws, and the
-                        // outer catch turns it into an ObjectGridXIOException.
+                        // the keys are passed together as one array at index 3.
                         if (em.KeyCount > 0)
                         {
                             System.Collections.IList keyList = new System.Collections.ArrayList();
@@ -445,9 +444,8 @@ namespace IBM.Ws.Caching.Xio
                             }
                             else
                             {
-                                // Example: two keys would need slots 3 and 4, but only four slots
-                                // exist.
-                                keyList.CopyTo(cnstrArgs, 3);
+                                // Example: two keys are passed together as one array in slot 3.
+                                cnstrArgs[3] = ((System.Collections.ArrayList)keyList).ToArray();
                             }
                         }
                         result = tryConstructStackless(typeof(OptimisticCollisionException), em, cause,
