@@ -74,6 +74,7 @@ namespace IBM.Ws.Caching.Xio {
 
                 foreach (KeyValuePair<string, IReplicationGroupInfo> entry in copy.routeTable) {
                     this.routeTable.Add(entry);
+                    addProtoPartition(entry.Value, entry.Key);
                 }
             }
             finally {
