@@ -73,7 +73,7 @@ namespace IBM.Ws.Caching.Xio
                     return false;
                 }
             }
-            else if (!XIORefUtility.isEquivalent(this.catalogActorRef.GetID(), xioPS.catalogActorRef.GetID()))
+            else if (xioPS.catalogActorRef == null || !XIORefUtility.isEquivalent(this.catalogActorRef.GetID(), xioPS.catalogActorRef.GetID()))
             {
                 return false;
             }
