@@ -402,10 +402,11 @@ namespace IBM.Ws.Caching.Xio{
 		        XIOTargetServer ts = ((ActorRefImpl)registryActor).GetXsTargetServer();
 		        ((MessageInfoImpl)message).SetXsTargetServer(ts);
 		
-		        Future future = MessageDispatcher.Ask(registryXioRef, message);
-		        MessageInfo messageResult = future.Get();
+		        MessageInfo messageResult = null;
 		        try {
-		            XIORefLookupResponse response = (XIORefLookupResponse) future.Get().GetMessage();
+		            Future future = MessageDispatcher.Ask(registryXioRef, message);
+		            messageResult = future.Get();
+		            XIORefLookupResponse response = (XIORefLookupResponse) messageResult.GetMessage();
 
 		            if (!response.HasXioRef) {
 			            logger.FirstFail("XIORegistry.FindAllRemote: Skipping response with no XIORef.  response=" + response
