@@ -16,8 +16,7 @@ namespace IBM.Ws.Caching.Xio
         public ZoneRuleImpl(string name)
         {
             this._name = name;
-            // Only this constructor creates the zone set; after the parameterless one, addZone and
-            // ToString throw until setZones is called.
+            // Both constructors start with an empty zone set.
             this._zones = new HashSet<string>();
         }
 
@@ -26,6 +25,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public ZoneRuleImpl()
         {
+            this._zones = new HashSet<string>();
         }
 
 
