@@ -141,7 +141,7 @@ internal class XIORoutingServiceClient : IReadOnlyCatalogService
         if (routingActorRef == null) {
             return ors.routingActorRef == null;
         }
-        return XIORefUtility.isEquivalent(this.routingActorRef.GetID(), ors.routingActorRef.GetID());
+        return ors.routingActorRef != null && XIORefUtility.isEquivalent(this.routingActorRef.GetID(), ors.routingActorRef.GetID());
     }
 
     public String getVersion() {
