@@ -140,6 +140,11 @@ namespace IBM.Ws.Caching.Xio
 						object wrappedSimpleValue = lastDesc.Serializer.deserializeObject<object>(context);
                         pushMethod.Invoke(stackObject, new object[] { wrappedSimpleValue }); 
 					}
+					else
+					{
+						xsDataInputStream.position(calculatedEndPosition);
+						break;
+					}
 
 				}
 			}
