@@ -66,6 +66,10 @@ namespace IBM.Ws.Caching.Xio
 					{
 						lastDesc = serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
 					}
+					if (lastDesc == null || lastDesc.Serializer == null)
+					{
+						break;
+					}
 					returnValue = lastDesc.Serializer.getReferencedObjectPositionForQuery(context, referenceId);
 				}
 			}
