@@ -503,6 +503,10 @@ namespace IBM.Ws.Caching.Xio
 					{
 						lastKeyDesc = serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
 					}
+					if (lastKeyDesc == null || lastKeyDesc.Serializer == null)
+					{
+						break;
+					}
 					returnValue = lastKeyDesc.Serializer.getReferencedObjectPositionForQuery(context, referenceId);
 				}
 				if (returnValue != REFERENCE_NOT_FOUND)
@@ -515,6 +519,10 @@ namespace IBM.Ws.Caching.Xio
 					if (lastValueDesc == null || !lastValueDesc.getClassKey().Equals(context.typeId, context.domainHashCode))
 					{
 						lastValueDesc = serializerFactory.getDescriptorFromID(context.typeId, context.domainHashCode);
+					}
+					if (lastValueDesc == null || lastValueDesc.Serializer == null)
+					{
+						break;
 					}
 					returnValue = lastValueDesc.Serializer.getReferencedObjectPositionForQuery(context, referenceId);
 				}
