@@ -737,7 +737,7 @@ namespace IBM.Ws.Caching.Xio
                 result.AsyncState = state;
                 // The callback runs before IsCompleted is set and before this method returns, so
                 // the caller sees a result that is already finished.
-                callback.Invoke(result);
+                if (callback != null) callback.Invoke(result);
                 result.IsCompleted = true;
                 return result;
             }
