@@ -423,6 +423,7 @@ namespace IBM.Ws.Caching.Transport
                             // This avoids logging the same failure again in the outer catch.
                             suppressLoggingOnException = true;
                         }
+                        client.ShouldClose = true;
                         client.Released = true;                 // if failure to connect return to pool
                         if (tpoe != null) tpoe.pendingLock.Set();
                         throw;
