@@ -26,6 +26,10 @@ namespace IBM.VeltaNor.Caching.Tests
                 File.WriteAllLines(file, new[] { "logPruningEnabled=false", "enableDynamicConfiguration=true", "requestRetryTimeout=9000" });
                 for (int i = 0; i < 100 && grid.CDcontext.getClientProperties(grid.Name).RequestRetryTimeout != 9000; i++) Thread.Sleep(100);
                 Assert.Equal(9000, grid.CDcontext.getClientProperties(grid.Name).RequestRetryTimeout);
+                // Back to the value the client started with.
+                File.WriteAllLines(file, new[] { "logPruningEnabled=false", "enableDynamicConfiguration=true", "requestRetryTimeout=5000" });
+                for (int i = 0; i < 100 && grid.CDcontext.getClientProperties(grid.Name).RequestRetryTimeout != 5000; i++) Thread.Sleep(100);
+                Assert.Equal(5000, grid.CDcontext.getClientProperties(grid.Name).RequestRetryTimeout);
                 gm.Disconnect(ctx);
             }
             finally { server.Stop(); }

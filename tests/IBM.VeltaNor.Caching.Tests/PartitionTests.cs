@@ -4,6 +4,20 @@ using Xunit;
 
 namespace IBM.VeltaNor.Caching.Tests
 {
+    public class Address
+    {
+        public string Zip;
+        public string City;
+    }
+
+    [PartitionKey("Addr.Zip", Order = 1)]
+    [PartitionKey("Addr.City", Order = 2)]
+    public class ShipmentKey
+    {
+        public Address Addr;
+        public string Id;
+    }
+
     public class PartitionTests
     {
         [Fact]
@@ -26,6 +40,21 @@ namespace IBM.VeltaNor.Caching.Tests
                     Assert.Equal(byList[p], byDict[p].Keys);
                     Assert.Equal(byList[p].Count, g.Server.Count("M1", p));
                 }
+            }
+        }
+
+        [Fact]
+        public void KeysPartitionByTwoFieldsOfANestedObject()
+        {
+            using (TestGrid g = new TestGrid(4))
+            {
+                IGridMapPessimisticAutoTx<ShipmentKey, string> map = g.Open().GetGridMapPessimisticAutoTx<ShipmentKey, string>("M1");
+                ShipmentKey a = new ShipmentKey { Addr = new Address { Zip = "12345", City = "Oslo" }, Id = "a" };
+                ShipmentKey b = new ShipmentKey { Addr = new Address { Zip = "12345", City = "Oslo" }, Id = "b" };
+                map.Put(a, "first");
+                Assert.Equal(map.PartitionManager.GetPartition(a), map.PartitionManager.GetPartition(b));
+                Assert.Equal("first", map.Get(a));
+                Assert.Equal(1, g.Server.Count("M1", map.PartitionManager.GetPartition(a)));
             }
         }
     }

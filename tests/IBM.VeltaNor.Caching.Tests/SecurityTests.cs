@@ -36,6 +36,11 @@ namespace IBM.VeltaNor.Caching.Tests
                 IGridMapPessimisticAutoTx<string, string> map = grid.GetGridMapPessimisticAutoTx<string, string>("Map1");
                 map.Put("k", "v");
                 Assert.Equal("v", grid.GetGridMapPessimisticAutoTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "secret")).Get("k"));
+                // A session that a right credential used goes back to the pool when its map is disposed.
+                using (IGridMapPessimisticTx<string, string> right = grid.GetGridMapPessimisticTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "secret")))
+                {
+                    right.Transaction.Begin(); right.Put("k", "v"); right.Transaction.Commit();
+                }
                 IGridMapPessimisticTx<string, string> wrong = grid.GetGridMapPessimisticTx<string, string>("Map1", new UserPasswordCredentialGenerator("alice", "guess"));
                 Exception e = Record.Exception(() => { wrong.Transaction.Begin(); wrong.Put("k", "w"); wrong.Transaction.Commit(); });
                 Assert.IsType<TransactionException>(e);

@@ -20,6 +20,8 @@ namespace IBM.VeltaNor.Caching.Tests
         public decimal Amount { get { return amount; } set { amount = value; } }
         public string[] Items;
         [Transient] public string Note;
+        // A class may overload ToString.
+        public string ToString(string format) { return amount.ToString(format); }
     }
 
     public class UserTypeTests
