@@ -1,248 +1,262 @@
 using System;
+using System.Collections.Generic;
 using System.Text;
-using IBM.VeltaNor.Caching;
-namespace IBM.Ws.Caching.Xio
-{
-    /// <summary>
-    /// ReferenceNotFoundException is thrown when a scope reference or an object reference is not found.
-    /// </summary>
-    /// <remarks>It is expected that this exception is not exposed to the client customer.</remarks>
-    class ReferenceNotFoundException : Exception
-    {
-        private int referenceId;
-        private int bufferPosition;
+using  IBM.Ws.Caching.Logging;
+using NLog;
 
-        public ReferenceNotFoundException(int refId, int bufferPosition)
-        {
-            this.referenceId = refId;
-            this.bufferPosition = bufferPosition;
-        }
+namespace IBM.Ws.Caching.Xio {
+   /// <summary>
+   /// This class is the full result of parsing the column definitions of an XDF subquery.
+   /// We do not parse the projected columns, but if this returns true:
+   ///
+   /// subquery.project.size() == 0 and subquery.returnRootObject == false
+   ///
+   /// We *will* return the top level query object.
+   /// </summary>
+   /// <remarks>
+   /// A top-level XDF Field can be a primitive or an embedded class.
+   /// Because this is a variable-length structure, we cannot index down a top level class to pull
+   /// back a specific field.
+   /// </remarks>
+   class XDFQueryPlan {
+      /// <summary>
+      /// Sentinel index for a field that is not found at the current nesting level.
+      /// </summary>
+      public static int FIELD_NOT_AT_CURRENT_LEVEL = -1;
+      private static readonly ClientLogger logger = ClientLogger.GetClientLogger("Client.Xdf", "XDFQueryPlan");
+      // array of all column definitions
+      QueryField[]         fields;
+      /// <summary>
+      /// Columns in request order, including not-found placeholders; fields holds only the found
+      /// ones, sorted.
+      /// </summary>
+      QueryColumn[]        allQueryResults;
+      String         NEWLINE = XDFDiagnosticModule.NEWLINE;
 
-        public override string Message
-        {
-            get { return ("XDF Error : The reference id " + referenceId + " was not found in the serialization at position : " + bufferPosition); }
-        }
-    }
+      SerializerFactory    serializerFactory;
+      Boolean              initialized = false;
 
-    abstract class QueryColumn
-    {
-        /// <summary>
-        /// This is the column's position in the result row, set from the same value as queryColumn.
-        /// </summary>
-        int queryIndex; // Columns are queried in a specific position, and it will be of int type. queryIndex is a Column index
+      Boolean _returnRootObject = false;
 
-        public QueryColumn(int index)
-        {
-            this.queryIndex = index;
-        }
+      /// <remarks>
+      /// Parses a "project" string from an xqil subquery command and returns an XDFQueryPlan
+      /// containing all the information required for rapidly parsing an XDF file.
+      /// Logging information generated during the construction of an XDFQueryPlan, especially regarding
+      /// the accuracy of the Schema, should be set at "debug" level.
+      /// </remarks>
+      public XDFQueryPlan(XDFDescriptor topLevelDescriptor, String pathSeperator, String[] attributePaths) {
+         if (logger.IsEntryEnabled) logger.Entry("XDFQueryPlan", new Object[]{pathSeperator, attributePaths});
+         XDFField field = null;
+         serializerFactory = topLevelDescriptor.getSerializerFactory();
 
-        public int getQueryPositionInResult()
-        {
-            return queryIndex;
-        }
+         List<QueryField> queryFields = new List<QueryField>();
+         List<QueryColumn> allQueryCols = new List<QueryColumn>();
 
-    }
+         int         numCols  = 0;
+         // Iterate through the list of attributePaths and add unique
+         // field path to the fieldList list.
+         foreach (String currentAttr in attributePaths) {
+            String pathAttr = currentAttr;
+            XDFDescriptor descriptorToBeParsed = topLevelDescriptor;
+            
+            // Returns -1 when the separator is absent, meaning a top-level attribute; a leading
+            // separator gives 0 and an empty first segment.
+            int index = pathAttr.IndexOf(pathSeperator);
 
-    /// <summary>
-    /// QueryField class captures query and its parameters.
-    /// This is actually one queried column from the client, and contains the list of attributes for that column's query.
-    /// QueryField is formed by the entity/attribute query.
-    /// For all fields under CMROs, this query structure stores the path to the reference.
-    /// </summary>
-    class QueryField : QueryColumn
-    {
-        internal XDFField _xdfField;
-        int queryColumn; // This is a queried appearance number of a column, like forward1.scope1 as attrib1, it will be 0,1, etc.
-        XDFField[] _nestedFields;
-
-        /// <summary>
-        /// QueryField construtor takes following parameters
-        /// </summary>
-        /// <param name="field">XDFField</param> 
-        /// <param name="column">column id</param> 
-        public QueryField(XDFField field, int column)
-            : base(column)
-        {
-            this._xdfField = field;
-            this.queryColumn = column;
-        }
-
-        /// <summary>
-        /// QueryField construtor takes following parameters
-        /// This constructor takes admin query, since there is no field.
-        /// </summary>
-        /// <param name="column">column id</param> 
-        public QueryField(int column)
-            : base(column)
-        {
-            this.queryColumn = column;
-            this._nestedFields = null;
-        }
-
-        /// <summary>
-        /// Each call appends one level to the path. The array is copied and grown by one each time,
-        /// so building a path of n levels costs O(n²).
-        /// </summary>
-        internal void addNestedLevel(XDFField xdfField)
-        {
-            if (nestedFields != null)
-            {
-                XDFField[] newNestedFields = new XDFField[nestedFields.Length + 1];
-                Array.Copy(nestedFields, 0, newNestedFields, 0, nestedFields.Length);
-                _nestedFields = newNestedFields;
+            // if we don't contain the path seperator, the path attribute is meant for the
+            // top level object.
+            if (index < 0) {
+               field = descriptorToBeParsed.getFieldByName(pathAttr);
+               if (field != null) {
+                  QueryField qcf = new QueryField(field, numCols++);
+                  queryFields.Add(qcf);
+                  allQueryCols.Add(qcf);
+                  continue;
+               }
+               else if (descriptorToBeParsed.isBaseType()) {
+                  // If we have a fixed subclass (like String or Object), the only thing we
+                  // are able to return is the top level object.
+                  logger.Debug(delegate() { return "Did not find an attribute named " + pathAttr +
+                                "." +
+                  "  Will return the root object.";});
+                  // Base types have no fields, so any unknown name means the whole root object is
+                  // returned.
+                  _returnRootObject = true;
+               }
+               else {
+                  logger.Debug(delegate() { return "Did not find an attribute named " + pathAttr
+                     + " in the field list of class " + descriptorToBeParsed.ClassName + ".  Returning not found";});
+                  allQueryCols.Add(new QueryColumnNotFound(numCols++));
+               }
+               // A top-level attribute that is not a field adds no query field; parsing
+               // goes on with the next attribute.
+               this.initialized = true;
+               continue;
             }
-            else
-            {
-                _nestedFields = new XDFField[1];
+
+            // Nested path, e.g. "a.b.c" with "." gives levels a and b and a leaf of c.
+            QueryField qf = new QueryField(numCols++);
+            String field1 = pathAttr;
+            while (index >= 0) {
+               String field2 = field1.Substring(0, index);
+               field1 = field1.Substring(index + 1);
+
+               field = descriptorToBeParsed.getFieldByName(field2);
+               if (field != null) {
+                  descriptorToBeParsed = serializerFactory.getDescriptorFromClassKey(field.ClassKey);
+               }
+               else {
+                  logger.Debug(delegate() { return "Did not find an attribute named " + pathAttr
+                     + " in the field list of class " + descriptorToBeParsed.ClassName + ".  Returning not found";});
+                  // Takes the index already given to qf, which is then dropped.
+                  allQueryCols.Add(new QueryColumnNotFound(numCols - 1));
+                  qf = null;
+                  break;
+               }
+               qf.addNestedLevel(field);
+               index = field1.IndexOf(pathSeperator);
             }
-            // The new element goes in the last slot, which is empty after the copy or the fresh
-            // allocation.
-            nestedFields[(nestedFields.Length - 1)] = xdfField;
-        }
-
-        internal void setXDFField(XDFField xdfField)
-        {
-            this._xdfField = xdfField;
-        }
-
-        internal XDFField xdfField { get { return _xdfField; } }
-
-        internal XDFField[] nestedFields { get { return _nestedFields; } }
-
-
-        /// <summary>
-        /// Get the field id for current level.
-        /// Returns FIELD_NOT_AT_CURRENT_LEVEL when there is no field at that level
-        /// </summary>
-        /// <param name="depth">level</param> 
-        /// <returns>fieldId</returns>
-
-        internal int getFieldIdForLevel(int depth)
-        {
-            // Level order is the nested fields first, from index 0 outward, then xdfField at depth
-            // nestedFields.Length. Example: two nested fields give depths 0 and 1 for the nested
-            // fields and depth 2 for the leaf.
-            if (nestedFields == null)
-            {
-                if (depth == 0)
-                    return this.xdfField.FieldId;
-                else
-                    return XDFQueryPlan.FIELD_NOT_AT_CURRENT_LEVEL;
-
+            if (qf == null) continue;
+            
+            field = descriptorToBeParsed.getFieldByName(field1);
+            if (field == null) {
+               allQueryCols.Add(new QueryColumnNotFound(numCols - 1));
+               continue;
             }
-            else
+
+            qf.setXDFField(field);
+            queryFields.Add(qf);
+            allQueryCols.Add(qf);
+         }
+
+         XDFFieldComparator xFC = new XDFFieldComparator();
+         // Sorted by field id along the nested path, presumably to match the order in which fields
+         // appear in the serialized form.
+         queryFields.Sort(xFC);
+         this.fields = new QueryField[queryFields.Count];
+         int j = 0;
+         foreach (QueryField qc in queryFields) {
+            this.fields[j++] = qc;
+         }
+
+         this.allQueryResults = new QueryColumn[allQueryCols.Count];
+         j = 0;
+         foreach (QueryColumn qc in allQueryCols) {
+            this.allQueryResults[j++] = qc;
+         }
+
+         initialized = true;
+         if (logger.IsExitEnabled) logger.Exit("XDFQueryPlan");
+      }
+
+      /// <summary>
+      /// getNumColumnsInQuery returns the total number of columns in the query, whether found or not found.
+      /// </summary>
+      /// <returns>the number of columns in the query</returns>
+      public int getNumColumnsInQuery() {
+         return allQueryResults.Length;
+      }
+
+      public SerializerFactory getSerializerFactory() {
+         return serializerFactory;
+      }
+
+      public QueryField getColumn(int index) {
+         // Indexes the sorted found fields; returns null past their end.
+         return (fields != null && index < fields.Length) ? fields[index] : null;
+      }
+
+      public bool returnRootObject() {
+         return _returnRootObject;
+      }
+
+      public Boolean isInitialized() {
+         return initialized;
+      }
+
+      /// <summary>
+      /// Produces ORM FFDC data needed by ObjectManager
+      /// </summary>
+      public String getFFDCDumpData() {
+         StringBuilder ffdcBuf = new StringBuilder();
+         ffdcBuf.Append("initialized=").Append(initialized);
+         ffdcBuf.Append(";returnRootObject=").Append(_returnRootObject).Append(NEWLINE);
+         if (fields != null)
+         {
+            for (int i = 0; i < fields.Length; i++)
             {
-                if (nestedFields.Length - 1 >= depth)
-                    return nestedFields[depth].FieldId;
-                else if (nestedFields.Length == depth)
-                    return xdfField.FieldId;
-                else
-
-                    return XDFQueryPlan.FIELD_NOT_AT_CURRENT_LEVEL;
+               if (fields[i] != null)
+               {
+                  ffdcBuf.Append("fields[").Append(i).Append("]=").Append(fields[i].toString());
+               }
             }
-        }
+         }
+         else
+         {
+            ffdcBuf.Append("fields is null");
+         }
+         return ffdcBuf.ToString();
+      }
 
+      private class XDFFieldComparator : IComparer<QueryField> {
+         public int Compare(QueryField qc1, QueryField qc2) {
+            if (qc1 == qc2)
+               return 0;
+            XDFField   o1 = qc1.xdfField;
+            XDFField   o2 = qc2.xdfField;
+            if (qc1.getNestedFields() == null && qc2.getNestedFields() == null)
+               return o1.getFieldId() - o2.getFieldId();
 
-        internal int getColumnNumber()
-        {
-            return queryColumn;
-        }
-
-        internal XDFField[] getNestedFields()
-        {
-            return nestedFields;
-        }
-
-        /// <summary>
-        /// This is Java-style naming and does not override ToString. xdfField must be set, so
-        /// calling it on an admin column built without a field fails.
-        /// </summary>
-        public string toString()
-        {
-            StringBuilder sb = new StringBuilder();
-            sb.Append("column=").Append(queryColumn).Append("; Field id=" + this.xdfField.FieldId);
-            sb.Append("; name=").Append(this.xdfField.getName());
-            if (nestedFields != null)
-            {
-                sb.Append("; nestedFields size=").Append(nestedFields.Length).Append("\nNested Path=");
-                for (int i = 0; i < nestedFields.Length; i++)
-                {
-                    XDFField nestedField = nestedFields[i];
-                    sb.Append(nestedField.getName()).Append(".");
-                }
-                sb.Append(this.xdfField.getName());
+            if (qc1.getNestedFields() == null)
+               o2 = qc2.nestedFields[0];
+            else if (qc2.getNestedFields() == null)
+               o1 = qc1.nestedFields[0];
+            else {
+               // Compares the shared prefix of both paths; at the first differing level the ids
+               // there decide the order.
+               Int32 size = qc1.nestedFields.Length > qc2.nestedFields.Length ? qc2.nestedFields.Length : qc1.nestedFields.Length;
+               Int32 i;
+               for (i = 0; i < size; i++) {
+                  o1 = qc1.nestedFields[i];
+                  o2 = qc2.nestedFields[i];
+                  if (o1.getFieldId() != o2.getFieldId())
+                     break;
+               }
+               // Paths of equal length compare their leaves; when one path is a prefix of the
+               // other, the shorter path's leaf is compared with the longer one's next level.
+               if (o1.getFieldId() == o2.getFieldId()) {
+                  if (qc1.nestedFields.Length == qc2.nestedFields.Length) {
+                     o1 = qc1.xdfField;
+                     o2 = qc2.xdfField;
+                  }
+                  else if (qc1.nestedFields.Length == size) {
+                     o1 = qc1.xdfField;
+                     o2 = qc2.nestedFields[size];
+                  }
+                  else {
+                     o1 = qc1.nestedFields[size];
+                     o2 = qc2.xdfField;
+                  }
+               }
             }
-            return sb.ToString();
-        }
-
-        /// <summary>
-        /// XDFFieldComparator class is a field comparator.
-        /// It first check field id and then
-        /// When the field is same, it goes through if it is nestedfield and then looks for nestedfield is next
-        /// </summary>
-        public class XDFFieldComparator
-        {
-            /// <summary>
-            /// Sorts columns by field id along their paths. Columns with no nested fields compare
-            /// by leaf id directly.
-            /// </summary>
-            public int compare(QueryField qc1, QueryField qc2)
-            {
-                XDFField xdfField1 = qc1.xdfField;
-                XDFField xdfField2 = qc2.xdfField;
-                if (qc1.getNestedFields() == null && qc2.getNestedFields() == null || qc1 == qc2)
-                {
-                    // If the columns are the same, compare both columns without introspecting nestedFields.
-                    return xdfField1.getFieldId() - xdfField2.getFieldId();
-                }
-
-                if (qc1.getNestedFields() == null)
-                {
-                    xdfField2 = qc2.nestedFields[0]; // get next level for qc2, we already verified that at least one of qc1/qc2 is not null
-                }
-                else if (qc2.getNestedFields() == null)
-                {
-                    xdfField1 = qc1.nestedFields[0]; // get next level for qc1, we already verified that at least one of qc1/qc2 is not null
-                }
-                else
-                {
-                    // the field is same in the path of the nested field
-                    // When the first field is compared we need to go to the next
-                    int minimumLength = qc1.nestedFields.Length > qc2.nestedFields.Length ? qc2.nestedFields.Length : qc1.nestedFields.Length;
-                    // The loop stops at the first level where the paths differ.
-                    for (int i = 0; i < minimumLength; i++)
-                    {
-                        xdfField1 = qc1.nestedFields[i];
-                        xdfField2 = qc2.nestedFields[i];
-                        if (xdfField1.getFieldId() != xdfField2.getFieldId())
-                        {
-                            break;
-                        }
-                    }
-                    // When the shared prefix matches, the shorter path's leaf is compared with the
-                    // longer path's next level.
-                    if (xdfField1.getFieldId() == xdfField2.getFieldId())
-                    {
-                        if (qc1.nestedFields.Length == minimumLength)
-                        {
-                            xdfField1 = qc1.xdfField;
-                            xdfField2 = qc2.nestedFields[minimumLength];
-                        }
-                        else
-                        {
-                            xdfField1 = qc1.nestedFields[minimumLength];
-                            xdfField2 = qc2.xdfField;
-                        }
-                    }
-                }
-                // Two different columns must not end up at equal ids here. If they do, the method
-                // throws instead of returning 0.
-                if (xdfField1.getFieldId() == xdfField2.getFieldId())
-                    throw new XDFError("Error with compare implementation in XDFQueryPlan");
-
-                // Plain subtraction can overflow if the field ids are very far apart.
-                return xdfField1.getFieldId() - xdfField2.getFieldId();
-            }
-        }
-    }
+            // Equal ids here would mean two distinct columns claim the same position, which the
+            // sort cannot order.
+            if (o1.getFieldId() == o2.getFieldId()) throw new Exception("Error with compare implementation in XDFQueryPlan");
+            return o1.getFieldId() - o2.getFieldId();
+         }
+      }
+      /// <summary>
+      /// QueryColumn represents what will actually be returned in each column of the result set (for resultType object List),
+      /// or what each chunk of bytes in the result set contains (for resultType Binary).  It can be a QueryField (here represented
+      /// as a top-level object, this implementation does not support sub-fields in a returned column increase efficiency), or it
+      /// can be in QueryColumnNotFound object, which tells our deserialization processor that the field was not found on the 
+      /// Schema.
+      /// </summary>
+      public class QueryColumnNotFound : QueryColumn {
+         /// <summary>
+         /// Keeps its column slot so results stay aligned with the requested attributes.
+         /// </summary>
+         public QueryColumnNotFound(int queryIndex) : base(queryIndex) {}
+      }
+   }
 }
