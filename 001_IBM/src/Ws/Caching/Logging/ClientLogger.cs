@@ -148,9 +148,9 @@ namespace IBM.Ws.Caching.Logging
         /// </summary>
         internal static ClientLogger GetClientLoggerImmediate(string loggerGroupName, string loggerClassName)
         {
-            ClientLogger losgger = new ClientLogger(loggerGroupName, loggerClassName);
-            losgger.GetClientLoggerImpl();
-            return losgger;
+            ClientLogger logger = new ClientLogger(loggerGroupName, loggerClassName);
+            logger.GetClientLoggerImpl();
+            return logger;
         }
 
         /// <summary>
@@ -158,9 +158,9 @@ namespace IBM.Ws.Caching.Logging
         /// </summary>
         internal static ClientLogger GetClientLoggerImmediate(string configFileName, string loggerGroupName, string loggerClassName)
         {
-            ClientLogger losgger = new ClientLogger(configFileName, loggerGroupName, loggerClassName);
-            losgger.GetClientLoggerImpl();
-            return losgger;
+            ClientLogger logger = new ClientLogger(configFileName, loggerGroupName, loggerClassName);
+            logger.GetClientLoggerImpl();
+            return logger;
         }
         #endregion
 

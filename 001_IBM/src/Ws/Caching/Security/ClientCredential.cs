@@ -33,7 +33,7 @@ namespace IBM.Ws.Caching.Security
 							 LOGGER.Entry("DecoderPassword");
 						}
 
-						Byte[] mimeBinata64 =
+						Byte[] mimeBase64 =
 					  {
 							65, 66, 67, 68, 69, 70, 71, 72, 73, 74,
 							75, 76, 77, 78, 79, 80, 81, 82, 83, 84,
@@ -44,15 +44,15 @@ namespace IBM.Ws.Caching.Security
 							56, 57, 43, 47
 					  };
    
-						 Byte[] mimeReverseBinata64 = new Byte[128];
-						 for (int i = 0; i < mimeReverseBinata64.Length; i++)
+						 Byte[] mimeReverseBase64 = new Byte[128];
+						 for (int i = 0; i < mimeReverseBase64.Length; i++)
 						 {
-								mimeReverseBinata64[i] = 0xff;
+								mimeReverseBase64[i] = 0xff;
 						 }
 
-						 for (byte i = 0; i<mimeBinata64.Length; i++)
+						 for (byte i = 0; i<mimeBase64.Length; i++)
 						 {
-								mimeReverseBinata64[mimeBinata64[i]] = i;
+								mimeReverseBase64[mimeBase64[i]] = i;
 						 }
 
 						 if (encodedString == null || encodedString.Length == 0)
@@ -103,7 +103,7 @@ namespace IBM.Ws.Caching.Security
 														//Convert from binary to base 64:
 														for (int i=0; i<bytedString.Length; i++)
 														{
-															 bytedString[i] = mimeReverseBinata64[bytedString[i]];
+															 bytedString[i] = mimeReverseBase64[bytedString[i]];
 														}
             
 														int outLen=data.Length-2;

@@ -178,15 +178,15 @@ namespace IBM.Ws.Caching.Xio
         // this indicates a configuration error - rethrow it
         throw;
       }
-      catch (GridException gribl)
+      catch (GridException gridException)
       {
         // we haven't officially established a transport at this point. Let's report the current 
         // failure on the final connection establishment, instead.
-        if (gribl.Message != null)
+        if (gridException.Message != null)
         {
           // A GridException that has a message goes back in the result, not thrown. Only one with
           // no message is rethrown.
-          bsr.setException(gribl);
+          bsr.setException(gridException);
           return bsr;
         }
         throw;

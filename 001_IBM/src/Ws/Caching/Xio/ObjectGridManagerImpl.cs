@@ -213,11 +213,11 @@ namespace IBM.Ws.Caching.Xio
 
                             // 200998.16 - loop to enableClientBaseMap
                             // 277148 - Get maps RIGHT away
-                            IList<String> ungMaps = objectGrid.getListOfAllMapNames();
+                            IList<String> allMapNames = objectGrid.getListOfAllMapNames();
                             // Every named map and template map must resolve; a missing one aborts
                             // creation, since a map without a map set or loader cannot route
                             // remote requests.
-                            foreach (String mapName in ungMaps)
+                            foreach (String mapName in allMapNames)
                             {
                                 BaseMap baseMap = objectGrid.getBaseMap(mapName);
                                 if (baseMap == null)
@@ -230,8 +230,8 @@ namespace IBM.Ws.Caching.Xio
                                 }
                             }
 
-                            IList<String> tungMaps = objectGrid.getTemplateMapNames();
-                            foreach (String templateMapName in tungMaps)
+                            IList<String> templateMapNames = objectGrid.getTemplateMapNames();
+                            foreach (String templateMapName in templateMapNames)
                             {
                                 BaseMap baseMap = (BaseMap)objectGrid.getTemplateMap(templateMapName);
                                 if (baseMap == null)

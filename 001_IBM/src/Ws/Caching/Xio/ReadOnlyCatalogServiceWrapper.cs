@@ -71,12 +71,12 @@ namespace IBM.Ws.Caching.Xio
 
             if (catalogServerVersion != null)
             {
-                ConstantsAPI.XsVersion xxx = new ConstantsAPI.XsVersion(7, 0, 0);
-                ConstantsAPI.XsVersion minVersion = new ConstantsAPI.XsVersion(catalogServerVersion);
+                ConstantsAPI.XsVersion minRouteTokenVersion = new ConstantsAPI.XsVersion(7, 0, 0);
+                ConstantsAPI.XsVersion serverVersion = new ConstantsAPI.XsVersion(catalogServerVersion);
                 
                 // Servers at 7.0.0 or later get the name prefixed with a route-request token;
                 // older servers, or an unknown version, get the bare name.
-                if (minVersion.CompareTo(xxx) >= 0)
+                if (serverVersion.CompareTo(minRouteTokenVersion) >= 0)
                 {
                     // The byte is formatted as decimal text, so the prefix is the characters "55"
                     // and not a single byte.

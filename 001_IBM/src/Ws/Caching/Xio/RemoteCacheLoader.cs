@@ -153,7 +153,7 @@ namespace IBM.Ws.Caching.Xio
             int requestIsolationLevel = requestIsolationSet ? requestSettings.ivLockIsolationLevel : ivObjectGrid.getTxIsolation();
             // Isolation level 4 is the level at which a pessimistic map takes locks on plain
             // reads.
-            bool requestIsCommmitted = requestIsolationLevel == 4;
+            bool requestIsRepeatableRead = requestIsolationLevel == 4;
             byte requestExplicitLock = requestSettings != null ? requestSettings.ivLockMode : (byte)0;
 
             SessionImpl session = (SessionImpl)txid.getSession();
@@ -179,7 +179,7 @@ namespace IBM.Ws.Caching.Xio
                     startPartition = ivPartitionManager.getPartition(keyList[0]);
 
                     // Check for pessimistic tran and establish tran locking
-                    if (((ivIsPessimistic && requestIsCommmitted) || (requestExplicitLock != 0 || forUpdate)) && !requestIsLocal)
+                    if (((ivIsPessimistic && requestIsRepeatableRead) || (requestExplicitLock != 0 || forUpdate)) && !requestIsLocal)
                     {
                         // If we've already accessed a different partition in this transaction 
                         // then raise an exception 
@@ -203,7 +203,7 @@ namespace IBM.Ws.Caching.Xio
                     bool pinnedToMapSet = tranContext.ivPinnedMapSet != null;
 
                     // Check for pessimistic tran and establish tran locking if needed for each partition
-                    if ((ivIsPessimistic && requestIsCommmitted) || (requestExplicitLock != 0 || forUpdate))
+                    if ((ivIsPessimistic && requestIsRepeatableRead) || (requestExplicitLock != 0 || forUpdate))
                     {
 
                         if (!requestIsLocal)
@@ -258,7 +258,7 @@ namespace IBM.Ws.Caching.Xio
 
             if (ivIsPessimistic)
             {
-                if (requestIsCommmitted || (requestExplicitLock != 0 || forUpdate))
+                if (requestIsRepeatableRead || (requestExplicitLock != 0 || forUpdate))
                 {
                     if (requestIsLocal)
                     {

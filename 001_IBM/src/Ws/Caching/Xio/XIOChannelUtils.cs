@@ -288,12 +288,12 @@ namespace IBM.Ws.Caching.Xio
                                               MessageInfoImpl msg, ByteString remoteEndpointID, XIORef senderRefId)
         {
             IList<int> chunkSizes = header.ChunkSizesList;
-            int chuckCount = chunkSizes.Count;
-            if (0 < chuckCount)
+            int chunkCount = chunkSizes.Count;
+            if (0 < chunkCount)
             {
                 if (logger.IsTraceEnabled)
                 {
-                    logger.Trace("Allocating " + chuckCount + " chunks for remote reqId=" + msg.GetMessageId());
+                    logger.Trace("Allocating " + chunkCount + " chunks for remote reqId=" + msg.GetMessageId());
                 }
 
                 //  Allocate chunks for the message
@@ -301,7 +301,7 @@ namespace IBM.Ws.Caching.Xio
                 if (chunks == null)
                 {
                     // use default allocation
-                    chunks = new XsByteBuffer[chuckCount];
+                    chunks = new XsByteBuffer[chunkCount];
                     int i = 0;
                     StringBuilder tmpsb = null;
                     if (logger.IsTraceEnabled)
