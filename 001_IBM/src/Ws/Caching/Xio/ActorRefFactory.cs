@@ -19,7 +19,7 @@ namespace IBM.Ws.Caching.Xio
             string[] tokens = XioDotNetUtils.getHostPort(hostport);
 
             string host = tokens[0];
-            int port = 2809;
+            int port = Constants.defaultCSPort;
 
             if (tokens[1] != null)
             {

@@ -136,7 +136,7 @@ namespace IBM.Ws.Caching.Xio
             serializerAccessor = new SerializerAccessorImpl(this);
             keyConversion = KeyConversionNoop.instance;
             // The map type is fixed to 2 here, which is what isClient checks.
-            mapType = 2;
+            mapType = MapConstants.CLIENT;
             if (logger.IsExitEnabled)
             {
                 logger.Exit("<ctor>: this BaseMap = '{0}'", this);
@@ -1201,7 +1201,7 @@ namespace IBM.Ws.Caching.Xio
         public bool isClient()
         {
             // mapType is fixed to 2 in the constructor, so this always reports a client map.
-            return mapType == 2;
+            return mapType == MapConstants.CLIENT;
         }
 
         public void setMapSetName(String mapSetName)

@@ -74,13 +74,13 @@ namespace IBM.Ws.Caching.Xio
             // generator assembly and class are set. Any other value builds none.
             switch (props.CredentialAuthentication)
             {
-                case 42:
+                case SecurityConstants.CREDENTIAL_AUTHENTICATION_REQUIRED:
                     setCredObj = true; 
                     break;
-                case 40:
+                case SecurityConstants.CREDENTIAL_AUTHENTICATION_NEVER:
                     setCredObj = false;
                     break;
-                case 41: 
+                case SecurityConstants.CREDENTIAL_AUTHENTICATION_SUPPORTED: 
                     if(props.CredentialGeneratorAssembly == null || props.CredentialGeneratorClass == null ) 
                     {
                         if (logger.IsDebugEnabled)

@@ -85,7 +85,7 @@ namespace IBM.Ws.Caching.Xio
             string[] locationServerParts = XioDotNetUtils.getHostPort(hostPort);
             string localHost = locationServerParts[0];
             // 2809 is used when the address has no port.
-            int localPort = 2809;
+            int localPort = Constants.defaultCSPort;
             if (locationServerParts[1] != null)
                 localPort = int.Parse(locationServerParts[1]);
 

@@ -65,7 +65,7 @@ namespace IBM.Ws.Caching.Xio
             //set the XDF Serializer defaults
             xdfSerializerFactory = new SerializerFactory(this);
 
-            if (ivObjectGridType == 0)
+            if (ivObjectGridType == ObjectGridConstants.LOCAL)
             {
                 if (logger.IsDebugEnabled)
                 {
@@ -723,7 +723,7 @@ namespace IBM.Ws.Caching.Xio
                         // txTimoutInfoMap is static.
                         if (ivTxTimeout == 0)
                         {
-                            ivTxTimeout = 600;
+                            ivTxTimeout = ObjectGridConstants.DEFAULT_TX_TIMEOUT_VALUE;
                             ivIsDefaultTxTimeout = true;
 
                             if (ivInternal == false)
@@ -780,9 +780,9 @@ namespace IBM.Ws.Caching.Xio
                         //So re-check here before we complain at runtime.
                         if (serializationInfoCache == null)
                         {
-                            // Client grids (type 1) get a cache only for the system entity-manager
+                            // Server grids get a cache only for the system entity-manager
                             // map set; with that type, mapSetConfig must not be null.
-                            if ((ivObjectGridType != 1) || (mapSetConfig.getName().Equals(Constants.SYSTEM_ENTITYMANAGER_MAPSET_NAME)))
+                            if ((ivObjectGridType != ObjectGridConstants.SERVER) || (mapSetConfig.getName().Equals(Constants.SYSTEM_ENTITYMANAGER_MAPSET_NAME)))
                             {
                                 serializationInfoCache = new SerializationInfoCacheImpl(this);
                             }
@@ -1216,7 +1216,7 @@ namespace IBM.Ws.Caching.Xio
                     }
                     pending[(String)mapName] = newMap;
 
-                    if (mapConfig.isTemplate() && ivObjectGridType == 2)
+                    if (mapConfig.isTemplate() && ivObjectGridType == ObjectGridConstants.CLIENT)
                     {
                         ILocationService locSvc = LocationServiceFactory.getRemoteLocationService(domainName);
 
@@ -1435,9 +1435,9 @@ namespace IBM.Ws.Caching.Xio
         {
             switch (ivObjectGridType)
             {
-                case 2:
+                case ObjectGridConstants.CLIENT:
                     return "CLIENT";
-                case 0:
+                case ObjectGridConstants.LOCAL:
                     return "LOCAL";
                 default:
                     return "UNKNOWN: " + ivObjectGridType;
@@ -1888,7 +1888,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 logger.Debug("_setGridMDEpoch newEpoch == {0}, grid name ={1}, obj grid ={2}", newEpoch, name, this);
             }
-            if (ivObjectGridType != 2)
+            if (ivObjectGridType != ObjectGridConstants.CLIENT)
             {
                 throw new GridException("Called for non CLIENT object grid. Internal error");
             }

@@ -153,7 +153,7 @@ namespace IBM.Ws.Caching.Xio
             int requestIsolationLevel = requestIsolationSet ? requestSettings.ivLockIsolationLevel : ivObjectGrid.getTxIsolation();
             // Isolation level 4 is the level at which a pessimistic map takes locks on plain
             // reads.
-            bool requestIsRepeatableRead = requestIsolationLevel == 4;
+            bool requestIsRepeatableRead = requestIsolationLevel == SessionConstants.TRANSACTION_REPEATABLE_READ;
             byte requestExplicitLock = requestSettings != null ? requestSettings.ivLockMode : (byte)0;
 
             SessionImpl session = (SessionImpl)txid.getSession();

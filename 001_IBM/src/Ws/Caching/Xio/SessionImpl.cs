@@ -796,7 +796,7 @@ namespace IBM.Ws.Caching.Xio
                 // progress.
                 if (sii != null && sii.getGridMDEpoch() == -1L
                     && daddy.isCopyToBytesEnabled()
-                    && daddy.getObjectGridType() == 2
+                    && daddy.getObjectGridType() == ObjectGridConstants.CLIENT
                     && (!sii.isInitializing()))
                 {
                     sii.initializeMetadataEpoch(daddy.getActivationType(), -1L);
@@ -901,7 +901,7 @@ namespace IBM.Ws.Caching.Xio
                     // grids (type 2) with write-through on, and only for maps that have a last
                     // sequence.
                     if (inner != null
-                        && daddy.getObjectGridType() == 2
+                        && daddy.getObjectGridType() == ObjectGridConstants.CLIENT
                         && !transactionAttributes[TransactionAttribute.NO_WRITE_THROUGH])
                     {
                         foreach (ObjectMapImpl m in objectMaps)
