@@ -81,7 +81,7 @@ namespace IBM.Ws.Caching.Xio
                 // Then update the length and reset the stream
                 int startPosition = os.position();
                 os.setPosition(startPosition + 4);
-                os.writeVarInt(((IDictionary)dictionary).Count);
+                os.writeVarInt(dictionary.Count);
 
                 if (context.isKeySerializerPlugin())
                 {
@@ -91,17 +91,17 @@ namespace IBM.Ws.Caching.Xio
                 {
                     //This is not safe unless the underlying object appears identical to a .net HashTable.
                     //Java HashMaps look different, for the moment, we're going to support only Collections.Hashtable, Generic.Dictionary)
-                    System.Reflection.FieldInfo loadFactorField = ((IDictionary)dictionary).GetType().GetField("loadFactor", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                    System.Reflection.FieldInfo loadFactorField = dictionary.GetType().GetField("loadFactor", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                     if (loadFactorField != null)
                     {
                         float loadFactor = (float)loadFactorField.GetValue(dictionary);
-                        os.writeFloat((float)loadFactor);
+                        os.writeFloat(loadFactor);
                     }
                     else
                     {
                         os.writeFloat((float)0);
                     }
-                    System.Reflection.FieldInfo thresholdField = ((IDictionary)dictionary).GetType().GetField("threshold", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                    System.Reflection.FieldInfo thresholdField = dictionary.GetType().GetField("threshold", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
                     if (thresholdField != null)
                     {
                         float threshold = (float)thresholdField.GetValue(dictionary);

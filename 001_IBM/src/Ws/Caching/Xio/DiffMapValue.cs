@@ -50,7 +50,7 @@ namespace IBM.Ws.Caching.Xio
             this.smap = smap;
             // The backing map is cast directly from smap, so smap must be non-null and return a
             // BackingMap here.
-            this.map = (BackingMap)smap.getBackingMap();
+            this.map = smap.getBackingMap();
             bool useValueSerializer = smap.useValueSerializer();
             setFlag(FLAG_useValueSerializer, useValueSerializer);
 			
@@ -158,7 +158,7 @@ namespace IBM.Ws.Caching.Xio
 				{
 					if(v is Byte[])
 					{
-						SerializedValue sv = (SerializedValue)(serializedValueFactory.createValue((byte[])(Byte[])v));
+						SerializedValue sv = serializedValueFactory.createValue((byte[])v);
 						updatedValue = sv;
 					}
 					else if(v is SerializedValue)

@@ -221,7 +221,7 @@ namespace IBM.Ws.Caching.Xio
         // A new wrapper is always built at this point, even when a cached one was found above. So
         // newWrapper is non-null from here on.
         newWrapper =  new LocationServiceWrapperXIO(hph, clientSC, true, props);
-        locationService =  (ILocationService)newWrapper;
+        locationService =  newWrapper;
       }
       catch (GridException se)
       {
@@ -650,14 +650,14 @@ namespace IBM.Ws.Caching.Xio
             // same slot as NULLKEY.
             if (wrappers.Contains(key))
             {
-              lsw = (ILocationService)wrappers[(ClientSecurityContext)key];
+              lsw = wrappers[key];
             }
             return lsw;
         }
 
         internal ILocationService getLastLocationServiceWrapper()
         {
-            return (ILocationService)lastAddedWrapper;
+            return lastAddedWrapper;
         }
 
         internal ILocationService addLocationServiceWrapper(ClientSecurityContext clientSC, ILocationService lsw)
@@ -672,7 +672,7 @@ namespace IBM.Ws.Caching.Xio
             // a wrapper for an existing context leaves it pointing at the earlier one.
             if (wrappers.Contains(key))
             {
-                lsossw = (ILocationService)wrappers[(ClientSecurityContext)key];
+                lsossw = wrappers[key];
             }
             else
             {
@@ -681,7 +681,7 @@ namespace IBM.Ws.Caching.Xio
                     lastAddedWrapper = lsw;
                 }
             }
-            wrappers[(ClientSecurityContext)key] = (ILocationService)lsw;
+            wrappers[key] = lsw;
             return lsossw;
         }
 

@@ -450,7 +450,7 @@ namespace IBM.Ws.Caching.Xio
 
             // From here on, any initialization failure destroys this grid before the exception
             // leaves the method.
-            ObjectGridImpl objGrid = (ObjectGridImpl)mgr.createClusteredObjectGrid(domainName, ivObjectGridname, partitionId, mapSetConfig, isInternal);
+            ObjectGridImpl objGrid = mgr.createClusteredObjectGrid(domainName, ivObjectGridname, partitionId, mapSetConfig, isInternal);
 
             try
             {

@@ -497,8 +497,8 @@ namespace IBM.Ws.Caching.Xio
                 throw new ArgumentException("The name of a BackingMap cannot be null");
             }
 
-            BaseMap newMap = (BaseMap)createNewMap(mapName, false, true, false, null);
-            templateMaps[(String)mapName] = newMap;
+            BaseMap newMap = createNewMap(mapName, false, true, false, null);
+            templateMaps[mapName] = newMap;
 
             return newMap;
         }

@@ -174,7 +174,7 @@ namespace IBM.Ws.Caching.Xio
                                         deployment.setObjectGridConfiguration(effectiveOgConfig);
                                     }
 
-                                    objectGrid = (ObjectGridImpl)effectiveOgConfig.getClusteredObjectGrid(this, false, null, 0, clusterName,
+                                    objectGrid = effectiveOgConfig.getClusteredObjectGrid(this, false, null, 0, clusterName,
                                         isInternal, context.getTransportType());
                                 }
                                 catch (System.Exception ex)
@@ -200,7 +200,7 @@ namespace IBM.Ws.Caching.Xio
                             ClientSecurityContext clientSecCtx = context.getClientSecurityContext();
 
                             // 206202.5 - Use CM2 code path
-                            ClientCoreMessageHandler ccmh = new XIOClientCoreMessageHandler((ObjectGridImpl)objectGrid, deployment, clientSecCtx);
+                            ClientCoreMessageHandler ccmh = new XIOClientCoreMessageHandler(objectGrid, deployment, clientSecCtx);
                             // The grid's own transaction callback is wrapped by the remote one, so
                             // setTransactionCallback must come after getTransactionCallback or the
                             // wrapper would wrap itself.

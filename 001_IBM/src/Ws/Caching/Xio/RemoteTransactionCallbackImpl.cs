@@ -1190,7 +1190,7 @@ namespace IBM.Ws.Caching.Xio
             SessionImpl impl = (SessionImpl)txid.getSession();
 
             // On a serverless configuration, we don't have the SessionManager
-            if (((SessionImpl)impl).getCredGenerator() == null)
+            if (impl.getCredGenerator() == null)
             {
                 credential = this.clientSecurityContext.getCredentialObj();
                 impl.setCredential(credential);
@@ -1198,7 +1198,7 @@ namespace IBM.Ws.Caching.Xio
 
             // False is returned only when there is no generator and also no credential, and then
             // no session context is set on the request.
-            if (((SessionImpl)impl).getCredGenerator() == null && credential == null)
+            if (impl.getCredGenerator() == null && credential == null)
             {
                 // its ok to not have customer defined credGen
                 if (Log.IsExitEnabled)

@@ -158,7 +158,7 @@ namespace IBM.Ws.Caching.Xio
 
             if (logger.IsDebugEnabled)
             {
-                logger.Debug("getPrimary, lifeCycle issue check in routeInfo {0}", (string)zoneName);
+                logger.Debug("getPrimary, lifeCycle issue check in routeInfo {0}", zoneName);
             }
 
             // we set this in the cluster manager publish routing information and only on

@@ -231,8 +231,8 @@ namespace IBM.Ws.Caching.Xio
             List<XDFDescriptor> replaceableDescriptors = new List<XDFDescriptor>();
             List<XDFDescriptor> unknownDescriptors = new List<XDFDescriptor>();
 
-            StandaloneDescriptorCache cache = (StandaloneDescriptorCache)this.standaloneCache;
-            StandaloneDescriptorCache tmpCache = (StandaloneDescriptorCache)tmpDeserializer.standaloneCache;
+            StandaloneDescriptorCache cache = this.standaloneCache;
+            StandaloneDescriptorCache tmpCache = tmpDeserializer.standaloneCache;
 
             // Each descriptor the temporary context produced is sorted: identical ones are
             // ignored, compatible ones are merged, and the rest must be regenerated locally.

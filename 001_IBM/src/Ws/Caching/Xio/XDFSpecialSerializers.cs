@@ -284,9 +284,9 @@ namespace IBM.Ws.Caching.Xio
 			{
                 // Anything other than the null marker is taken as a present element, and its value
                 // follows as the next varint.
-                if (context.InputStream.readVarintAsInt() != (int)XDFFieldSerializer.NULL_VALUE)
+                if (context.InputStream.readVarintAsInt() != XDFFieldSerializer.NULL_VALUE)
 				{
-					elements.Add((int)context.InputStream.readVarintAsInt());
+					elements.Add(context.InputStream.readVarintAsInt());
 				}
 				else
 				{

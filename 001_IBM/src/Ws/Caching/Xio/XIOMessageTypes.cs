@@ -479,7 +479,7 @@ namespace IBM.Ws.Caching.Xio
 
             if (logger.IsTraceEnabled)
             {
-                logger.Trace("getIdForMessageType {0} {1}", (Type)messageType, result);
+                logger.Trace("getIdForMessageType {0} {1}", messageType, result);
             }
             return result;
         }

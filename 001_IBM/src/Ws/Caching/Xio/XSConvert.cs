@@ -367,7 +367,7 @@ namespace IBM.Ws.Caching.Xio
                                      WriteBehindLoaderConstants.WRITE_BEHIND_FAILED_UPDATES_MAP_PREFIX
                                   };
 
-            string mapName = (string)ogBMC.getName();
+            string mapName = ogBMC.getName();
 
             foreach (string automaticMapPrefix in automaticMapPrefixes)
             {
@@ -521,7 +521,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 foreach (string s in protoCI.EnabledFeatureList)
                 {
-                    ogci.addEnabledFeature((string)s);
+                    ogci.addEnabledFeature(s);
                 }
             }
             ogci
