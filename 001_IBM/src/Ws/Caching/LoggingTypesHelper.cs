@@ -40,8 +40,7 @@ namespace IBM.Ws.Caching
         /// </summary>
         public static LogType valueOf(int typeCode)
         {
-            int intenum = typeCode;
-            switch (intenum) {
+            switch (typeCode) {
             case LogElementConstants.CODE_DELETE:
                 return LogElementConstants.DELETE;
 

@@ -491,9 +491,7 @@ namespace IBM.Ws.Caching.Serializer
              }
          }
 
-         string foo = new string(localBuffer, 0, location);
-
-         return foo;
+         return new string(localBuffer, 0, location);
 
       }
 

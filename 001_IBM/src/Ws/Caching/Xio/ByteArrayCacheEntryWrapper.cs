@@ -117,8 +117,7 @@ namespace IBM.Ws.Caching.Xio
         public override Object getKey()
         {
             // The key comes from the base entry, not from the delegate.
-            object arrayKey1 = base.getKey();
-            return arrayKey1;
+            return base.getKey();
         }
 
         public override void markInBackingMap()

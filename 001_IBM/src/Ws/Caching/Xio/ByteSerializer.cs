@@ -35,8 +35,7 @@ namespace IBM.Ws.Caching.Xio
 
         public override int hashCode(PartitionContext context)
         {
-            sbyte sByte100 = (sbyte)context.InputStream.readByte();
-            return sByte100;
+            return (sbyte)context.InputStream.readByte();
         }
     }
 

@@ -46,14 +46,12 @@ namespace IBM.Ws.Caching.Xio
 
         private static int initHeartbeatMin()
         {
-            int heartbeatMin = 60000;
-            return heartbeatMin;
+            return 60000;
         }
 
         private static int initHeartbeatMax()
         {
-            int heartbeatMax = 600000;
-            return heartbeatMax;
+            return 600000;
         }
 
         private readonly RoutingClientBroadcastListener routeBcastListener;

@@ -29,16 +29,14 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public SerializedValue createValue(XsByteBuffer buffer)
         {
-            ValueDataImpl ret = new ValueDataImpl((DataObjectContextExtensions)dataObjectCtx, buffer, null);
-            return ret;
+            return new ValueDataImpl((DataObjectContextExtensions)dataObjectCtx, buffer, null);
         }
 
         public SerializedValue createValue(byte[] data)
         {
             // The array is wrapped through the context's buffer manager before the value is built.
             XsByteBuffer buffer = dataObjectCtx.getByteBufferManager().wrap(data);
-            ValueDataImpl ret = new ValueDataImpl((DataObjectContextExtensions)dataObjectCtx, buffer, null);
-            return ret;
+            return new ValueDataImpl((DataObjectContextExtensions)dataObjectCtx, buffer, null);
         }
 
         /// <summary>
@@ -47,8 +45,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public SerializedValue createValueFromObject(Object pojo)
         {
-            ValueDataImpl ret = new ValueDataImpl((DataObjectContextExtensions)dataObjectCtx, null, pojo);
-            return ret;
+            return new ValueDataImpl((DataObjectContextExtensions)dataObjectCtx, null, pojo);
         }
     }
 }

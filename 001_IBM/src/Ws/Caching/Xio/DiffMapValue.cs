@@ -170,8 +170,7 @@ namespace IBM.Ws.Caching.Xio
                         // Only byte arrays or SerializedValue objects are accepted as bytes when a
                         // value serializer is in use; the exception carries the rejected type
                         // name.
-                        GridException e = new GridException(v.GetType().FullName);
-						throw e;
+                        throw new GridException(v.GetType().FullName);
 					}
 				}
 			}
@@ -228,8 +227,7 @@ namespace IBM.Ws.Caching.Xio
 				}
 				else
 				{
-                    GridException e = new GridException(v.GetType().FullName);
-					throw e;
+                    throw new GridException(v.GetType().FullName);
 				}
 			}
 			else

@@ -106,9 +106,7 @@ namespace IBM.Ws.Caching.Xio
     public static bool canRetry(Exception ex)
     {
       // This always returns false for any input, so callers never retry based on this check.
-      bool result = false;
-          
-      return result;
+      return false;
     }
 
     public static Exception getRootObjectGridException(Exception e)

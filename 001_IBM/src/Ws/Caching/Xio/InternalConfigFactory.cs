@@ -26,8 +26,7 @@ namespace IBM.Ws.Caching.Xio
         {
             // Construction is delegated to BackingMapConfigurationImpl, so callers get the
             // interface type and do not depend on the implementation class.
-            IBackingMapConfiguration bmc = new BackingMapConfigurationImpl(backingMapConfigName, internalOnly);
-            return bmc;
+            return new BackingMapConfigurationImpl(backingMapConfigName, internalOnly);
         }
     }
 }

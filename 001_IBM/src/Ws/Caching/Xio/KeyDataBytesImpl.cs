@@ -88,8 +88,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public static KeyDataBytesImpl getSizingKey()
         {
-            KeyDataBytesImpl key = new KeyDataBytesImpl(new byte[1]);
-            return key;
+            return new KeyDataBytesImpl(new byte[1]);
         }
 
         public override XsByteBuffer getXsBuffer()
@@ -282,8 +281,7 @@ namespace IBM.Ws.Caching.Xio
         // -------------------
         public override int GetHashCode()
         {
-            int computedHashCode = computeHashCode();
-            return computedHashCode;
+            return computeHashCode();
         }
 
         private int computeHashCode()
@@ -304,9 +302,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 keyIn = getPooledInputStream();
 
-                int computedHashCode = identifiableSerializer.hashCode(ctx, keyIn);
-
-                return computedHashCode;
+                return identifiableSerializer.hashCode(ctx, keyIn);
             }
             catch (Exception ex)
             {

@@ -16,14 +16,12 @@ namespace IBM.Ws.Caching.Xio
 
         public override MessageInfo CreateMessageInfo(IMessage m)
         {
-            MessageInfoImpl msgInfo = new MessageInfoImpl(m);
-            return msgInfo;
+            return new MessageInfoImpl(m);
         }
 
         public override MessageInfo CreateMessageInfo(IMessage m, ActorRef sender)
         {
-            MessageInfoImpl msgInfo = new MessageInfoImpl(m, sender);
-            return msgInfo;
+            return new MessageInfoImpl(m, sender);
         }
 
 

@@ -13,8 +13,7 @@ namespace IBM.Ws.Caching.Xio
 
         public static IObjectGridConfiguration createObjectGridConfiguration(String objectGridConfigName)
         {
-            IObjectGridConfiguration config = new ObjectGridConfigurationImpl(objectGridConfigName);
-            return config;
+            return new ObjectGridConfigurationImpl(objectGridConfigName);
         }
 
         public static IBackingMapConfigurationBase createBackingMapConfiguration(String backingMapConfigName)

@@ -1723,8 +1723,7 @@ namespace IBM.Ws.Caching.Xio
 
         public static String getDestroyType(int type)
         {
-            int intType = (int)type;
-            switch (intType)
+            switch (type)
             {
                 case 0: return "DEFAULT(" + type + ")";
                 case 1: return "MEMORY(" + type + ")";

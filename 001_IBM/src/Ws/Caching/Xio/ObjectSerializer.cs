@@ -59,8 +59,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 
@@ -99,8 +98,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 
@@ -144,8 +142,7 @@ namespace IBM.Ws.Caching.Xio
             {
                String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                {
-                   Exception e = new Exception(msg);
-                   throw e;
+                   throw new Exception(msg);
                }
             }
 
@@ -167,8 +164,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 
@@ -188,8 +184,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 
@@ -227,8 +222,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 
@@ -242,8 +236,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 
@@ -281,8 +274,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 String msg = ClientLogger.GetMsg("UNRECOGNIZED_TYPE_ID_CWOBJ6313", new object[]{context.typeId, context.domainHashCode.HasValue?context.domainHashCode.ToString():""});
                 {
-                    Exception e = new Exception(msg);
-                    throw e;
+                    throw new Exception(msg);
                 }
             }
 

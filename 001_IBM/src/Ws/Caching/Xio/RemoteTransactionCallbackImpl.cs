@@ -1522,8 +1522,7 @@ namespace IBM.Ws.Caching.Xio
             // A failed map creation rethrows the server's exception without wrapping it.
             if (!responseMessage.getTransactionResult())
             {
-                Exception cause = responseMessage.getResultException();
-                throw cause;
+                throw responseMessage.getResultException();
             }
 
             return responseMessage;

@@ -32,8 +32,7 @@ namespace IBM.Ws.Caching.Xio
         public override int hashCode(PartitionContext context)
         {
             // Sign-extends the byte, so 0xFF hashes as -1 and not 255.
-            sbyte b = (sbyte)context.InputStream.readByte();
-            return b;
+            return (sbyte)context.InputStream.readByte();
         }
     }
 }

@@ -373,9 +373,7 @@ namespace IBM.Ws.Caching.Xio
             TValue valObj = (TValue)tempKeySerializerPlugin.inflateDataObject<TValue>(null,
                 inputStream);
 
-            XDFSerializedValue valWrapper = new XDFSerializedValueImpl(valObj);
-
-            return valWrapper;
+            return new XDFSerializedValueImpl(valObj);
         }
 
         /// <summary>

@@ -59,9 +59,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public static Exception getCoreException(ExceptionMessage em, ObjectGrid og, String mapName)
         {
-            Exception e = XIOExceptionConverter.ConvertExceptionMessageToException(em);
-
-            return e;
+            return XIOExceptionConverter.ConvertExceptionMessageToException(em);
         }
 
     }

@@ -826,8 +826,7 @@ namespace IBM.Ws.Caching.Xio{
                 logger.FirstFail<String>("XIORegistry.SendToTarget: targetRef=" + XIORefUtility.toString(target) +
                     "; targetEndPt=" + XIOProtobufCommonMsgUtil.hexString(endptID) + "; xioRegistry=" + buf.ToString() + " - throwing exception [{0}]", fail);
 
-                InvalidXIORefException ex = new InvalidXIORefException(fail, target);
-                throw ex;
+                throw new InvalidXIORefException(fail, target);
             }
 
 	        if (logger.IsExitEnabled) {
@@ -923,8 +922,7 @@ namespace IBM.Ws.Caching.Xio{
 		    }
             if (target == null)
             {
-					     InvalidXIORefException ex = new InvalidXIORefException("Null target");
-					     throw ex;
+					     throw new InvalidXIORefException("Null target");
             }
             String fail = "";
             ByteString endptID = target.EndpointId;
@@ -986,8 +984,7 @@ namespace IBM.Ws.Caching.Xio{
 				    buf.ToString() + " - throwing exception [{0}]", fail);
 		    }
 
-            InvalidXIORefException ex2 = new InvalidXIORefException(fail, target);
-		    throw ex2;
+            throw new InvalidXIORefException(fail, target);
 	    }
 
         /// <summary>

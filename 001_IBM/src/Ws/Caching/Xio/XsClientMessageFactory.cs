@@ -29,8 +29,7 @@ namespace IBM.Ws.Caching.Xio
                 (com.ibm.ws.xs.xio.protobuf.ReadWriteResponseMessage)responseMessage, og);
 
 
-            ResponseSystemEvent responseSysEvent = inResponseContainer.getEvent();
-            return responseSysEvent;
+            return inResponseContainer.getEvent();
         }
 
         #endregion Read Write(Common)
@@ -58,8 +57,7 @@ namespace IBM.Ws.Caching.Xio
                 (com.ibm.ws.xs.xio.protobuf.GetResponseMessage)responseMessage, og, baseMap, responseMessageInfo);
 
 
-            ResponseSystemEvent responseSysEvent = inResponseContainer.getEvent();
-            return responseSysEvent;
+            return inResponseContainer.getEvent();
         }
 
         #endregion Partitioned Read
@@ -87,8 +85,7 @@ namespace IBM.Ws.Caching.Xio
                 (com.ibm.ws.xs.xio.protobuf.DynamicMapResponseMessage)responseMessage, og);
 
 
-            ResponseSystemEvent responseSysEvent = inResponseContainer.getEvent();
-            return responseSysEvent;
+            return inResponseContainer.getEvent();
         }
 
         #endregion

@@ -57,8 +57,7 @@ namespace IBM.VeltaNor.Caching.Security
             {
                 // A generator with no user name or password set fails here, because the credential
                 // constructor refuses null values.
-                ICredential credential = new UserPasswordCredential(ivUser, ivPwd);
-                return credential;
+                return new UserPasswordCredential(ivUser, ivPwd);
             }
             catch (Exception ce)
             {
