@@ -480,7 +480,7 @@ namespace IBM.Ws.Caching.Transport
                     // we must now unlock the Pending Lock, so that others will not have to
                     // wait for release to open one up, but rather will skip the whole thing
                     // and fully create a connection, until the connection pool can be
-                    // fully utilized. (See p30919)
+                    // fully utilized.
                     client.connectionPoolEntryReference.pendingLock.Set();
                 }
             }

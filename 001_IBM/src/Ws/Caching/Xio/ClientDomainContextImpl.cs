@@ -15,7 +15,7 @@ namespace IBM.Ws.Caching.Xio
     internal sealed class ClientDomainContextImpl : ClientClusterContextInternal, ClientClusterContext, IBM.VeltaNor.Caching.IClientConnectionContext
     {
         #region Private fields
-        // (d454023) - This static connection counter feeds the clientConnectionId field
+        // This static connection counter feeds the clientConnectionId field
         private static long connections;
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace IBM.Ws.Caching.Xio
                 connectionNumber = ++connections;
             }
 
-            // (d454023) - increment global domain reference counter
+            // Increment global domain reference counter
             ClientClusterContextRefTracker.incrementDomainRefCount(domainName);
             this.transportType = transportType;
         }
@@ -276,7 +276,7 @@ namespace IBM.Ws.Caching.Xio
                     logger.Info(new MessageKey("CLIENT_DISCONNECT_CWOBJ1127"), connectionNumber, domainName, objectGridNames);
                 }
 
-                // (d454023) - decrement global domain reference counter
+                // Decrement global domain reference counter
                 ClientClusterContextRefTracker.decrementDomainRefCount(domainName);
             }
 

@@ -65,7 +65,6 @@ namespace IBM.Ws.Caching.Xio
             {
                 if (logger.IsEntryEnabled)
                     logger.Entry("run: Sending exception ({0}) to DispatchExceptionListener, {1}", th, mii);
-                // Task 1:
                 // Determine the destination Endpoint ID to dispatch this exception to.
                 // Since our local Exception Dispatch Registry is preregistered 
                 // in the Registry before this runnable is initiated, we check that first.

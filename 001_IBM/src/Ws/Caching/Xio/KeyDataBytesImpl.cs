@@ -42,7 +42,7 @@ namespace IBM.Ws.Caching.Xio
 
         private static readonly XsDataStreamPool xsDataStreamPool = XsDataStreamPool.getInstance();
 
-        // Bug 4845597: calling hashCode in XD FindMan is slow as it has to compute
+        // Calling hashCode in XD FindMan is slow as it has to compute
         //              the object hashCode. Cache hashcode in the key, as it will never change
         private int _hashCode;
 

@@ -27,7 +27,7 @@ namespace IBM.Ws.Caching.Xio
 
         public abstract ObjectGridImpl createClusteredObjectGrid(string domainName, string objectGridname, int partitionId, IMapSet mapSetConfig, bool isInternal);
 
-        // D215440 - remote get OG deployment from catalog service
+        // Remote get OG deployment from catalog service
         internal ObjectGridDeployment getRemoteObjectGridDeployment(ILocationService locationService, string ogName)
         {
             logger.Entry(new LogMessageGenerator(() => "getRemoteObjectGridDeployment - {0}"), ogName);
@@ -152,7 +152,7 @@ namespace IBM.Ws.Caching.Xio
                         }
 
                         {
-                            // D215440 - remote get OG Deployment either from catalog server
+                            // Remote get OG Deployment either from catalog server
                             ILocationService locationService = LocationServiceFactory.getRemoteLocationService(clusterName);
                             deployment = (ObjectGridDeploymentImpl)getRemoteObjectGridDeployment(locationService, objectGridName);
 
@@ -162,14 +162,13 @@ namespace IBM.Ws.Caching.Xio
                                 {
                                     // The return value is not used; the call's only purpose here
                                     // is whatever the route lookup does inside ClusterStore.
-                                    ClusterStore.instance().getObjectGridRouteInfo(clusterName, objectGridName);    // 200998.15
+                                    ClusterStore.instance().getObjectGridRouteInfo(clusterName, objectGridName);
                                     effectiveOgConfig = (ObjectGridConfigurationImpl)deployment.getObjectGridConfiguration();
                                     // When an override exists it is merged over the server config,
                                     // and the merged result replaces the deployment's config so
                                     // later map wiring sees the same settings.
                                     if (objectGridConfig != null)
                                     {
-                                        // 200998.19
                                         effectiveOgConfig = (ObjectGridConfigurationImpl)ConfigurationOverride.overrideServerConfig((ObjectGridConfiguration)objectGridConfig, (ObjectGridConfiguration)effectiveOgConfig);
                                         deployment.setObjectGridConfiguration(effectiveOgConfig);
                                     }
@@ -184,7 +183,7 @@ namespace IBM.Ws.Caching.Xio
                                     throw new IBM.VeltaNor.Caching.GridException(ex.Message, ex);
                                 }
                             }
-                        }   // 200998.14
+                        }
                     }
 
                     // Reached with a null grid only when no deployment was found, in which case
@@ -193,13 +192,12 @@ namespace IBM.Ws.Caching.Xio
                     {
                         try
                         {
-                            // 184971.1
                             objectGrid.setClientConfig(clientProps);
 
                             // 201599 - security
                             ClientSecurityContext clientSecCtx = context.getClientSecurityContext();
 
-                            // 206202.5 - Use CM2 code path
+                            // Use CM2 code path
                             ClientCoreMessageHandler ccmh = new XIOClientCoreMessageHandler(objectGrid, deployment, clientSecCtx);
                             // The grid's own transaction callback is wrapped by the remote one, so
                             // setTransactionCallback must come after getTransactionCallback or the
@@ -211,7 +209,7 @@ namespace IBM.Ws.Caching.Xio
                             // 201599 - security
                             objectGrid.setTransactionCallback(remoteTransactionCallback);
 
-                            // 200998.16 - loop to enableClientBaseMap
+                            // Loop to enableClientBaseMap
                             // 277148 - Get maps RIGHT away
                             IList<String> allMapNames = objectGrid.getListOfAllMapNames();
                             // Every named map and template map must resolve; a missing one aborts
@@ -262,7 +260,7 @@ namespace IBM.Ws.Caching.Xio
                         throw new IBM.VeltaNor.Caching.GridException("ObjectGrid [" + objectGridName + "] not found.", cause);
                     }
 
-                    // 200998.13 -  save the config in the context to support reconnect
+                    // Save the config in the context to support reconnect
                     context.setOverrideConfigs(objectGridName, effectiveOgConfig);
 
                     // 200917 - top-level ObjectGrid that are connected to remote JVM/Server
@@ -314,7 +312,6 @@ namespace IBM.Ws.Caching.Xio
 				// Strip off the prefix to get to the mapset id
 				mapName = mapName.Substring(startIndex + prefix.Length);
 			}
-            // 201860.22
             IMapSet mapSet;
 			if (systemMapName != null)
 			{
@@ -346,7 +343,7 @@ namespace IBM.Ws.Caching.Xio
             // Placement type 1 needs a partition manager even with a single partition, for example
             // 1 partition with placement 1 still gets one, but 1 partition with placement 0 does
             // not.
-            if ((numberPartitions > 1) || (placementType == 1)) // PM05980
+            if ((numberPartitions > 1) || (placementType == 1))
             {
                 baseMap.setPartitionManager(new PartitionManagerImpl(baseMap, numberPartitions, placementType));
             }

@@ -505,7 +505,6 @@ namespace IBM.Ws.Caching.Xio
                 if (shouldContinue)
                 {
                     //Make sure no transaction has been committed or rolled back by the time we trying to rollback,
-                    // to fix Defect 466200
                     TxID curTxID = session.internalGetTxID();
                     // The session may already have moved on to another transaction. Rolling back
                     // then would hit the wrong one, so it is left alone.

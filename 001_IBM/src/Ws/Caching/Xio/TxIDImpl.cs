@@ -192,7 +192,7 @@ namespace IBM.Ws.Caching.Xio
             }
             else
             {
-                // Bug 28740 comparing xid is enough. Comparing uuids creates
+                // Comparing xid is enough. Comparing uuids creates
                 // problem when there is a fail over at the replica tier.
                 return this.xid.Equals(that.xid);
             }
@@ -218,7 +218,7 @@ namespace IBM.Ws.Caching.Xio
             }
             else
             {
-                // Bug 28740 comparing xid is enough. Comparing uuids creates
+                // Comparing xid is enough. Comparing uuids creates
                 // problem when there is a fail over at the replica tier.
                 return this.xid.Equals(that.xid);
             }
@@ -242,7 +242,7 @@ namespace IBM.Ws.Caching.Xio
             }
             else
             {
-                // Bug 28740 comparing xid is enough. Comparing uuids creates
+                // Comparing xid is enough. Comparing uuids creates
                 // problem when there is a fail over at the replica tier.
                 return this.xid.Equals(txid.xid);
             }

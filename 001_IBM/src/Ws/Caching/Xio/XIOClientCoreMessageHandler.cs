@@ -459,7 +459,7 @@ namespace IBM.Ws.Caching.Xio
                                         // flag so that the clientRequest is _guaranteed_ to go to a server
                                         // with the ability to understand the version 55 protocol
 
-                                        // Task 14948: server always sends up -3 when initializing during bootstrap, so we
+                                        // Server always sends up -3 when initializing during bootstrap, so we
                                         // look at the expected version from the server rather than the
                                         // versions in the route.
                                         if (siCache != null && siCache.isInitializing()
@@ -488,14 +488,13 @@ namespace IBM.Ws.Caching.Xio
                                         logger.Debug("sendMessage:" + printShard + " Received forward message for local reqId={0}, shard suggested {1}, {2}",
                                             requestInfo.GetRequestID(), shard, numOfForwards);
 
-                                    // Task 15158:
                                     // If we are an intial read write on a new tran according to the client, verify
                                     // that this tran doesn't have a transaction affinity that was a CNR to a non-rm member.
                                     // Right now, we assume that because we were the ones sent to (as opposed to our rm),
                                     // that our rm may have died.  Thus, we need to return an exception saying we can't
                                     // find a valid session for this tran (Error since it is not normal behavior) or the
                                     // tran is broken during failover (known problem with Network Deployment).
-                                    // Task 15293 -> We try the new retry code first in favor of this old code or
+                                    // We try the new retry code first in favor of this old code or
                                     // we always break transaction affinity when an RM dies...
                                     bool ivInitialReadWriteOperation = outGoingMessage.getInitialReadWriteOperation();
                                     // A forward on a read-write transaction that is past its first
@@ -521,7 +520,7 @@ namespace IBM.Ws.Caching.Xio
                                     if (ivInitialReadWriteOperation)
                                     {
                                         ObjectGridOrbContextData requestContext2 = null;
-                                        //Defect 431610 - the tranContext primary shard information has to be updated with the forward
+                                        // The tranContext primary shard information has to be updated with the forward
                                         requestContext2 = (ObjectGridOrbContextData)(tranContext.ivPrimaryShardOrRGM);
                                         requestContext2.setSelectedTarget(shard, rt, "");
                                     }
@@ -529,7 +528,7 @@ namespace IBM.Ws.Caching.Xio
                                     // The response context becomes the request context for the
                                     // next attempt, carrying the updated forward count and target.
                                     requestContext = responseContext;
-                                    //Defect 431610 -  need to reset the requestContext target in the responseContext
+                                    // Need to reset the requestContext target in the responseContext
                                     requestContext.setSelectedTarget(shard, rt, "");
                                 }
 
@@ -645,7 +644,7 @@ namespace IBM.Ws.Caching.Xio
                         }
 
                         //Transient container not resident case
-                        // defect 15241 - we know the information from the exception and the shard
+                        // We know the information from the exception and the shard
                         // is more current than what we had in this request, but a retry would still
                         // fail since we would send the same information.
                         if (exFactory.isException(ServerExceptionFactory.ExceptionType.TRANSIENT, netxioe))
@@ -708,7 +707,7 @@ namespace IBM.Ws.Caching.Xio
                             // can occur where the commit was successfully committed in the database and cache and the
                             // error message unwinding causes the database and cache to roll back.  Thus in this case
                             // the user should continue manually retrying and verifing.
-                            // defect 15241 - change to throw TimeOutException instead of AvailabilityException and
+                            // Change to throw TimeOutException instead of AvailabilityException and
                             // change the message to indicate on a manual retry the state of the database should be
                             // verified.
                             if (netxioe is MessageTimeOutException)
@@ -723,7 +722,6 @@ namespace IBM.Ws.Caching.Xio
                                 " Identifier local reqId=" + reqid + " " + printShard + " " + netxioe.Message, netxioe);
                             }
 
-                            // PK83527
                             //Update selection service of routing failure.
                             selectionService.routeFailed(domainName, ivObjectGridName, mapSetName, partition, shard);
 

@@ -27,10 +27,8 @@ namespace IBM.Ws.Caching.Xio
 	     * the corresponding Exception was created.  This data is unique
 	     * across all XIO processes since we seed this int with the time
 	     * this server was booted. */
-        // PK36551
         public static AtomicInteger exceptionCount = new AtomicInteger();
 
-        // PK42458 Begins --->
 
         private static System.Type[] STANDARD_CONSTRUCTOR_ARGS = new Type[] { typeof(Boolean) };
 
@@ -86,7 +84,7 @@ namespace IBM.Ws.Caching.Xio
             // Special types skip the constructor check below and the generic construction path.
             // constructException builds them with their own argument lists.
             specialTypes.Add(ExceptionMessage.Types.ExceptionType.TRANSACTION_EXCEPTION);
-            table.put(ExceptionMessage.Types.ExceptionType.OPTIMISTIC_COLLISION, typeof(OptimisticCollisionException)); // PK38738
+            table.put(ExceptionMessage.Types.ExceptionType.OPTIMISTIC_COLLISION, typeof(OptimisticCollisionException));
             specialTypes.Add(ExceptionMessage.Types.ExceptionType.OPTIMISTIC_COLLISION);
             table.put(ExceptionMessage.Types.ExceptionType.AVAILABILITY_EXCEPTION, typeof(AvailabilityException));
             specialTypes.Add(ExceptionMessage.Types.ExceptionType.AVAILABILITY_EXCEPTION);
@@ -116,7 +114,7 @@ namespace IBM.Ws.Caching.Xio
                     if (!specialTypes.Contains(eType))
                     {
                         System.Type eClass = table.get(eType);
-                        // D508050 - generate UnknownException if the runtime class cannot be found
+                        // Generate UnknownException if the runtime class cannot be found
                         eClass.GetConstructor(STANDARD_CONSTRUCTOR_ARGS);
                     }
                 }
@@ -126,7 +124,6 @@ namespace IBM.Ws.Caching.Xio
                 }
             }
 
-            // D508050 BEGINS ------------------------------------------------------------
             // NOTE: not needed for EE 1.6.0 GA, because we limit the known .NET exceptions to what we know
             //       is supported on the cloud server side, but maybe in the future.
 
@@ -178,7 +175,6 @@ namespace IBM.Ws.Caching.Xio
             dotNetSpecialExceptionClassMap.Add("com.ibm.veltanor.objectgrid.security.ObjectGridSecurityException", typeof(IBM.VeltaNor.Caching.Security.GridSecurityException).FullName);
             dotNetSpecialExceptionClassMap.Add("javax.security.sasl.AuthenticationException", typeof(IBM.VeltaNor.Caching.Security.GridSecurityException).FullName);
             dotNetSpecialExceptionClassMap.Add("AuthenticationException", typeof(IBM.VeltaNor.Caching.Security.GridSecurityException).FullName);
-            // D508050 ENDS ---------------------------------------------------------------------
 
         }
 
@@ -257,7 +253,7 @@ namespace IBM.Ws.Caching.Xio
                 cause = ConvertExceptionMessageToException(em.CausedBy);
             }
 
-            ExceptionMessage.Types.ExceptionType exceptionType = em.ExceptionType;                // D508050   
+            ExceptionMessage.Types.ExceptionType exceptionType = em.ExceptionType;
             Exception result = constructException(em, cause);
 
             // Copies the XIO identity fields back onto the rebuilt exception. These only apply
@@ -300,11 +296,11 @@ namespace IBM.Ws.Caching.Xio
                     exceptionType == ExceptionMessage.Types.ExceptionType.OPTIMISTIC_COLLISION)
             {
 
-                //PK78334 - not need to do anything related to LogicalExceptionChain
+                // Not need to do anything related to LogicalExceptionChain
             }
             else if (exceptionType == ExceptionMessage.Types.ExceptionType.AVAILABILITY_EXCEPTION)
             {
-                // PK87109 - Translate server availabilty state to client availability state.
+                // Translate server availabilty state to client availability state.
                 AvailabilityState newState = AvailabilityState.UNKNOWN;
                 // Wire values 0 to 3 map to OFFLINE, PRELOAD, ONLINE and QUIESCE. Any other value,
                 // such as a state added on the server later, becomes UNKNOWN rather than failing.
@@ -365,10 +361,9 @@ namespace IBM.Ws.Caching.Xio
 
 
 
-        // PK42458 Ends
 
         /** Makes a new exception using the data in the IDL message */
-        // PK42458 changed the access from private to default such that
+        // Changed the access from private to default such that
         // ExceptionMessageVisitors can call it to construct exceptions from
         // the augmentation data stored in a generic visitor
         /**
@@ -402,7 +397,7 @@ namespace IBM.Ws.Caching.Xio
                     // condition already excludes it.
                     if (exceptionType.Equals(ExceptionMessage.Types.ExceptionType.XA_EXCEPTION))
                     {
-                        // D333840 - XA exceptions are only used between Containers.
+                        // XA exceptions are only used between Containers.
                         result = (Exception)Activator.CreateInstance(exceptionClass, new Object[] { em.ExceptionMessage_, false });
                     }
                     else
@@ -460,7 +455,7 @@ namespace IBM.Ws.Caching.Xio
                     }
                     else if (em.HasClassName)
                     {
-                        // D508050 - we do qualification based on class names from the earlier client side scanning
+                        // We do qualification based on class names from the earlier client side scanning
                         // for public .NET namespaces used in the client API.
                         string dotNetClassName = MakeDotNetClassName(em.ClassName);
                         if (dotNetClassName != null)
@@ -494,7 +489,7 @@ namespace IBM.Ws.Caching.Xio
                     }
                     else
                     {
-                        // D508050 - the client side namespace caching determined this is NOT a .NET exception type, so we need
+                        // The client side namespace caching determined this is NOT a .NET exception type, so we need
                         // to turn the Java exception message into an .NET Exception message...  
                         result = new UnknownException(em.ExceptionMessage_, em.ClassName, cause);
                         if (LOGGER.IsDebugEnabled)
@@ -540,8 +535,7 @@ namespace IBM.Ws.Caching.Xio
 
             // Get the exception class
             eBldr.ExceptionType = GetExceptionTypeForException(e);
-            // PK36551
-            // D508050, but seems to work for either Java or .NET...
+            // Seems to work for either Java or .NET...
             String message = e.Message;
             if (message != null)
             {
@@ -617,7 +611,7 @@ namespace IBM.Ws.Caching.Xio
             }
             else if (e is AvailabilityException)
             {
-                eBldr.SetAvailabilityState((int)((AvailabilityException)e).NewAvailabilityState);     // D503282 - simplify
+                eBldr.SetAvailabilityState((int)((AvailabilityException)e).NewAvailabilityState);
             }
 
             // The visitor runs last, so it can override any field set above. It is applied at
@@ -628,7 +622,6 @@ namespace IBM.Ws.Caching.Xio
             }
         }
 
-        // BEGIN D508050 --------------------------------------------------------------------------
         //  We are restoring 'dynamic' server-side name qualification to be more compatible with the
         //  Java XIO Exception Hiearchy on the .NET client, which is important for CN impersonation
         /**
@@ -847,7 +840,6 @@ namespace IBM.Ws.Caching.Xio
             return dotNetSpecialExceptionClassMap.TryGetValue(inputClassName, out outputClassName);
         }
 
-        // END   D508050 ----------------------------------------------------------------
 
     }
 

@@ -90,7 +90,7 @@ namespace IBM.Ws.Caching.Xio
 			}
 			catch (Exception e)
 			{
-			   // #512870 - Including message tracing for diagnosing message issues (see PCR-713).
+			   // Including message tracing for diagnosing message issues.
 			   string filter = getSender(messageInfo) + " [" + messageInfo.GetMessage(false) + "]";
 			   if (!tracing)
 			   {
@@ -110,7 +110,7 @@ namespace IBM.Ws.Caching.Xio
 		 {
 			// #509856: convert any runtime exception back into CacheEx
 			IMessage msg = messageInfo.GetMessage(false);
-			// #512870 - Including message tracing for diagnosing message issues (see PCR-713).
+			// Including message tracing for diagnosing message issues.
 			String receiveInfo = getSender(messageInfo) + " [" + ((msg == null) ? "No Message" : msg.ToString()) + "]";
 			
 			if (!tracing)
