@@ -300,7 +300,7 @@ namespace IBM.Ws.Caching.Transport
             try
             {
                 // ==============================================================================
-                // STEP 1: Remove entry from dictionary, or create and add in its place
+                // Remove entry from dictionary, or create and add in its place
                 // ==============================================================================
                 PoolLock.WaitOne();
                 try
