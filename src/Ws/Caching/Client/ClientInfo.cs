@@ -41,7 +41,7 @@ namespace IBM.Ws.Caching.Client
         /// Initialize ClientInfo with the default xsVersion.
         /// </summary>
         public ClientInfo()
-            : this((byte)55)
+            : this(IBM.Ws.Caching.Xio.VersionConstants.CURRENT_VERSION)
         {
             //Collect .NET system props
             _systemProps.Add("CurrentDir", Environment.CurrentDirectory);

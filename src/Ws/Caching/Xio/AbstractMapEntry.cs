@@ -252,7 +252,7 @@ namespace IBM.Ws.Caching.Xio
         [MethodImpl(MethodImplOptions.Synchronized)]
         public virtual void markInBackingMap()
         {
-            state |= (0x0001 << 16);
+            state |= (IN_BACKINGMAP_FLAG << 16);
             int mask = 0x4 << 16;   // Clear the PLAXT in progress flag... A no-op if no set.
             state = (state | mask) ^ mask;
         }
@@ -262,7 +262,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public virtual void markNotInBackingMap()
         {
-            unsetFlags(0x0001);	// 0000_0001
+            unsetFlags(IN_BACKINGMAP_FLAG);	// 0000_0001
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace IBM.Ws.Caching.Xio
         /// <returns></returns>
         public virtual bool isInBackingMap()
         {
-            return ((getFlags() & 0x0001) != 0);
+            return ((getFlags() & IN_BACKINGMAP_FLAG) != 0);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public virtual void markFromLoader()
         {
-            setFlags(0x0004);	// 0000_0100
+            setFlags(FROM_LOADER_FLAG);	// 0000_0100
         }
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace IBM.Ws.Caching.Xio
         /// <returns></returns>
         public virtual bool isFromLoader()
         {
-            return ((getFlags() & 0x0004) != 0);
+            return ((getFlags() & FROM_LOADER_FLAG) != 0);
         }
         #endregion
 

@@ -120,7 +120,7 @@ namespace IBM.Ws.Caching.Xio
             for (int i = 0; i < elements; i++)
             {
                 context.readTypeId();
-                if (context.typeId == 0)
+                if (context.typeId == XDFFieldSerializer.NULL_VALUE)
                 {
                     array.SetValue(null, i);
                     continue;
@@ -349,7 +349,7 @@ namespace IBM.Ws.Caching.Xio
                 {
                     context.readTypeId();
 
-                    if (context.typeId == 0)
+                    if (context.typeId == XDFFieldSerializer.NULL_VALUE)
                     {
                         stringBuilder.Append("null");
                     }

@@ -209,13 +209,13 @@ namespace IBM.Ws.Caching.Xio
             // a new strategy code needs a case added.
             switch (ivLockStrategy)
             {
-                case 50:
+                case BackingMapConfigurationConstants.LOCK_STRATEGY_NONE:
                     s.Append("NONE");
                     break;
-                case 51:
+                case BackingMapConfigurationConstants.LOCK_STRATEGY_OPTIMISTIC:
                     s.Append("OPTIMISTIC");
                     break;
-                case 52:
+                case BackingMapConfigurationConstants.LOCK_STRATEGY_PESSIMISTIC:
                     s.Append("PESSIMISTIC");
                     break;
                 case -1:
@@ -279,22 +279,22 @@ namespace IBM.Ws.Caching.Xio
             // UNKNOWN.
             switch (_CopyMode)
             {
-                case 32:
+                case BackingMapConfigurationConstants.COPY_ON_READ:
                     s.Append("COPY_ON_READ");
                     break;
-                case 31:
+                case BackingMapConfigurationConstants.COPY_ON_READ_AND_COMMIT:
                     s.Append("COPY_ON_READ_AND_COMMIT");
                     break;
-                case 33:
+                case BackingMapConfigurationConstants.COPY_ON_WRITE:
                     s.Append("COPY_ON_WRITE");
                     break;
-                case 34:
+                case BackingMapConfigurationConstants.NO_COPY:
                     s.Append("NO_COPY");
                     break;
-                case 35:
+                case BackingMapConfigurationConstants.COPY_TO_BYTES:
                     s.Append("COPY_TO_BYTES");
                     break;
-                case 36:
+                case BackingMapConfigurationConstants.COPY_TO_BYTES_RAW:
                     s.Append("COPY_TO_BYTES_RAW");
                     break;
                 case -1:/* means we don't know */

@@ -49,7 +49,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public ClientGetRequestSystemEvent()
         {
-            base.messageType = 1000;
+            base.messageType = SystemEventTypeCatalog.GET_REQUEST_EVENT;
             transactionType = "DEFAULT";
         }
 
@@ -61,7 +61,7 @@ namespace IBM.Ws.Caching.Xio
         public ClientGetRequestSystemEvent(IList keyList, BaseMap baseMap, bool forUpdate, ClientGetRequestInfo getInfo, String tranType, int tranIsolation)
             : base()
         {
-            base.messageType = 1000;
+            base.messageType = SystemEventTypeCatalog.GET_REQUEST_EVENT;
             this.transactionType = tranType;
             this.keyList = keyList;
             this.baseMap = baseMap;

@@ -26,7 +26,7 @@ namespace IBM.Ws.Caching.Xio
         public ClientGetResponseSystemEvent()
             : base()
         {
-            messageType = 1001;
+            messageType = SystemEventTypeCatalog.GET_RESPONSE_EVENT;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace IBM.Ws.Caching.Xio
         public ClientGetResponseSystemEvent(BaseMap map, ClientGetRequestSystemEvent request, string servicedGMID, Int16 messageVersion)
             : base((RequestSystemEvent)request, servicedGMID, messageVersion)
         {
-            messageType = 1001;
+            messageType = SystemEventTypeCatalog.GET_RESPONSE_EVENT;
         }
 
         /// <summary>

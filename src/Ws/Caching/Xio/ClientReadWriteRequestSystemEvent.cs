@@ -28,7 +28,7 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public ClientReadWriteRequestSystemEvent() : base()
         {
-            this.messageType = 1010;
+            this.messageType = SystemEventTypeCatalog.READWRITE_REQUEST_EVENT;
             this.transactionType = "DEFAULT";
         }
 
@@ -41,11 +41,11 @@ namespace IBM.Ws.Caching.Xio
         public ClientReadWriteRequestSystemEvent(int type, String tranType, int tranIsolationLevel)
             : base()
         {
-            this.messageType = 1010;
+            this.messageType = SystemEventTypeCatalog.READWRITE_REQUEST_EVENT;
             this.transactionType = tranType;
             this.operationType = type;
             // Level 4 is left as -1, so the request carries no explicit isolation level.
-            if (tranIsolationLevel != 4)
+            if (tranIsolationLevel != SessionConstants.TRANSACTION_REPEATABLE_READ)
             {
                 ivTranIsolationLevel = tranIsolationLevel;
             }

@@ -13,13 +13,13 @@ namespace IBM.Ws.Caching.Xio
         /// </summary>
         public ClientReadWriteResponseSystemEvent() : base()
         {
-            messageType = 1011;
+            messageType = SystemEventTypeCatalog.READWRITE_RESPONSE_EVENT;
         }
 
         public ClientReadWriteResponseSystemEvent(ClientReadWriteRequestSystemEvent request, string servicedGMID, Int16 messageVersion) :
             base(request, servicedGMID, messageVersion)
         {
-            messageType = 1011;
+            messageType = SystemEventTypeCatalog.READWRITE_RESPONSE_EVENT;
         }
 
         public ClientReadWriteResponseSystemEvent(Int16 messageVersion, string objectGridName, string mapName, string rgmID, bool qs,

@@ -148,7 +148,7 @@ namespace IBM.Ws.Caching.Xio
                     //
                     //  Entries in this state are not logged
                     //
-                    if (operation == 7)
+                    if (operation == State.K_ET)
                     {
                         continue;
                     }
@@ -172,10 +172,10 @@ namespace IBM.Ws.Caching.Xio
                             break;
                         // These states, and any state in the default branch, mark the sequence as
                         // holding a local change. Clean reads and evicted reads do not.
-                        case 5:
-                        case 6:
-                        case 8:
-                        case 11:
+                        case State.K_D:
+                        case State.K_DP:
+                        case State.K_EG:
+                        case State.K_T:
                             logElements[count++] = dmv;
                             localEntryExists = true;
                             break;
@@ -417,7 +417,7 @@ namespace IBM.Ws.Caching.Xio
             // The grid is asked for a lock only when there is no entry, the held mode is weaker
             // than requested, or the entry is in state 7. Otherwise the state advances locally and
             // no call is made.
-            if (dmv == null || dmv.ivLockMode < mode || dmv.operation == 7)
+            if (dmv == null || dmv.ivLockMode < mode || dmv.operation == State.K_ET)
             {
                 lockResult = pMap.lockAndCheckExistence(tx, key, mode, ivLockTimeout, currentThread);
                 if (dmv != null)
@@ -619,7 +619,7 @@ namespace IBM.Ws.Caching.Xio
              *    read or VALUE_NOT_FOUND operation in a previous request.
              * 5) The lock mode held by the DiffMapValue is lower than the required one.
              */
-            bool valueNotFound = dmvOriginal == null || dmvOriginal.isEvicted() || dmvOriginal.operation == 11 || dmvOriginal.operation == 12 ||
+            bool valueNotFound = dmvOriginal == null || dmvOriginal.isEvicted() || dmvOriginal.operation == State.K_T || dmvOriginal.operation == State.K_L ||
                 (lockModeToUse != 0 && dmvOriginal.ivLockMode == 0 
                  && (dmvOriginal.operation == StateImpl.get_clean_state || dmvOriginal.operation == StateImpl.evict_state));
             // An existing entry that holds only a weaker lock is also refetched, so that the
@@ -839,14 +839,14 @@ namespace IBM.Ws.Caching.Xio
                 }
                 // Keys in state 8 are fetched in a second batch with ignoreBaseMap set, separate
                 // from the ordinary unknown keys.
-                if (dmv != null && dmv.operation == 8) {
+                if (dmv != null && dmv.operation == State.K_EG) {
                     if (getLockKeys == null)
                     {
                         getLockKeys = new List<Object>(20);
                     }
                     getLockKeys.Add(key);
                 }
-                else if (dmv == null || dmv.operation == 7 || dmv.operation == 11 || dmv.operation == 12
+                else if (dmv == null || dmv.operation == State.K_ET || dmv.operation == State.K_T || dmv.operation == State.K_L
                     || (lockModeToUse != 0 && dmv.ivLockMode == 0 && (dmv.operation == StateImpl.get_clean_state
                         || dmv.operation == StateImpl.evict_state)))
                 { // not in
@@ -1268,7 +1268,7 @@ namespace IBM.Ws.Caching.Xio
             // the update. A key that is absent raises CacheKeyNotFoundException.
             if (txid != null) 
             {
-                if (dmv == null || dmv.isEvicted() || dmv.operation == 11) 
+                if (dmv == null || dmv.isEvicted() || dmv.operation == State.K_T) 
                 {
                     dmv = implicitGet(txid, key, false, thread);
                     if( dmv == null ||
@@ -1296,7 +1296,7 @@ namespace IBM.Ws.Caching.Xio
                       ":" + name);
             }
 
-            if (dmv != null && (!dmv.isEvicted()) && dmv.operation != 11 ) 
+            if (dmv != null && (!dmv.isEvicted()) && dmv.operation != State.K_T ) 
             {
                 if (byteArray && (!valueAlreadySerialized) && value != null && value is byte[]) {                    
                     dmv.setCurrentBytes((byte[]) value, true);
@@ -1450,8 +1450,8 @@ namespace IBM.Ws.Caching.Xio
             // found marks that the fetch happened.
             if (txid != null) {
                 if (dmvOriginal == null || dmvOriginal.isEvicted() ||
-                    dmvOriginal.operation == 11 ||
-                    dmvOriginal.operation == 12) 
+                    dmvOriginal.operation == State.K_T ||
+                    dmvOriginal.operation == State.K_L) 
                 {
                     // we need to go to the backing grid to
                     // get the lock
@@ -1468,7 +1468,7 @@ namespace IBM.Ws.Caching.Xio
             }
             // An implicitly fetched entry stands in as the original when none existed or the
             // original was in state 11. The state is then computed from it.
-            if (dmvOriginal == null || dmvOriginal.operation == 11) 
+            if (dmvOriginal == null || dmvOriginal.operation == State.K_T) 
             {
                 dmvOriginal = dmv;
             }
@@ -1636,7 +1636,7 @@ namespace IBM.Ws.Caching.Xio
             // invalidate of an absent key does nothing.
             if (txid != null) {
                 if (isGlobal) {
-                    if (dmvOriginal == null || dmvOriginal.isEvicted() || dmvOriginal.operation == 11) {
+                    if (dmvOriginal == null || dmvOriginal.isEvicted() || dmvOriginal.operation == State.K_T) {
                         dmvOriginal = implicitGet(txid, key, false, thread);
                         isImplicitGet = true;
                     }
@@ -1856,26 +1856,26 @@ namespace IBM.Ws.Caching.Xio
                     // with the changes applied so far already in place.
                     switch (dmvChange.operation)
                     {
-                        case 1:
-                        case 2:
+                        case State.K_I:
+                        case State.K_IP:
                             operation = (int) StateOperation.insert_op;
                             break;
-                        case 3:
-                        case 4:
+                        case State.K_U:
+                        case State.K_UP:
                             operation = (int) StateOperation.update_op;
                             break;
-                        case 5:
-                        case 6:
+                        case State.K_D:
+                        case State.K_DP:
                             operation = (int) StateOperation.remove_op;
                             break;
-                        case 8:
+                        case State.K_EG:
                             operation = (int) StateOperation.invalidate_global_op;
                             break;
                         case StateImpl.get_clean_state:
                         case StateImpl.evict_state:
                             operation = (int) StateOperation.get_op;
                             break;
-                        case 11:
+                        case State.K_T:
                             operation = (int) StateOperation.touch_op;
                             break;
                         default:
@@ -1899,16 +1899,16 @@ namespace IBM.Ws.Caching.Xio
                         } else {    
                             // When a merge reaches state 7, or a global invalidate lands on an
                             // entry in state 2, the key is dropped from the map entirely.
-                            if (p == 7
+                            if (p == State.K_ET
                                 || ( operation == (int) StateOperation.invalidate_global_op
-                                && dmv.operation == 2 )) 
+                                && dmv.operation == State.K_IP )) 
                             {
                                 diffMap.Remove(key);
                             } else 
                             {                                        
                                 // An insert arriving over a state-8 entry is merged as state 4.
-                                if (operation == (int) StateOperation.insert_op && dmv.operation == 8) {
-                                    p = 4;
+                                if (operation == (int) StateOperation.insert_op && dmv.operation == State.K_EG) {
+                                    p = State.K_UP;
                                 }
                                 dmv.merge(operation, p, dmvChange);
                             }

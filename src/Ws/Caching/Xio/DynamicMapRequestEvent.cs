@@ -19,7 +19,7 @@ namespace IBM.Ws.Caching.Xio
         public DynamicMapRequestEvent()
             : base()
         {
-            this.messageType = 9000;
+            this.messageType = SystemEventTypeCatalog.DYNAMIC_MAP_CREATION_REQUEST_EVENT;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace IBM.Ws.Caching.Xio
                  mapName,
                  xid)
         {
-            this.messageType = 9000;
+            this.messageType = SystemEventTypeCatalog.DYNAMIC_MAP_CREATION_REQUEST_EVENT;
         }
     }
 }

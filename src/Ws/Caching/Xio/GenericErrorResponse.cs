@@ -30,7 +30,7 @@ namespace IBM.Ws.Caching.Xio
 		{
 			// 911 marks a generic error response; getStringMessageType on the request side has no
 			// name for it, so it would print as "911".
-			messageType = 911;
+			messageType = SystemEventTypeCatalog.RESPONSE_NON_RECOVERABLE_ERROR;
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace IBM.Ws.Caching.Xio
 		/// <param name="minorCode">the minor code of the exception</param>
 		public GenericErrorResponse(Xid xid, Exception t, int minorCode)
 		{
-			messageType = 911;
+			messageType = SystemEventTypeCatalog.RESPONSE_NON_RECOVERABLE_ERROR;
 			// The base constructor runs first with defaults, so the Xid and exception are set
 			// after construction.
 			this.setXid(xid);

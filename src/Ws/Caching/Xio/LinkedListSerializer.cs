@@ -172,7 +172,7 @@ namespace IBM.Ws.Caching.Xio
                 context.readTypeId();
 
                 // is this a package manually prefixed by a 0 for nullValue
-                if (context.typeId == 0)
+                if (context.typeId == XDFFieldSerializer.NULL_VALUE)
                 {
                     // Creates a node without running its constructor and appends it through the
                     // node overload, so its value stays the element type's default.

@@ -149,7 +149,7 @@ namespace IBM.Ws.Caching.Xio
             {
                 context.readTypeId();
 
-                if (context.typeId == 0)
+                if (context.typeId == XDFFieldSerializer.NULL_VALUE)
                 {
                     methodInfo.Invoke(lstObject, new Object[] { null });
                 }

@@ -177,7 +177,7 @@ namespace IBM.Ws.Caching.Xio
                     .SetFlags(dmv.flags)
                     .SetKeyHash(key.GetHashCode());
                 chunks.Add(dmv.smap.objectToByteBuffer(key, CopyToBytesType.KEY));
-                if ((operation >= 1 && operation <= 4) || operation == 13 || operation == 14)
+                if ((operation >= State.K_I && operation <= State.K_UP) || operation == State.K_US || operation == State.K_USP)
                 {
                     value.SetValueChunk(chunks.Count);
                     chunks.Add(XsByteBufferManager.getInstance().wrap(dmv.getCurrentBytes(reSerialize) as byte[] ?? xdfNull));

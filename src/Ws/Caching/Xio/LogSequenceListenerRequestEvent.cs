@@ -48,7 +48,7 @@ namespace IBM.Ws.Caching.Xio
 
             // Message type 6001 is set only by this constructor; the parameterless one leaves it
             // unchanged.
-            messageType = 6001;
+            messageType = SystemEventTypeCatalog.LOG_SEQUENCE_LISTENER_REQUEST_EVENT;
 
 
             // Only REGISTER (0) and DEREGISTER (1) are accepted; anything else is rejected before

@@ -393,7 +393,7 @@ namespace IBM.Ws.Caching.Xio
                 int version = XIORegistry.GetVersionForEndpointID(member.GetEndPointId());
                 // Registries with an unknown version (-1) or a version below 54 get the V1 wire
                 // format. All others get V2.
-                if (-1 == version || version < 54)
+                if (-1 == version || version < VersionConstants.VERSION_8602)
                 {
                     v1Targets.Add(member);
                 }

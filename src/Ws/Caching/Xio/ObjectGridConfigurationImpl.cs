@@ -950,9 +950,9 @@ namespace IBM.Ws.Caching.Xio
             {
                 // Only 1, 2 and 4 are accepted. Every other value, including 3, throws
                 // ArgumentException.
-                case 1:
-                case 2:
-                case 4:
+                case SessionConstants.TRANSACTION_READ_UNCOMMITTED:
+                case SessionConstants.TRANSACTION_READ_COMMITTED:
+                case SessionConstants.TRANSACTION_REPEATABLE_READ:
                     break;
                 default:
                     if (logger.IsDebugEnabled)

@@ -219,7 +219,7 @@ namespace IBM.Ws.Caching.Xio
                 // Operation 10 sets the delete-miss flag when its updated value is KEY_NOT_FOUND,
                 // and the update flag otherwise. Operation 9 sets no flag, and every other
                 // operation marks the partition as update-invalid.
-                if (theOp == 10)
+                if (theOp == StateImpl.evict_state)
                 {
                     if (dmv.updatedValue == LoaderConstants.KEY_NOT_FOUND)
                     {
@@ -232,7 +232,7 @@ namespace IBM.Ws.Caching.Xio
                 }
                 else
                 {
-                    if (theOp != 9)
+                    if (theOp != StateImpl.get_clean_state)
                     {
                         // Note: assume that xtpWriteIfChange is not part of normal operations
                         containUpdateInvalid[partitionId] = true;

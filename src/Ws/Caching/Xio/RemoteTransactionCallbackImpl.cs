@@ -26,10 +26,10 @@ namespace IBM.Ws.Caching.Xio
         /// Operation codes of the commit, flush, map flush and rollback requests, indexed by send mode.
         /// </summary>
         private static readonly int[] requestOperations =
-              { 1201,
-                1202,
-                1203,
-                1204
+              { SystemEventTypeCatalog.TX_COMMIT_OPERATION,
+                SystemEventTypeCatalog.TX_SESSIONFLUSH_OPERATION,
+                SystemEventTypeCatalog.TX_MAPFLUSH_OPERATION,
+                SystemEventTypeCatalog.TX_ROLLBACK_OPERATION
               };
 
         // Async Message Helper constants
@@ -572,7 +572,7 @@ namespace IBM.Ws.Caching.Xio
 
                 switch (responseEvent.getMessageType())
                 {
-                    case 1011:
+                    case SystemEventTypeCatalog.READWRITE_RESPONSE_EVENT:
 
                         if (Log.IsDebugEnabled)
                         {
@@ -672,7 +672,7 @@ namespace IBM.Ws.Caching.Xio
                         }
                         break;
 
-                    case 900:
+                    case SystemEventTypeCatalog.RESPONSE_TIMEOUT_EVENT:
 
                         if (Log.IsDebugEnabled)
                         {
@@ -828,7 +828,7 @@ namespace IBM.Ws.Caching.Xio
 
             switch (getResponse.getMessageType())
             {
-                case 1001:
+                case SystemEventTypeCatalog.GET_RESPONSE_EVENT:
                     // A read only transaction whose keys were not found at the replica is rerouted to the primary.
                     if (!tranContext.ivIsReadWriteTransaction && !getResponse.getTransactionResult() &&
                          getResponse.getMapName() != null &&
@@ -873,7 +873,7 @@ namespace IBM.Ws.Caching.Xio
                     }
 
                     break;
-                case 900:
+                case SystemEventTypeCatalog.RESPONSE_TIMEOUT_EVENT:
                     if (Log.IsDebugEnabled)
                     {
                         Log.Debug("processGetResponse (Remote TCB) - Warning: Received a timeout event from server. TxID:" + txid);

@@ -254,7 +254,7 @@ namespace IBM.Ws.Caching.Xio
 		{
 			// Every request built with the default constructor starts at message version 55; the
 			// other constructor takes the version from the caller.
-			setMessageVersion(55);
+			setMessageVersion(VersionConstants.CURRENT_VERSION);
 
 			if (logger.IsDebugEnabled)
 			{

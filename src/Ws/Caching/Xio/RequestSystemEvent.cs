@@ -378,25 +378,25 @@ namespace IBM.Ws.Caching.Xio
 			// Unknown codes fall back to the number itself, so 1001 comes out as "1001".
 			switch (messageType)
 			{
-				case 970:
+				case SystemEventTypeCatalog.CFGSVC_GETCONFIG_REQUEST_EVENT:
 					messageTypeAsString = "CONFIG";
 					break;
-				case 971:
+				case SystemEventTypeCatalog.CFGSVC_GETCONFIG_REQUEST_EVENT_CLIENT:
 					messageTypeAsString = "CONFIG_CLIENT";
 					break;
-				case 1000:
+				case SystemEventTypeCatalog.GET_REQUEST_EVENT:
 					messageTypeAsString = "GET";
 					break;
-				case 1002:
+				case SystemEventTypeCatalog.BATCHUPDATE_REQUEST_EVENT:
 					messageTypeAsString = "BATCH-UPDATE";
 					break;
-				case 1004:
+				case SystemEventTypeCatalog.COMMIT_REQUEST_EVENT:
 					messageTypeAsString = "COMMIT";
 					break;
-				case 1006:
+				case SystemEventTypeCatalog.FLUSH_REQUEST_EVENT:
 					messageTypeAsString = "FLUSH";
 					break;
-				case 1010:
+				case SystemEventTypeCatalog.READWRITE_REQUEST_EVENT:
 					messageTypeAsString = "READ_WRITE";
 					break;
 				default:

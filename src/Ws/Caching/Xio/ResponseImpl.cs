@@ -90,7 +90,7 @@ namespace IBM.Ws.Caching.Xio
 		/// Reference to the response version
 		/// </summary>
 		[NonSerialized]
-		protected short messageVersion = 55;
+		protected short messageVersion = VersionConstants.CURRENT_VERSION;
 
 		/// <summary>
 		/// Gets the ObjectGridOrbContext.

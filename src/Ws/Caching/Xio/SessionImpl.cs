@@ -160,16 +160,16 @@ namespace IBM.Ws.Caching.Xio
             String opString = null;
             switch (operationType)
             {
-                case 1201:
+                case SystemEventTypeCatalog.TX_COMMIT_OPERATION:
                     opString = "Commit Request";
                     break;
-                case 1202:
+                case SystemEventTypeCatalog.TX_SESSIONFLUSH_OPERATION:
                     opString = "Flush Request";
                     break;
-                case 1203:
+                case SystemEventTypeCatalog.TX_MAPFLUSH_OPERATION:
                     opString = "Map Flush Request";
                     break;
-                case 1204:
+                case SystemEventTypeCatalog.TX_ROLLBACK_OPERATION:
                     opString = "Rollback Request";
                     break;
                 default:
@@ -627,7 +627,7 @@ namespace IBM.Ws.Caching.Xio
                 {
                     usedMaps.Add(map);
                     if (!noPessimisticLockOnRead && !isMapCreated &&
-                        ivTxIsolationLevel != 4)
+                        ivTxIsolationLevel != SessionConstants.TRANSACTION_REPEATABLE_READ)
                     {
                         map.setTransactionIsolationLevel(ivTxIsolationLevel);
                     }

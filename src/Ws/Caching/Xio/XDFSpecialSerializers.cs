@@ -208,7 +208,7 @@ namespace IBM.Ws.Caching.Xio
                 {
                     // get the element type...
                     context.readTypeId();
-                    if (context.typeId == 0)
+                    if (context.typeId == XDFFieldSerializer.NULL_VALUE)
                     {
                         stringBuilder.Append("null");
                     }

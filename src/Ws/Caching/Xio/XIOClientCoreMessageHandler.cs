@@ -213,8 +213,8 @@ namespace IBM.Ws.Caching.Xio
                             // in the Route so as to talk to the correct server
                             // version.
                             //
-                            Int16 messageVersion = version < 55
-                                ? (Int16)version : (Int16)55;
+                            Int16 messageVersion = version < VersionConstants.CURRENT_VERSION
+                                ? (Int16)version : (Int16)VersionConstants.CURRENT_VERSION;
 
                             //
                             // Pass negotitated protocol version to the server so that
@@ -463,7 +463,7 @@ namespace IBM.Ws.Caching.Xio
                                         // look at the expected version from the server rather than the
                                         // versions in the route.
                                         if (siCache != null && siCache.isInitializing()
-                                            && version < 55)
+                                            && version < VersionConstants.VERSION_8603)
                                         {
                                             if (logger.IsTraceEnabled)
                                             {

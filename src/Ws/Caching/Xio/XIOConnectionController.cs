@@ -533,7 +533,7 @@ namespace IBM.Ws.Caching.Xio
             chr.SetIsServer(false);
             // This is the protocol version announced to the server; the server sends its own
             // version in reply.
-            chr.SetVersion(55);
+            chr.SetVersion(VersionConstants.CURRENT_VERSION);
             XIOProtobufCommonMsgUtil.writeDelimitedToStreamFromMessage(chr.Build(), client.Stream);
         }
 

@@ -134,7 +134,7 @@ namespace IBM.Ws.Caching.Xio{
 	        // too.
 	        PutEndpointsForEndpointID(localEndpointID, epList);
 	        // the version for the local endpoint id is irrelevant
-	        PutVersionForEndpointID(localEndpointID, 55);
+	        PutVersionForEndpointID(localEndpointID, VersionConstants.CURRENT_VERSION);
 	        DispatchExceptionListenerRegistry.initialize();
         }
 

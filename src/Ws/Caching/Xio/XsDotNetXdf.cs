@@ -515,7 +515,7 @@ namespace IBM.Ws.Caching.Xio
 
                 
                 // Handle Null - we need to avoid going anywhere near the deserializers due to the refID sequence
-                if (context.typeId == 0)
+                if (context.typeId == XDFFieldSerializer.NULL_VALUE)
                 {
                     // The null is added through the reflected Add, which keeps the element count
                     // in step with size.
