@@ -72,7 +72,7 @@ namespace IBM.Ws.Caching.Xio
         internal class RouteTableRetriever : Runnable
         {
             /// <summary>
-            /// True once run() has started on a thread. alert() uses it to decide between pulsing
+            /// True once alert() has started the thread. alert() uses it to decide between pulsing
             /// the existing thread and starting a new one. The outer catch in run() sets it back to
             /// false so the next alert starts a fresh thread.
             /// </summary>
@@ -210,12 +210,13 @@ namespace IBM.Ws.Caching.Xio
 
                     // A background thread, so it never keeps the process alive. It is started
                     // while this monitor is held, but run() blocks on lock(this) until alert()
-                    // returns.
+                    // returns; running is set here, so an alert in between only pulses.
                     Thread routeThread = new Thread(new ThreadStart(this.run))
                     {
                         Name = "RouteTableUpdater",
                         IsBackground = true
                     };
+                    this.running = true;
                     routeThread.Start();
                 }
             }
@@ -291,8 +292,8 @@ namespace IBM.Ws.Caching.Xio
                             {
                                 dobootstrap = this.bootstrap;
                                 this.bootstrap = false;
-                                // On the first pass the thread does not wait, so a first alert is
-                                // served at once.
+                                // On the first pass the thread does not wait: alert() starts it
+                                // only with a bootstrap or an immediate run pending.
                                 if (!this.running)
                                 {
                                     this.running = true;
@@ -429,7 +430,10 @@ namespace IBM.Ws.Caching.Xio
                                         {
                                             objectGridRouteInfoList.Add(newOgri);
                                             IObjectGridRouteInfo objectRouteInfo;
-                                            objectGridRouteInfoMap.TryGetValue(key, out objectRouteInfo);
+                                            lock (ClusterStore.cs.objectgrid2partitionset)
+                                            {
+                                                objectGridRouteInfoMap.TryGetValue(key, out objectRouteInfo);
+                                            }
                                             // The held-back-primary check runs only when the route
                                             // is new or its epoch changed. An identical epoch is
                                             // stored as is.
@@ -531,7 +535,10 @@ namespace IBM.Ws.Caching.Xio
 
                                             // The route is stored even when its primary was
                                             // cleared above, so replica data is not lost.
-                                            objectGridRouteInfoMap[key] = newOgri;
+                                            lock (ClusterStore.cs.objectgrid2partitionset)
+                                            {
+                                                objectGridRouteInfoMap[key] = newOgri;
+                                            }
                                             if (logger.IsDebugEnabled)
                                             {
                                                 logger.Debug("run: updated route info based on bootstrap request for {0}:{1}, {2}",
@@ -626,11 +633,19 @@ namespace IBM.Ws.Caching.Xio
 
                                     // Copy of the grid names, because entries in the same map are
                                     // overwritten inside the loop.
-                                    HashSet<String> objectGridNames = new HashSet<String>(tempObjectGridRouteInfoMap.Keys);
+                                    HashSet<String> objectGridNames;
+                                    lock (ClusterStore.cs.objectgrid2partitionset)
+                                    {
+                                        objectGridNames = new HashSet<String>(tempObjectGridRouteInfoMap.Keys);
+                                    }
                                     IList<IObjectGridRouteInfo> ogRouteInfos = new List<IObjectGridRouteInfo>();
                                     foreach (String ogName in objectGridNames)
                                     {
-                                        long epoch = (long)tempObjectGridRouteInfoMap[ogName].getEpoch();
+                                        long epoch;
+                                        lock (ClusterStore.cs.objectgrid2partitionset)
+                                        {
+                                            epoch = (long)tempObjectGridRouteInfoMap[ogName].getEpoch();
+                                        }
                                         if (logger.IsDebugEnabled)
                                         {
                                             logger.Debug("run: calling check epoch for grid " + ogName + " with epoch " + epoch);
@@ -731,10 +746,10 @@ namespace IBM.Ws.Caching.Xio
                                                 }
                                             }
 
-                                            // This writes to the domain's map without the map
-                                            // lock. Readers that take the lock are still not
-                                            // excluded from this write.
-                                            tempObjectGridRouteInfoMap[ogName] = currOgri;
+                                            lock (ClusterStore.cs.objectgrid2partitionset)
+                                            {
+                                                tempObjectGridRouteInfoMap[ogName] = currOgri;
+                                            }
                                             if (logger.IsDebugEnabled)
                                             {
                                                 logger.Debug("run: !dobootstrap updated route info based on epoch change for {0}:{1}, {2}",
@@ -1159,9 +1174,9 @@ namespace IBM.Ws.Caching.Xio
 
         /// <summary>
         /// Primaries held back after a failure, by domain:grid:mapset:partition. removeTarget
-        /// writes it, and the heartbeat reads and removes entries. Neither side locks it.
+        /// writes it, and the heartbeat reads and removes entries; each call locks the table.
         /// </summary>
-        internal IDictionary<String, FailedRouteInfo> failedRouteInfos = new Dictionary<String, FailedRouteInfo>();
+        internal IDictionary<String, FailedRouteInfo> failedRouteInfos = new SynchronizedHashTable<String, FailedRouteInfo>();
 
         /// <summary>
         /// Snapshot of a failed primary: the partition epoch and container at failure time, and the
@@ -1491,10 +1506,11 @@ namespace IBM.Ws.Caching.Xio
 
                     return;
                 }
+                currMap = new Dictionary<String, IObjectGridRouteInfo>(currMap);
             }
 
-            // Enumerated outside the map lock. A concurrent write to this domain's grid map can
-            // make the enumeration throw.
+            // Enumerated outside the map lock, over a copy, so concurrent writes to this domain's
+            // grid map do not break the enumeration.
             foreach (KeyValuePair<String, IObjectGridRouteInfo> entry in currMap)
             {
                 String ogName = entry.Key;
@@ -1514,8 +1530,7 @@ namespace IBM.Ws.Caching.Xio
 
                     // Sets the shared monitor's fields directly, bypassing startMonitor and its
                     // processing check, so a check running at the same time may see a mix of
-                    // values.
-                    this.monitor.running = true;
+                    // values. running is left to startMonitor, which starts the monitor thread.
                     this.monitor.id = monitorId;
                     this.monitor.domainName = domainName;
                     this.monitor.objectGridName = ogName;
@@ -2023,9 +2038,10 @@ namespace IBM.Ws.Caching.Xio
                             }
                         }
 
-                        // Written outside the map lock; only creating the domain entry is done
-                        // under the lock.
-                        currMap[receivedOg] = receivedOgri;
+                        lock (ClusterStore.cs.objectgrid2partitionset)
+                        {
+                            currMap[receivedOg] = receivedOgri;
+                        }
 
                         logger.Info(new MessageKey("RECEIVED_ROUTE_UPDATE_FROM_CATALOG_CWOBJ1132"), receivedDg + ":" +
                                 receivedOg + ":" + receivedEpoch);
