@@ -399,9 +399,10 @@ namespace IBM.Ws.Caching.Xio
                 }
                 else
                 {
-                    // serializedValueFactory is null when no value serializer is used, so this
-                    // path depends on setCurrentBytes having reset the value only in that case.
-                    updatedValue = serializedValueFactory.createValue(updatedValueBytes);
+                    // serializedValueFactory is null when no value serializer is used; the map
+                    // then inflates the bytes itself.
+                    updatedValue = ((flags & FLAG_useValueSerializer) != 0) ? serializedValueFactory.createValue(updatedValueBytes)
+                        : smap.bytesToObject<object>(updatedValueBytes, CopyToBytesType.VALUE);
                 }
             }
 			else 
