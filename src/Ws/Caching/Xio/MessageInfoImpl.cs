@@ -70,9 +70,13 @@ namespace IBM.Ws.Caching.Xio
                 LOGGER.Debug("Cleanup: " + this);
 
             // The cache field is cleared before release, so a later Serialize builds fresh buffers
-            // instead of returning released ones.
+            // instead of returning released ones. The chunks themselves, which
+            // getMessageAndChunkByteBuffers caches as they are, are released once, below.
             XsByteBuffer[] cleanup = _preppedMessageAndChunks;
             _preppedMessageAndChunks = null;
+            if (cleanup != null && GetChunks() != null)
+                for (int i = 0; i < cleanup.Length; i++)
+                    if (Array.IndexOf(GetChunks(), cleanup[i]) >= 0) cleanup[i] = null;
             XsByteBufferUtilsInternal.releaseBufferArray(cleanup);
             XsByteBufferUtilsInternal.releaseBufferArray(GetChunks());
             DisconnectChunks();
@@ -214,6 +218,8 @@ namespace IBM.Ws.Caching.Xio
                         }
                     }
                 }
+                // As in the one-buffer case, the source chunk can be read again.
+                src.position(0);
             }
             return _messageWithMergedChunks;
         }
