@@ -150,6 +150,7 @@ namespace IBM.Ws.Caching.Xio
 
                             objectGridConfig = (ObjectGridConfigurationImpl)discoveryOgLevelOverride;
                         }
+                    }
 
                         {
                             // Remote get OG Deployment either from catalog server
@@ -184,7 +185,6 @@ namespace IBM.Ws.Caching.Xio
                                 }
                             }
                         }
-                    }
 
                     // Reached with a null grid only when no deployment was found, in which case
                     // cause is still null.
