@@ -174,9 +174,8 @@ namespace IBM.Ws.Caching.Xio
         public static ObjectGridConfiguration overrideServerConfig(ObjectGridConfiguration clientSideConfigurations,
                                        ObjectGridConfiguration serverSideConfigurations)
         {
-            // These casts succeed only if the passed objects are really List<Object>; otherwise an
-            // InvalidCastException is thrown.
-            IList<Object> resultList = overrideServerConfig((List<Object>)(Object)clientSideConfigurations, (List<Object>)(Object)serverSideConfigurations);
+            // Each configuration goes in as a list of one.
+            IList<Object> resultList = overrideServerConfig(new List<Object> { clientSideConfigurations }, new List<Object> { serverSideConfigurations });
             if (resultList != null)
             {
                 // Only the first configuration of the result is returned; an empty list throws
