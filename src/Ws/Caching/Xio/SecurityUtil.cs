@@ -95,8 +95,8 @@ namespace IBM.Ws.Caching.Xio
         /// <param name="csContext"></param>
         public static void reGetCredential(ClientSecurityContext csContext)
         {
-            // The context must not be null. The new credential is read but not stored in the
-            // context; a null generator leaves it null.
+            // The context must not be null. The new credential is stored in the context, as the
+            // constructor stores the first one; a null generator leaves it as it is.
             ICredentialGenerator credGen =
                 csContext.getCsConfig().getCredentialGenerator();
 
@@ -130,6 +130,10 @@ namespace IBM.Ws.Caching.Xio
                 {
                     logger.Debug("reGetCredential: credential = " + cred.ToString());
                 }
+                csContext.setCredentialObj(cred);
+                XDFSerializedValue metadata = SerializerFactory.createStandaloneXDFSerializer().serializeAndGetMetadata(cred);
+                csContext.setCredential(metadata.getSerializedBytes());
+                csContext.setCredentialSerializedDescriptor(metadata.getSerializedDescriptor());
             }
         }
 
