@@ -54,5 +54,21 @@ namespace IBM.VeltaNor.Caching.Tests
                 server.Stop();
             }
         }
+
+        /// <summary>A grid opened with a client-side configuration takes the server's deployment with the override merged over it.</summary>
+        [Fact]
+        public void OpenGridWithAnOverrideConfiguration()
+        {
+            using (TestGrid g = new TestGrid(1))
+            {
+                IClientConnectionContext context = Connect(g.Port, "logPruningEnabled=false", "xioTimeout=5");
+                IGridManager gm = GridManagerFactory.GetGridManager();
+                Ws.Caching.Xio.ObjectGridConfigurationImpl config = new Ws.Caching.Xio.ObjectGridConfigurationImpl("G1");
+                config.setTxTimeout(30);
+                ((Ws.Caching.Xio.ObjectGridManagerImpl)gm).getObjectGrid(context, "G1", config);
+                Assert.Equal(System.TimeSpan.FromSeconds(30), gm.GetGrid(context, "G1").TransactionTimeout);
+                gm.Disconnect(context);
+            }
+        }
     }
 }

@@ -33,5 +33,29 @@ namespace IBM.VeltaNor.Caching.Tests
             Assert.Equal("/LocationServiceActor", XIOProtobufCommonMsgUtil.parseDelimitedFrom(XIORefLookupRequest.DefaultInstance, stream).XioRefName);
             Assert.Throws<InvalidProtocolBufferException>(() => XIOProtobufCommonMsgUtil.parseDelimitedFrom(XDFDescriptorFieldProto.DefaultInstance, stream));
         }
+
+        /// <summary>An outgoing message's chunks go back to the pool once, and a message larger than the largest pool serializes whole each time.</summary>
+        [Fact]
+        public void MessageChunksAreReleasedOnceAndSerializedWholeAgain()
+        {
+            XsByteBufferManager.Initialize(new ClientProperties());
+            XsByteBufferManager buffers = XsByteBufferManager.getInstance();
+            IMessage lookup = XIORefLookupRequest.CreateBuilder().SetXioRefName("/LocationServiceActor").Build();
+            MessageInfoImpl small = new MessageInfoImpl(lookup);
+            small.SetChunks(new[] { buffers.allocate(10) });
+            small.getMessageAndChunkByteBuffers();
+            small.Cleanup();
+            XsByteBuffer[] taken = { buffers.allocate(10), buffers.allocate(10), buffers.allocate(10) };
+            Assert.Equal(3, taken.Select(b => b.array()).Distinct().Count());
+
+            MessageInfoImpl large = new MessageInfoImpl(lookup);
+            large.SetTarget(XIORef.CreateBuilder().SetId(1).SetIndex(19).Build());
+            XsByteBuffer chunk = buffers.allocate(buffers.getLargestPoolSize() + 100);
+            chunk.put(new byte[chunk.limit()]);
+            chunk.flip();
+            large.SetChunks(new[] { chunk });
+            int first = large.Serialize(true).Sum(b => b.remaining());
+            Assert.Equal(first, large.Serialize(true).Sum(b => b.remaining()));
+        }
     }
 }

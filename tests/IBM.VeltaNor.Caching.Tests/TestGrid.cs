@@ -8,20 +8,20 @@ namespace IBM.VeltaNor.Caching.Tests
     internal sealed class TestGrid : IDisposable
     {
         internal readonly GridServerStandIn Server;
-        private readonly int port;
+        internal readonly int Port;
         private readonly List<IClientConnectionContext> contexts = new List<IClientConnectionContext>();
 
         internal TestGrid(int partitions, int lockTimeout = 10)
         {
             Server = new GridServerStandIn(new GridServerOptions { Grid = "G1", Maps = new[] { "M1" }, Partitions = partitions,
                 Domain = "D" + Guid.NewGuid().ToString("N"), LockTimeout = lockTimeout });
-            port = Server.Start();
+            Port = Server.Start();
         }
 
         /// <summary>A new client's grid G1.</summary>
         internal IGrid Open()
         {
-            IClientConnectionContext context = ConnectTests.Connect(port, "logPruningEnabled=false", "xioTimeout=5");
+            IClientConnectionContext context = ConnectTests.Connect(Port, "logPruningEnabled=false", "xioTimeout=5");
             contexts.Add(context);
             return GridManagerFactory.GetGridManager().GetGrid(context, "G1");
         }
